@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class AppDataDebugger : MonoBehaviour
+{
+	// Update is called once per frame
+	void Update ()
+	{
+		// Logs every frame.
+		Debug.Log( NextLevelName.nextLevelName + " " + NextLevelName.character );
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class TestDepthChanger : MonoBehaviour
+{
+	void Start()
+	{
+	}
+	void LateUpdate ()
+	{
+	}
+}
