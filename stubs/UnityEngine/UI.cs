@@ -1,0 +1,85 @@
+// Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems): the
+// components hold their data and the events call their listeners; nothing is drawn.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public partial class UnityEvent
+    {
+        readonly List<UnityAction> listeners = new List<UnityAction>();
+        public void AddListener(UnityAction a) => listeners.Add(a);
+        public void RemoveListener(UnityAction a) => listeners.Remove(a);
+        public void RemoveAllListeners() => listeners.Clear();
+        public void Invoke() { foreach (var l in listeners.ToArray()) l(); }
+        /// <summary>Stand-in only: how many listeners are attached.</summary>
+        public int listenerCount => listeners.Count;
+    }
+    public partial class UnityEvent<T0>
+    {
+        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> a) => listeners.Add(a);
+        public void RemoveListener(UnityAction<T0> a) => listeners.Remove(a);
+        public void RemoveAllListeners() => listeners.Clear();
+        public void Invoke(T0 arg) { foreach (var l in listeners.ToArray()) l(arg); }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    using UnityEngine.Events;
+    public partial class BaseEventData { }
+    public partial class PointerEventData : BaseEventData { public Vector2 position; }
+    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+    public partial class UIBehaviour : MonoBehaviour { }
+    public partial class EventTrigger : MonoBehaviour
+    {
+        public partial class TriggerEvent : UnityEvent<BaseEventData> { }
+        public partial class Entry { public EventTriggerType eventID; public TriggerEvent callback = new TriggerEvent(); }
+        public List<Entry> triggers = new List<Entry>();
+        /// <summary>Stand-in only: what the event system does when a pointer event reaches this object.</summary>
+        public void Raise(EventTriggerType type, BaseEventData data = null) { foreach (var e in triggers.ToArray()) if (e.eventID == type) e.callback.Invoke(data ?? new BaseEventData()); }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    using UnityEngine.Events;
+    public partial class Graphic : EventSystems.UIBehaviour
+    {
+        public Color color = Color.white;
+        public bool raycastTarget = true;
+        public RectTransform rectTransform => transform as RectTransform;
+        public virtual void SetAllDirty() { }
+        public virtual void SetNativeSize() { }
+    }
+    public partial class MaskableGraphic : Graphic { }
+    public partial class Text : MaskableGraphic
+    {
+        public string text = "";
+        public int fontSize = 14;
+        public Font font;
+    }
+    public partial class Font : Object { }
+    public partial class Image : MaskableGraphic
+    {
+        public Sprite sprite;
+        public float fillAmount = 1f;
+        public override void SetNativeSize() { if (sprite != null && rectTransform != null) rectTransform.sizeDelta = sprite.rect.size; }
+    }
+    public partial class RawImage : MaskableGraphic { public Texture texture; }
+    public partial class Selectable : EventSystems.UIBehaviour { public bool interactable = true; }
+    public partial class Button : Selectable
+    {
+        public partial class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+        /// <summary>Stand-in only: what a tap on the button does in the event system.</summary>
+        public void Click() { if (interactable && isActiveAndEnabled) onClick.Invoke(); }
+    }
+    public partial class InputField : Selectable
+    {
+        public string text = "";
+    }
+}

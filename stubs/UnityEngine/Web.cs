@@ -1,0 +1,56 @@
+// Stand-in for Unity's WWW and WWWForm: real HTTP through HttpClient (and file:// reads), done in the
+// background; a coroutine yielding a WWW waits until it is done.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public partial class WWWForm
+    {
+        internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+        public void AddField(string name, string value) => fields.Add(new KeyValuePair<string, string>(name, value));
+        public void AddField(string name, int value) => AddField(name, value.ToString());
+        public byte[] data => new FormUrlEncodedContent(fields).ReadAsByteArrayAsync().Result;
+    }
+
+    public partial class WWW : IEnumerator, IDisposable
+    {
+        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
+        readonly Task task;
+        byte[] data;
+        public string url { get; }
+        public string error { get; private set; }
+        public WWW(string url) : this(url, (WWWForm)null) { }
+        public WWW(string url, WWWForm form)
+        {
+            this.url = url;
+            task = Task.Run(async () =>
+            {
+                try
+                {
+                    if (url.StartsWith("file://")) { data = File.ReadAllBytes(new Uri(url).LocalPath); return; }
+                    using var resp = form == null ? await client.GetAsync(url) : await client.PostAsync(url, new FormUrlEncodedContent(form.fields));
+                    data = await resp.Content.ReadAsByteArrayAsync();
+                    if (!resp.IsSuccessStatusCode) error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
+                }
+                catch (Exception e) { error = e.InnerException?.Message ?? e.Message; data = new byte[0]; }
+            });
+        }
+        public bool isDone => task.IsCompleted;
+        public float progress => isDone ? 1f : 0f;
+        public byte[] bytes { get { task.Wait(); return data ?? new byte[0]; } }
+        public string text => System.Text.Encoding.UTF8.GetString(bytes);
+        public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
+        public void LoadImageIntoTexture(Texture2D tex) => tex.LoadImage(bytes);
+        public void Dispose() { }
+        // Yielded from a coroutine, it is waited on like any nested enumerator.
+        object IEnumerator.Current => null;
+        bool IEnumerator.MoveNext() => !isDone;
+        void IEnumerator.Reset() { }
+        public static string EscapeURL(string s) => Uri.EscapeDataString(s);
+    }
+}
