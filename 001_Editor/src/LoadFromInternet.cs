@@ -100,7 +100,7 @@ public class LoadFromInternet : MonoBehaviour
 		
 		private void SaveFile (string path, byte[] bytes)
 		{
-				
+				File.WriteAllBytes (path, bytes);
 		}
 		
 		private IEnumerator DownloadItems (string moreAppsButtonLink, List<string> urls, List<string> links, FileDownloader.AfterDownloadDelegate theDelegate, bool needToSaveToFile)

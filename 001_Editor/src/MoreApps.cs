@@ -43,6 +43,8 @@ public class MoreApps : MonoBehaviour {
 	}
 	protected virtual IEnumerator Start () 
 	{
+		// Downloaded images wait in m_SaveInfo until the storage permission is granted.
+		SubscribePermision();
 		LoadCacheVersion();
 		yield return StartCoroutine(DownloadMoreAppsInfo(m_DataUrl));
 		if(m_LastVersion != m_ButtonInfo.CacheVersion)

@@ -39,6 +39,7 @@ public class MoreAppsIOS : MoreApps {
 		m_Instance = this;
 		m_MailChimp = GetComponent<MailchimpPlugin>();
 		yield return new WaitForSeconds(1f);
+		SubscribePermision();
 		LoadCacheVersion();
 		yield return StartCoroutine(DownloadMoreAppsInfo(m_DataUrl));
 		if(m_LastVersion != m_ButtonInfo.CacheVersion)

@@ -55,6 +55,8 @@ public class RuntimePermisions : MonoBehaviour {
 				AndroidMessage.showDialog(string.Empty, LanguageManager.Instance.GetTextValue("Permisions.MoreApps"), LanguageManager.Instance.GetTextValue("Permisions.Next"));
 				break;
 			}
+			// The rationale is followed by the phone's own request; its answer comes back to permissionRequestCallbackInternal.
+			GrantPermission(permission);
 		}
 	}
 	public static bool HasPermision()

@@ -40,7 +40,7 @@ public class XMLParser
     {
         
         string readData = string.Empty;
-        
+        readData = File.ReadAllText(xmlFileName);
 		return readData;
 		
     }

@@ -117,7 +117,12 @@ namespace UnityEngine
 
     public static partial class JsonUtility
     {
-        static readonly System.Text.Json.JsonSerializerOptions opts = new System.Text.Json.JsonSerializerOptions { IncludeFields = true };
+        // Like Unity's, it fills fields without calling a constructor that takes arguments.
+        static readonly System.Text.Json.JsonSerializerOptions opts = new System.Text.Json.JsonSerializerOptions
+        {
+            IncludeFields = true,
+            TypeInfoResolver = new System.Text.Json.Serialization.Metadata.DefaultJsonTypeInfoResolver { Modifiers = { ti => { if (ti.Kind == System.Text.Json.Serialization.Metadata.JsonTypeInfoKind.Object && ti.CreateObject == null && !ti.Type.IsValueType) ti.CreateObject = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ti.Type); } } }
+        };
         public static T FromJson<T>(string json) => System.Text.Json.JsonSerializer.Deserialize<T>(json, opts);
         public static string ToJson(object o) => System.Text.Json.JsonSerializer.Serialize(o, o.GetType(), opts);
         public static string ToJson(object o, bool pretty) => ToJson(o);

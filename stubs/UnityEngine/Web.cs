@@ -19,7 +19,15 @@ namespace UnityEngine
 
     public partial class WWW : IEnumerator, IDisposable
     {
-        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
+        // The proxy is the process's default one (HttpClient.DefaultProxy), read on every request, so
+        // the host's setting holds whenever it is made.
+        static readonly HttpClient client = new HttpClient(new HttpClientHandler { Proxy = new DefaultProxy() }) { Timeout = TimeSpan.FromSeconds(20) };
+        class DefaultProxy : System.Net.IWebProxy
+        {
+            public System.Net.ICredentials Credentials { get; set; }
+            public Uri GetProxy(Uri destination) => HttpClient.DefaultProxy.GetProxy(destination);
+            public bool IsBypassed(Uri host) => HttpClient.DefaultProxy.IsBypassed(host);
+        }
         readonly Task task;
         byte[] data;
         public string url { get; }

@@ -1,0 +1,116 @@
+// Stand-in for the game's web servers (more-apps catalogue and images, for-parents data, referrer
+// tracking, geo-IP): one small HTTP server on 127.0.0.1. It answers every URL, GET or POST, with the
+// file a test wrote for that URL (404 when there is none) and records every request with its posted
+// form. Start() makes it the process's default web proxy, so the game's unchanged URLs reach it and no
+// request leaves the machine.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+
+public static class ServerStandIn
+{
+    public class Request
+    {
+        public string method;
+        public string url;
+        public Dictionary<string, string> form = new Dictionary<string, string>();
+    }
+
+    static TcpListener listener;
+    static readonly List<Request> requests = new List<Request>();
+    /// <summary>The folder of the files served, one folder per host.</summary>
+    public static readonly string root = Path.Combine(Path.GetTempPath(), "server-standin-" + Environment.ProcessId);
+
+    /// <summary>Starts the server once and points the default web proxy at it.</summary>
+    public static void Start()
+    {
+        if (listener != null) return;
+        listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var proxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+        HttpClient.DefaultProxy = proxy;
+        WebRequest.DefaultWebProxy = proxy;
+        Task.Run(async () =>
+        {
+            while (true)
+            {
+                var client = await listener.AcceptTcpClientAsync();
+                _ = Task.Run(() => Serve(client));
+            }
+        });
+    }
+
+    /// <summary>Removes every file served and every request recorded.</summary>
+    public static void Clear()
+    {
+        if (Directory.Exists(root)) Directory.Delete(root, true);
+        lock (requests) requests.Clear();
+    }
+
+    public static void Put(string url, string text) => Put(url, Encoding.UTF8.GetBytes(text));
+    public static void Put(string url, byte[] bytes)
+    {
+        var path = FileOf(url);
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllBytes(path, bytes);
+    }
+    public static void Remove(string url) => File.Delete(FileOf(url));
+
+    /// <summary>The requests received so far, oldest first.</summary>
+    public static List<Request> Requests { get { lock (requests) return requests.ToList(); } }
+
+    static string FileOf(string url)
+    {
+        var uri = new Uri(url);
+        return Path.Combine(root, uri.Host, Uri.UnescapeDataString(uri.AbsolutePath).TrimStart('/'));
+    }
+
+    static void Serve(TcpClient client)
+    {
+        using (client)
+        using (var stream = client.GetStream())
+        {
+            // The head, up to the blank line; then the body by its Content-Length.
+            var head = new List<byte>();
+            while (head.Count < 4 || !(head[^4] == '\r' && head[^3] == '\n' && head[^2] == '\r' && head[^1] == '\n'))
+            {
+                int b = stream.ReadByte();
+                if (b < 0) return;
+                head.Add((byte)b);
+            }
+            var lines = Encoding.ASCII.GetString(head.ToArray()).Split("\r\n");
+            var first = lines[0].Split(' ');
+            var headers = lines.Skip(1).Where(l => l.Contains(':')).ToDictionary(l => l.Substring(0, l.IndexOf(':')).Trim().ToLowerInvariant(), l => l.Substring(l.IndexOf(':') + 1).Trim());
+            var body = new byte[headers.TryGetValue("content-length", out var length) ? int.Parse(length) : 0];
+            for (int read = 0; read < body.Length;)
+            {
+                int n = stream.Read(body, read, body.Length - read);
+                if (n <= 0) break;
+                read += n;
+            }
+
+            // A proxy request names the whole URL; a direct one only the path.
+            string url = first[1].StartsWith("/") ? "http://" + headers.GetValueOrDefault("host") + first[1] : first[1];
+            var request = new Request { method = first[0], url = url };
+            foreach (var pair in Encoding.UTF8.GetString(body).Split('&', StringSplitOptions.RemoveEmptyEntries))
+            {
+                var kv = pair.Split('=', 2);
+                request.form[WebUtility.UrlDecode(kv[0])] = kv.Length > 1 ? WebUtility.UrlDecode(kv[1]) : string.Empty;
+            }
+            lock (requests) requests.Add(request);
+
+            string path = request.method == "CONNECT" ? null : FileOf(url);
+            bool found = path != null && File.Exists(path);
+            var content = found ? File.ReadAllBytes(path) : Encoding.ASCII.GetBytes("Not Found");
+            var answer = Encoding.ASCII.GetBytes((found ? "HTTP/1.1 200 OK" : "HTTP/1.1 404 Not Found") + "\r\nContent-Length: " + content.Length + "\r\nConnection: close\r\n\r\n");
+            stream.Write(answer);
+            stream.Write(content);
+        }
+    }
+}
