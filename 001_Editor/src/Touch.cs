@@ -3,8 +3,8 @@ using UnityEngine;
 /// <summary>
 /// The touch receiver of an object on layer "Touch", driven by MultiTouch. It hands the finger's
 /// screen position on to every TouchableInterface on its object; the scripts map it into the world
-/// at their own depth (ScreenToWorldPoint). CurrentTouch is the id of the finger holding it, -1 when none; a finger that stops being over it
-/// sends MouseExit.
+/// at their own depth (ScreenToWorldPoint). CurrentTouch is the id of the finger holding it, -1 when
+/// none; a finger that stops being over it sends MouseExit.
 /// </summary>
 public class Touch : MonoBehaviour
 {
