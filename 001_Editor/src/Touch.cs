@@ -3,8 +3,10 @@ using UnityEngine;
 /// <summary>
 /// The touch receiver of an object on layer "Touch", driven by MultiTouch. It hands the finger's
 /// screen position on to every TouchableInterface on its object; the scripts map it into the world
-/// at their own depth (ScreenToWorldPoint). CurrentTouch is the id of the finger holding it, -1 when
-/// none; a finger that stops being over it sends MouseExit.
+/// at their own depth (ScreenToWorldPoint). A touch object with no TouchableInterface of its own
+/// (the touchObj of a garment or a robe) hands on to its nearest parent that has one. CurrentTouch
+/// is the id of the finger holding it, -1 when none; a finger that stops being over it sends
+/// MouseExit.
 /// </summary>
 public class Touch : MonoBehaviour
 {
@@ -14,6 +16,17 @@ public class Touch : MonoBehaviour
 	bool overThisFrame;
 	bool wasOver;
 	Vector3 lastPosition;
+
+	TouchableInterface[] Receivers()
+	{
+		for (Transform t = transform; t != null; t = t.parent)
+		{
+			TouchableInterface[] receivers = t.GetComponents<TouchableInterface>();
+			if (receivers.Length > 0)
+				return receivers;
+		}
+		return new TouchableInterface[0];
+	}
 
 	Vector3 ScreenPosition(UnityEngine.Touch touch)
 	{
@@ -25,14 +38,14 @@ public class Touch : MonoBehaviour
 	{
 		CurrentTouch = touch.fingerId;
 		Vector3 pos = ScreenPosition(touch);
-		foreach (TouchableInterface t in GetComponents<TouchableInterface>())
+		foreach (TouchableInterface t in Receivers())
 			t.MouseDown(pos);
 	}
 
 	public void MouseDrag(UnityEngine.Touch touch)
 	{
 		Vector3 pos = ScreenPosition(touch);
-		foreach (TouchableInterface t in GetComponents<TouchableInterface>())
+		foreach (TouchableInterface t in Receivers())
 			t.MouseDrag(pos);
 	}
 
@@ -40,7 +53,7 @@ public class Touch : MonoBehaviour
 	{
 		CurrentTouch = -1;
 		Vector3 pos = ScreenPosition(touch);
-		foreach (TouchableInterface t in GetComponents<TouchableInterface>())
+		foreach (TouchableInterface t in Receivers())
 			t.MouseUp(pos);
 	}
 
@@ -48,7 +61,7 @@ public class Touch : MonoBehaviour
 	{
 		overThisFrame = true;
 		Vector3 pos = ScreenPosition(touch);
-		foreach (TouchableInterface t in GetComponents<TouchableInterface>())
+		foreach (TouchableInterface t in Receivers())
 			t.MouseOver(pos);
 	}
 
@@ -56,7 +69,7 @@ public class Touch : MonoBehaviour
 	{
 		if (wasOver && !overThisFrame)
 		{
-			foreach (TouchableInterface t in GetComponents<TouchableInterface>())
+			foreach (TouchableInterface t in Receivers())
 				t.MouseExit(lastPosition);
 		}
 		wasOver = overThisFrame;
