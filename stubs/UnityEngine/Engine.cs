@@ -193,9 +193,18 @@ namespace UnityEngine
                     if (f.IsInitOnly && !engineType) continue;
                     bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField));
                     if (!engineType && (!serialized || f.IsNotSerialized)) continue;
-                    f.SetValue(dst, CopyValue(f.GetValue(src), map, engineType));
+                    var value = f.GetValue(src);
+                    // Listeners added at run time stay with the original: a clone's UI events start empty, as in Unity.
+                    if (engineType && value != null && IsEvent(value.GetType())) value = Activator.CreateInstance(value.GetType(), true);
+                    f.SetValue(dst, CopyValue(value, map, engineType));
                 }
             }
+        }
+        static bool IsEvent(Type t)
+        {
+            for (; t != null; t = t.BaseType)
+                if (t == typeof(Events.UnityEvent) || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Events.UnityEvent<>))) return true;
+            return false;
         }
         static object CopyValue(object v, Dictionary<Object, Object> map, bool shallow)
         {

@@ -40,7 +40,8 @@ namespace UnityEngine
             {
                 try
                 {
-                    if (url.StartsWith("file://")) { data = File.ReadAllBytes(new Uri(url).LocalPath); return; }
+                    // "file:///" + an absolute path gives four slashes, which Unity reads as that path.
+                    if (url.StartsWith("file://")) { var u = new Uri(url); data = File.ReadAllBytes(u.IsUnc ? "/" + u.Host + Uri.UnescapeDataString(u.AbsolutePath) : u.LocalPath); return; }
                     using var resp = form == null ? await client.GetAsync(url) : await client.PostAsync(url, new FormUrlEncodedContent(form.fields));
                     data = await resp.Content.ReadAsByteArrayAsync();
                     if (!resp.IsSuccessStatusCode) error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
