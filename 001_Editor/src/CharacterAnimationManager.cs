@@ -240,7 +240,7 @@ public class CharacterAnimationManager : MonoBehaviour
 		return false;
 	}
 
-	public void MakeIdle(float duration, bool needToDisableSound)
+	public void MakeIdle(float duration, bool needToDisableSound = true)
 	{
 		// Nothing happens if the field or the animator already reports idle, including the voice
 		// stop.
@@ -429,7 +429,7 @@ public class CharacterAnimationManager : MonoBehaviour
 		}
 	}
 
-	public void MakeSmileWithEyeScaleLoop(float duration, bool needToPlaySound, bool loopSound)
+	public void MakeSmileWithEyeScaleLoop(float duration, bool needToPlaySound, bool loopSound = false)
 	{
 		// whichToCreate 3 uses the Miau loop and 4 uses the DogTongue loop at half the cross-fade
 		// time. Any other value uses the smile loop. The eye-scale flag is set in every case, even
@@ -449,7 +449,7 @@ public class CharacterAnimationManager : MonoBehaviour
 		CharacterAnimationHandler.instance.needToScaleEyesOnEmotion = true;
 	}
 
-	public void MakeSmile(float duration, bool needToPlaySound)
+	public void MakeSmile(float duration, bool needToPlaySound = true)
 	{
 		if( ! IsSmiling() )
 		{
@@ -662,7 +662,7 @@ public class CharacterAnimationManager : MonoBehaviour
 		}
 	}
 
-	public void MakeThank(float duration, bool needToPlaySound)
+	public void MakeThank(float duration, bool needToPlaySound = true)
 	{
 		if( ! IsThanking() )
 		{
@@ -783,7 +783,7 @@ public class CharacterAnimationManager : MonoBehaviour
 		return false;
 	}
 
-	public void MakeAmazed(float duration, bool needToPlaySound)
+	public void MakeAmazed(float duration, bool needToPlaySound = true)
 	{
 		if( ! IsAmazed() )
 		{
@@ -1124,7 +1124,7 @@ public class CharacterAnimationManager : MonoBehaviour
 		return false;
 	}
 
-	public void MakeBlindAndMouthShutLOOP(float duration, bool needToPlaySound, bool loopSound)
+	public void MakeBlindAndMouthShutLOOP(float duration, bool needToPlaySound, bool loopSound = false)
 	{
 		if( ! IsBlindedAndMouthShutedLOOP() )
 		{
@@ -1219,7 +1219,7 @@ public class CharacterAnimationManager : MonoBehaviour
 		return false;
 	}
 
-	public void MakeSmell(float duration, bool needToPlaySound)
+	public void MakeSmell(float duration, bool needToPlaySound = true)
 	{
 		if( ! IsSmelling() )
 		{

@@ -32,7 +32,8 @@ public class CharacterHairMorpher : MonoBehaviour, TouchableInterface
 		DryingActive,
 		Messy,
 		Tidy,
-		Wet
+		Wet,
+		None
 	}
 	
 	HairState _currHairState;
