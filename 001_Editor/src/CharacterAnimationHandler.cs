@@ -270,6 +270,11 @@ public class CharacterAnimationHandler : MonoBehaviour {
 
 				} else {
 
+					// The opening half's last frame stops short of 1, so the eyes are set fully
+					// open here; otherwise each blink would leave them a little smaller.
+					leftEye.transform.localScale = leftEyeIdleStartScale;
+					rightEye.transform.localScale = rightEyeIdleStartScale;
+
 					timerForEyesFlipping = 0f;
 					timerBeetweenEyesFlipping = 0f;
 

@@ -87,7 +87,7 @@ public class Gravity2DObject : MovableObject2D
 			return;
 		}
 		Bounds bounds = ownCollider.bounds;
-		RaycastHit2D[] hits = Physics2D.RaycastAll(new Vector2(bounds.center.x, bounds.center.y), Vector2.down, bounds.extents.y + 0.05f);
+		RaycastHit2D[] hits = Physics2D.RaycastAll(new Vector2(bounds.center.x, bounds.center.y), -Vector2.up, bounds.extents.y + 0.05f);
 		foreach (RaycastHit2D hit in hits)
 		{
 			if (hit.collider == null || hit.collider.attachedRigidbody == rigidbody2D || System.Array.IndexOf(layerNumbers, hit.collider.gameObject.layer) < 0)
