@@ -35,5 +35,27 @@ class Program
         Console.WriteLine($"finger 0 up: held by {touch.CurrentTouch}");
         StandIn.Run(2.8f);
         Console.WriteLine($"after {Time.time:F1} s the star has blinked and is shrinking back: scale {star.transform.localScale}");
+
+        // The character reacts to a touch: its trousers make it angry, and it says so after the
+        // clip's delay.
+        var voice = new GameObject("AudioPlayer").AddComponent<AudioPlayer>();
+        var sounds = new GameObject("CharacterSounds").AddComponent<CharacterSounds>();
+        sounds.angry = new[] { new AudioClip("angry voice", 1f) };
+        sounds.angryDelay = new[] { 0.3f };
+        var boy = new GameObject("Boy");
+        boy.AddComponent<Animator>().Play("IdleAnimations");
+        boy.AddComponent<CharacterAnimationManager>().newSounds = true;
+        var trousers = new GameObject("Trousers") { layer = LayerMask.NameToLayer("Touch") };
+        trousers.transform.position = new Vector3(-2, -2, 0);
+        trousers.AddComponent<BoxCollider2D>();
+        trousers.AddComponent<Touch>();
+        trousers.AddComponent<Trousers>();
+        StandIn.Step();
+        StandIn.Press(1, StandIn.ScreenOf(trousers.transform.position));
+        StandIn.Step();
+        StandIn.Release(1);
+        Console.WriteLine($"finger 1 on the trousers: the boy plays \"{boy.GetComponent<Animator>().history[^1]}\", voice playing: {voice.IsPlayingVoise()}");
+        StandIn.Run(0.4f);
+        Console.WriteLine($"0.4 s later he says \"{voice.voicePlayer.clip.name}\", voice playing: {voice.IsPlayingVoise()}");
     }
 }
