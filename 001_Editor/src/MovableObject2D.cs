@@ -3,11 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// A 2D object that the finger carries. The finger's screen position is turned into a point on the
-/// object's own plane, kept on screen, and the object goes there (easing over timeToSmoothFollow
-/// when needToFollowSmoothly is set). Released, it stays where it is; Gravity2DObject and
-/// Returnable2DObject decide what happens next. Also holds the wipe check and the brushing sound
-/// shared by the draggable tools.
+/// A 2D object that the finger carries. While it is dragged, the finger's screen position is turned
+/// into a point on the object's own plane, kept on screen, and the object goes there (easing over
+/// timeToSmoothFollow when needToFollowSmoothly is set). Released, it stays where it is;
+/// Gravity2DObject and Returnable2DObject decide what happens next. Also holds the wipe check and
+/// the brushing sound shared by the draggable tools.
 /// </summary>
 public class MovableObject2D : MonoBehaviour, TouchableInterface
 {
@@ -104,8 +104,8 @@ public class MovableObject2D : MonoBehaviour, TouchableInterface
 		positionOnMouseDown = transform.position;
 		lastWipePosition = transform.position;
 		timerToSmoothFollow = 0;
+		this.inputPosition = inputPosition;
 		ApplyInAirSortingOrder();
-		PositionChange(inputPosition);
 	}
 
 	public virtual void MouseDrag(Vector3 inputPosition)

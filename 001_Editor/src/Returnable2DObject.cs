@@ -84,6 +84,7 @@ public class Returnable2DObject : MovableObject2D
 			shadowObj.SetActive(false);
 		}
 		base.MouseDown(inputPosition);
+		PositionChange(inputPosition);
 	}
 
 	public override void MouseUp(Vector3 inputPosition)
