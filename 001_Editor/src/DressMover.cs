@@ -370,7 +370,7 @@ public class DressMover : MonoBehaviour, TouchableInterface {
             gameObject.transform.eulerAngles = Vector3.Lerp(rotationOnLastMouseUp, onTableRotation, timerToCome / timeToCome);
 
             if (timerToCome > timeToCome) {
-                if (AudioPlayer.instance != null && takeClotheSound != null) {
+                if (AudioPlayer.instance != null && putClotheToTable != null) {
                     AudioPlayer.instance.PlayOneShot(putClotheToTable, 0, 1);
                 }
                 timerToCome = 0;
@@ -422,7 +422,7 @@ public class DressMover : MonoBehaviour, TouchableInterface {
                 shuffle.CloseNDisable();
                 timerToCome = 0;
                 needComeToDresser = false;
-                if (AudioPlayer.instance != null && takeClotheSound != null) {
+                if (AudioPlayer.instance != null && putClotheToDrawer != null) {
                     AudioPlayer.instance.PlayOneShot(putClotheToDrawer, 0, 1);
                 }
                 if (CharacterAnimationManager.instance != null) {

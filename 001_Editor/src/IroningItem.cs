@@ -72,9 +72,8 @@ public class IroningItem : MonoBehaviour, TouchableInterface
         startVerticles = startMesh.mesh.vertices;
         endVerticles = endMesh.mesh.vertices;
         editableMesh.GetComponent<MeshFilter>().mesh.vertices = startMesh.mesh.vertices;
-        // This is the same array as startVerticles, so every later write to acctualVerticles also
-        // changes startVerticles.
-        acctualVerticles = startVerticles;
+        // A copy of its own, so the ironing always blends from the untouched start layout.
+        acctualVerticles = startMesh.mesh.vertices;
         verticleIroningTimer = new float[startVerticles.Length];
         // The cast requires a Texture2D main texture, and GetPixel needs it to be CPU-readable.
         tmpTex = (Texture2D)startMesh.GetComponent<Renderer>().material.mainTexture;

@@ -38,12 +38,11 @@ public class MaterialSharer : MonoBehaviour
     {
         List<Material> tmpMaterials = new List<Material>();
         int number = -1;
-        // Rerolls until the index differs from the last one. After the first call, this needs at
-        // least two entries, or every roll matches.
+        // Rerolls until the index differs from the last one; with a single entry it is reused.
         while (number == -1)
         {
             number = Random.Range(0, shirtBacks.Length);
-            if (number == lastShirtBack)
+            if (number == lastShirtBack && shirtBacks.Length > 1)
             {
                 number = -1;
             }
@@ -67,7 +66,7 @@ public class MaterialSharer : MonoBehaviour
         while (number == -1)
         {
             number = Random.Range(0, dressBacks.Length);
-            if (number == lastDressBack)
+            if (number == lastDressBack && dressBacks.Length > 1)
             {
                 number = -1;
             }
@@ -88,7 +87,7 @@ public class MaterialSharer : MonoBehaviour
         while (number == -1)
         {
             number = Random.Range(0, jeansBacks.Length);
-            if (number == lastJeansBack)
+            if (number == lastJeansBack && jeansBacks.Length > 1)
             {
                 number = -1;
             }
