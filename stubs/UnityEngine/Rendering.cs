@@ -208,13 +208,24 @@ namespace UnityEngine
         public void RecalculateNormals() { normals = new Vector3[v.Length]; }
         public void RecalculateBounds() { }
         public void MarkDynamic() { }
+        internal static Mesh Copy(Mesh m) => m == null ? new Mesh() : new Mesh { v = m.v, uv = m.uv, colors = m.colors, normals = m.normals, triangles = m.triangles, name = m.name };
         public void Clear() { v = new Vector3[0]; triangles = new int[0]; }
     }
     public partial class MeshFilter : Component
     {
-        Mesh m;
-        public Mesh sharedMesh { get => m; set => m = value; }
-        public Mesh mesh { get { if (m == null) m = new Mesh(); return m; } set => m = value; }
+        Mesh shared, own;
+        MeshFilter owner;
+        public Mesh sharedMesh { get => own != null && owner == this ? own : shared; set { shared = value; own = null; } }
+        /// <summary>As in Unity, the first use of mesh gives this filter a copy of its own to edit.</summary>
+        public Mesh mesh
+        {
+            get
+            {
+                if (own == null || owner != this) { own = Mesh.Copy(own ?? shared); owner = this; }
+                return own;
+            }
+            set { shared = value; own = value; owner = this; }
+        }
     }
 
     public partial class Renderer : Component
