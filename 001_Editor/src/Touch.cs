@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The touch receiver of an object on layer "Touch", driven by MultiTouch. It hands the finger's
-/// screen position on to every TouchableInterface on its object; the scripts map it into the world
+/// screen position on to every TouchableInterface on its object or, when it has none, on its nearest
+/// parent that has some (a touch area child of the object it drives); the scripts map it into the world
 /// at their own depth (ScreenToWorldPoint). CurrentTouch is the id of the finger holding it, -1 when
 /// none; a finger that stops being over it sends MouseExit.
 /// </summary>
@@ -21,18 +22,28 @@ public class Touch : MonoBehaviour
 		return lastPosition;
 	}
 
+	TouchableInterface[] Receivers()
+	{
+		for (Transform t = transform; t != null; t = t.parent)
+		{
+			TouchableInterface[] found = t.GetComponents<TouchableInterface>();
+			if (found.Length > 0) return found;
+		}
+		return new TouchableInterface[0];
+	}
+
 	public void MouseDown(UnityEngine.Touch touch)
 	{
 		CurrentTouch = touch.fingerId;
 		Vector3 pos = ScreenPosition(touch);
-		foreach (TouchableInterface t in GetComponents<TouchableInterface>())
+		foreach (TouchableInterface t in Receivers())
 			t.MouseDown(pos);
 	}
 
 	public void MouseDrag(UnityEngine.Touch touch)
 	{
 		Vector3 pos = ScreenPosition(touch);
-		foreach (TouchableInterface t in GetComponents<TouchableInterface>())
+		foreach (TouchableInterface t in Receivers())
 			t.MouseDrag(pos);
 	}
 
@@ -40,7 +51,7 @@ public class Touch : MonoBehaviour
 	{
 		CurrentTouch = -1;
 		Vector3 pos = ScreenPosition(touch);
-		foreach (TouchableInterface t in GetComponents<TouchableInterface>())
+		foreach (TouchableInterface t in Receivers())
 			t.MouseUp(pos);
 	}
 
@@ -48,7 +59,7 @@ public class Touch : MonoBehaviour
 	{
 		overThisFrame = true;
 		Vector3 pos = ScreenPosition(touch);
-		foreach (TouchableInterface t in GetComponents<TouchableInterface>())
+		foreach (TouchableInterface t in Receivers())
 			t.MouseOver(pos);
 	}
 
@@ -56,7 +67,7 @@ public class Touch : MonoBehaviour
 	{
 		if (wasOver && !overThisFrame)
 		{
-			foreach (TouchableInterface t in GetComponents<TouchableInterface>())
+			foreach (TouchableInterface t in Receivers())
 				t.MouseExit(lastPosition);
 		}
 		wasOver = overThisFrame;
