@@ -291,9 +291,9 @@ public class BodyClothesWashing : MonoBehaviour
             bottomObj = dressObj;
             dressObj.transform.parent = bottomClotheParentPlace.transform;
             dressObj.transform.position = new Vector3(bottomClotheParentPlace.transform.position.x,bottomClotheParentPlace.transform.position.y,dressObj.transform.position.z);
-            if (dressObj.GetComponent<DressClothes>())
+            if (dressObj.GetComponent<WashingClothe>())
             {
-                dressObj.GetComponent<DressClothes>().touchObj.SetActive(true);
+                dressObj.GetComponent<WashingClothe>().touchObj.SetActive(true);
             }
         }
 	}

@@ -14,6 +14,7 @@ public class WashingMashineDoors : MonoBehaviour, TouchableInterface {
 
 	public GameObject touchObj;
 	private Vector3 positionOfTouchObj;
+	private bool touchObjMoved;
 	public float xAdditionAfterOpening;
 
 	private bool firstUpdate = true;
@@ -159,13 +160,15 @@ public class WashingMashineDoors : MonoBehaviour, TouchableInterface {
 	}
 
 	/// <summary>
-	/// While open, the offset is added to touchObj's current x on every frame, not just once.
+	/// The touch area follows the door: the offset is added to touchObj's x once when the door
+	/// opens and taken off again when it closes.
 	/// </summary>
 	void LateUpdate ()
 	{
-		if (opened) {
+		if (opened != touchObjMoved) {
+			touchObjMoved = opened;
 			positionOfTouchObj = touchObj.transform.position;
-			positionOfTouchObj.x += xAdditionAfterOpening;
+			positionOfTouchObj.x += opened ? xAdditionAfterOpening : -xAdditionAfterOpening;
 			touchObj.transform.position = positionOfTouchObj;
 		}
 	}
