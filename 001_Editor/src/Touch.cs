@@ -2,10 +2,11 @@ using UnityEngine;
 
 /// <summary>
 /// The touch receiver of an object on layer "Touch", driven by MultiTouch. It hands the finger's
-/// screen position on to every TouchableInterface on its object or, when it has none, on its nearest
-/// parent that has some (a touch area child of the object it drives); the scripts map it into the world
-/// at their own depth (ScreenToWorldPoint). CurrentTouch is the id of the finger holding it, -1 when
-/// none; a finger that stops being over it sends MouseExit.
+/// screen position on to every TouchableInterface on its object; the scripts map it into the world
+/// at their own depth (ScreenToWorldPoint). A touch object with no TouchableInterface of its own
+/// (the touchObj of a garment or a robe) hands on to its nearest parent that has one. CurrentTouch
+/// is the id of the finger holding it, -1 when none; a finger that stops being over it sends
+/// MouseExit.
 /// </summary>
 public class Touch : MonoBehaviour
 {
@@ -16,20 +17,21 @@ public class Touch : MonoBehaviour
 	bool wasOver;
 	Vector3 lastPosition;
 
-	Vector3 ScreenPosition(UnityEngine.Touch touch)
-	{
-		lastPosition = new Vector3(touch.position.x, touch.position.y, 0f);
-		return lastPosition;
-	}
-
 	TouchableInterface[] Receivers()
 	{
 		for (Transform t = transform; t != null; t = t.parent)
 		{
-			TouchableInterface[] found = t.GetComponents<TouchableInterface>();
-			if (found.Length > 0) return found;
+			TouchableInterface[] receivers = t.GetComponents<TouchableInterface>();
+			if (receivers.Length > 0)
+				return receivers;
 		}
 		return new TouchableInterface[0];
+	}
+
+	Vector3 ScreenPosition(UnityEngine.Touch touch)
+	{
+		lastPosition = new Vector3(touch.position.x, touch.position.y, 0f);
+		return lastPosition;
 	}
 
 	public void MouseDown(UnityEngine.Touch touch)
