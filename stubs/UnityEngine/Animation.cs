@@ -26,6 +26,12 @@ namespace UnityEngine
     {
         /// <summary>Stand-in only: the length in seconds of a state's clip (1 s when not set).</summary>
         public readonly Dictionary<string, float> stateLengths = new Dictionary<string, float>();
+        /// <summary>
+        /// Stand-in only: the controller's exit transitions, set by the host as the controller asset
+        /// would hold them: when a state has played through once, the animator goes on to the named
+        /// state (e.g. a one-shot reaction back to its idle state).
+        /// </summary>
+        public readonly Dictionary<string, string> exitTransitions = new Dictionary<string, string>();
         /// <summary>Stand-in only: every state entered, oldest first.</summary>
         public readonly List<string> history = new List<string>();
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
@@ -77,7 +83,10 @@ namespace UnityEngine
             foreach (var k in layers.Keys.ToList())
             {
                 var s = layers[k];
-                if (s.name != null) layers[k] = (s.name, s.time + dt * speed / Length(s.name));
+                if (s.name == null) continue;
+                float t = s.time + dt * speed / Length(s.name);
+                if (t >= 1f && exitTransitions.TryGetValue(s.name, out var next)) { Play(next, k, 0f); continue; }
+                layers[k] = (s.name, t);
             }
         }
         internal static void AdvanceAll(float dt)
