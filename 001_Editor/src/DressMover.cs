@@ -123,9 +123,7 @@ public class DressMover : MonoBehaviour, TouchableInterface {
         if (needToPlayAutoReminder) {
             needToPlayAutoReminder = false;
         }
-        // HOTween.Kill with no arguments stops every running tween, including those of other
-        // garments.
-        HOTween.Kill();
+        HOTween.Kill(binParentTransform);
         yield return null;
     }
 
@@ -136,7 +134,7 @@ public class DressMover : MonoBehaviour, TouchableInterface {
 
         // Stops any reminder bob so the holder no longer moves the garment once it is picked up.
         needToPlayAutoReminder = false;
-        HOTween.Kill();
+        HOTween.Kill(binParentTransform);
         needToScaleToInAirScale = true;
         isInBin = false;
         toEnableObject.enabled = true;
