@@ -197,14 +197,11 @@ namespace UnityEngine
                 }
             }
         }
-        // The engine's own arrays, lists and dictionaries are copied by value, as Unity serializes them:
-        // a clone's materials, animator state and parameters are its own.
-        static bool IsListOrDictionary(Type t) => t.IsGenericType && (t.GetGenericTypeDefinition() == typeof(List<>) || t.GetGenericTypeDefinition() == typeof(Dictionary<,>));
         static object CopyValue(object v, Dictionary<Object, Object> map, bool shallow)
         {
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
-            if (shallow) return v is Array sa ? sa.Clone() : IsListOrDictionary(v.GetType()) ? Activator.CreateInstance(v.GetType(), v) : v;
+            if (shallow) return v;
             if (v is Array a)
             {
                 var na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);

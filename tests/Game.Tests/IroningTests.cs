@@ -363,6 +363,7 @@ public class IroningTests : SceneTest
         {
             Assert.False(states.allClothesIroned);
             var garment = TakeFromBasket(tableAt);
+            Assert.Equal(Grid(0.5f).vertices.Skip(1), Vertices(garment).Skip(1)); // each its own wrinkled cloth
             IronAndFold(garment);
             IntoDrawer(garment);
             Assert.True(garment.isInDresser, $"garment {i}");
