@@ -112,6 +112,7 @@ public class ReturnableSoap : Returnable2DObject, TouchableInterface
     public override void Update()
     {
         base.Update();
+        beetweenAmazmentTimer += Time.deltaTime;
         ShowMousse();
         showMousse = false;
         // Stored after the frame's checks, so RayWipeAction compares against the position from the
@@ -302,11 +303,13 @@ public class ReturnableSoap : Returnable2DObject, TouchableInterface
                 if (leftHand.IsFadedOutEnough() == true && leftHand.IsFadedOutInvisibleEnough() == true)
                 {
                     leftHandHandsFaded = true;
+                    if (SinkSceneStates.instance != null) SinkSceneStates.instance.washedHandLeft = true;
                 }
 
                 if (rightHand.IsFadedOutEnough() == true && rightHand.IsFadedOutInvisibleEnough() == true)
                 {
                     rightHandHandsFaded = true;
+                    if (SinkSceneStates.instance != null) SinkSceneStates.instance.washedHandRight = true;
                 }
                
                 DoFoam(leftHandHandsFaded, rightHandHandsFaded);
