@@ -60,7 +60,7 @@ public class AudioPlayer : MonoBehaviour
 	}
 
 	/// <summary>Cuts whatever the character is saying and says clip after delay.</summary>
-	public void PlayForcedVoiceOneShot(AudioClip clip, float delay)
+	public void PlayForcedVoiceOneShot(AudioClip clip, float delay = 0f)
 	{
 		voicePlayer.Stop();
 		voicePlayer.clip = clip;

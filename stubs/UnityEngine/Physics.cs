@@ -153,6 +153,8 @@ namespace UnityEngine
                 {
                     var a = cols[i]; var b = cols[j];
                     if (a.attachedRigidbody == null && b.attachedRigidbody == null) continue;
+                    // As Unity: bodies that do not move by physics (static or kinematic) touch nothing but triggers.
+                    if (!a.isTrigger && !b.isTrigger && !Dynamic(a) && !Dynamic(b)) continue;
                     if (a.attachedRigidbody != null && a.attachedRigidbody == b.attachedRigidbody) continue;
                     if (ignored.Contains((a, b)) || ignored.Contains((b, a))) continue;
                     if (Physics2D.GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
@@ -166,6 +168,7 @@ namespace UnityEngine
             foreach (var p in now) touching.Add(p);
             ParticleSystem.AdvanceAll(dt);
         }
+        static bool Dynamic(Collider2D c) => c.attachedRigidbody != null && !c.attachedRigidbody.isKinematic;
         static void Pair((Collider2D a, Collider2D b) p, string phase)
         {
             if (p.a.isTrigger || p.b.isTrigger)
