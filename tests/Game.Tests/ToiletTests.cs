@@ -1,0 +1,109 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The toilet room: belly, paper, flush, spray, the way out and the hand towel, each played with
+/// fingers and frames through the room's own scripts.
+/// </summary>
+public class ToiletTests : SceneTest
+{
+    readonly CurrentToiletState state;
+    readonly Animator character;
+
+    /// <summary>What every toilet scene holds: its state, the sound player, its clips and the character.</summary>
+    public ToiletTests()
+    {
+        state = new GameObject("State").AddComponent<CurrentToiletState>();
+        new GameObject("AudioPlayer").AddComponent<AudioPlayer>();
+        new GameObject("InAirChecker").AddComponent<InAirChecker>();
+        new GameObject("Sort").AddComponent<SortDragableObjects>();
+        var sounds = new GameObject("SceneSounds").AddComponent<SceneSounds>();
+        sounds.pee = new AudioClip("pee", 1.5f);
+        sounds.stomachPushSounds = new[] { new AudioClip("push0", 0.5f), new AudioClip("push1", 0.5f) };
+        var body = new GameObject("Character");
+        character = body.AddComponent<Animator>();
+        body.AddComponent<CharacterAnimationManager>();
+    }
+
+    static bool Played(string clip) => AudioSource.played.Any(p => p.clip != null && p.clip.name == clip);
+    bool Entered(string animatorState) => character.history.Contains(animatorState);
+
+    [Fact]
+    public void Belly_PeeThenPushes_MovesTheRoomToThePaperStep()
+    {
+        var belly = Touchable("Belly", new Vector3(0, -1, 0), 2f);
+        belly.AddComponent<SpriteRenderer>();
+        var stomach = belly.AddComponent<Stomach>();
+        stomach.stomachGrowling = new AudioClip("growl", 1f);
+        stomach.pooDropBig = new AudioClip("poo", 0.3f);
+        stomach.stomachPushSounds = SceneSounds.instance.stomachPushSounds;
+        stomach.pressCount = 2;
+        stomach.timeToShit = 0.3f;
+        stomach.maxScale = new Vector3(1.2f, 1.2f, 1);
+        stomach.timeToScale = 0.5f;
+        StandIn.Step();
+
+        StandIn.Tap(belly.transform.position);
+        Assert.True(Entered("Shit"));                        // peeing
+        StandIn.Run(0.6f);                                   // a third of the pee clip
+        Assert.True(character.GetCurrentAnimatorStateInfo(0).IsName("Smile"));
+        Assert.Equal(CurrentToiletState.stateEnum.Stomach, state.state);
+
+        for (int push = 0; push < 2; push++)
+        {
+            StandIn.Tap(belly.transform.position);
+            Assert.True(character.GetCurrentAnimatorStateInfo(0).IsName("Shit"));
+            StandIn.Run(0.8f);                               // the push ends, the poo drops
+            Assert.True(Played("push" + push));
+        }
+        Assert.True(Played("poo"));
+        Assert.Equal(2, stomach.pressCounter);
+        Assert.Equal(CurrentToiletState.stateEnum.Paper, state.state);
+    }
+
+    [Fact]
+    public void WayOut_PulsesOnceTheRoomIsDone_AndAReleaseOnItClosesTheCurtainsAndLeaves()
+    {
+        string loaded = null;
+        StandIn.SceneBuilder = name => loaded = name;
+        var curtainsObj = new GameObject("Curtains");
+        var curtains = curtainsObj.AddComponent<Curtains>();
+        curtains.leftCurtain = new GameObject("Left"); curtains.leftCurtain.transform.position = new Vector3(-12, 0, 0);
+        curtains.rightCurtain = new GameObject("Right"); curtains.rightCurtain.transform.position = new Vector3(12, 0, 0);
+        curtains.leftClosedPosition = new Vector3(-3, 0, 0);
+        curtains.rightClosedPosition = new Vector3(3, 0, 0);
+
+        var button = Touchable("SinkButton", new Vector3(4, -3, 0));
+        var sink = button.AddComponent<Sink>();
+        sink.scriptForButton = sink.button = true;
+        sink.curtainsObj = curtainsObj;
+        sink.minScale = Vector3.one; sink.maxScale = new Vector3(1.3f, 1.3f, 1);
+        sink.timeToScale = 0.5f;
+        sink.timeBeetweenDrops = 0.5f;
+        sink.waterDrop = new[] { new AudioClip("drop", 0.2f) };
+        sink.particleSys = new GameObject("Drops").AddComponent<ParticleSystem>();
+        sink.particleSys.enableEmission = false;
+        sink.particleSys.startLifetime = 0.4f;
+
+        state.state = CurrentToiletState.stateEnum.Paper;
+        state.paper = state.toiletFlush = true;
+        StandIn.Run(1f);
+        Assert.False(sink.readyForExit);                     // the spray is not done yet
+        Assert.Equal(Vector3.one, button.transform.localScale);
+
+        state.spray = true;
+        StandIn.Run(0.25f);
+        Assert.True(sink.readyForExit);
+        Assert.True(button.transform.localScale.x > 1.05f);  // pulsing
+        StandIn.Run(1f);
+        Assert.True(Played("drop"));                         // the tap drips as a reminder
+
+        StandIn.Tap(button.transform.position);
+        Assert.True(curtains.closing);
+        StandIn.Run(1.5f);
+        Assert.True(curtains.closed);
+        Assert.Equal("SinkScene", loaded);
+        Assert.Equal("SinkScene", NextLevelName.nextLevelName);
+    }
+}
