@@ -38,8 +38,6 @@ public class SheetOfPaper : Gravity2DObject, TouchableInterface {
 	public float afterInitialSpeed;
 
 	public bool firstTake;
-	/// <summary>Set once the sheet has wiped targetToClean; only used sheets count in the toilet.</summary>
-	public bool isUsed;
 
 	public int gravityScale=3;
 	public int sortingOrderInToilet=-3;
@@ -362,7 +360,6 @@ public class SheetOfPaper : Gravity2DObject, TouchableInterface {
 	public override void CheckWipeAction (GameObject target)
 	{
 		base.CheckWipeAction (target);
-		isUsed = true;
 		animator.enabled = true;
 		animator.SetInteger ("State", 1);
 		if (AudioPlayer.instance != null && toiletPaperUsedSound != null) {
