@@ -28,6 +28,36 @@ public class ToiletTests : SceneTest
 
     static bool Played(string clip) => AudioSource.played.Any(p => p.clip != null && p.clip.name == clip);
     bool Entered(string animatorState) => character.history.Contains(animatorState);
+    bool IsIn(string animatorState) => character.GetCurrentAnimatorStateInfo(0).IsName(animatorState);
+
+    static GameObject Child(string name, GameObject parent, Vector3 localPosition)
+    {
+        var go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        go.transform.localPosition = localPosition;
+        return go;
+    }
+
+    /// <summary>A prefab as the scene keeps it: under an inactive holder, so only its clones run.</summary>
+    static GameObject Prefab(string name)
+    {
+        var holder = new GameObject("Prefabs");
+        holder.SetActive(false);
+        return Child(name, holder, Vector3.zero);
+    }
+
+    /// <summary>The room's walls and the sink circle that dragged things are kept out of.</summary>
+    static RoomBorders Borders()
+    {
+        var borders = new GameObject("Borders").AddComponent<RoomBorders>();
+        borders.leftBorder = new GameObject("Left");
+        borders.leftBorder.transform.position = new Vector3(-7, 0, 0);
+        borders.leftBorder.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 10);
+        borders.bottomBorder = new GameObject("Bottom");
+        borders.bottomBorder.transform.position = new Vector3(0, -5, 0);
+        borders.bottomBorder.AddComponent<BoxCollider2D>().size = new Vector2(14, 0.5f);
+        return borders;
+    }
 
     [Fact]
     public void Belly_PeeThenPushes_MovesTheRoomToThePaperStep()
@@ -47,13 +77,13 @@ public class ToiletTests : SceneTest
         StandIn.Tap(belly.transform.position);
         Assert.True(Entered("Shit"));                        // peeing
         StandIn.Run(0.6f);                                   // a third of the pee clip
-        Assert.True(character.GetCurrentAnimatorStateInfo(0).IsName("Smile"));
+        Assert.True(IsIn("Smile"));
         Assert.Equal(CurrentToiletState.stateEnum.Stomach, state.state);
 
         for (int push = 0; push < 2; push++)
         {
             StandIn.Tap(belly.transform.position);
-            Assert.True(character.GetCurrentAnimatorStateInfo(0).IsName("Shit"));
+            Assert.True(IsIn("Shit"));
             StandIn.Run(0.8f);                               // the push ends, the poo drops
             Assert.True(Played("push" + push));
         }
@@ -105,5 +135,60 @@ public class ToiletTests : SceneTest
         Assert.True(curtains.closed);
         Assert.Equal("SinkScene", loaded);
         Assert.Equal("SinkScene", NextLevelName.nextLevelName);
+    }
+
+    [Fact]
+    public void Spray_DraggingTheBottleSprays_UntilTheSprayStepIsDone()
+    {
+        state.state = CurrentToiletState.stateEnum.Paper;
+        var sinkCenter = new GameObject("SinkCenter");
+        sinkCenter.transform.position = new Vector3(-5, -3, 0);
+        var bottleObj = Touchable("Spray", new Vector3(3, 2, 0));
+        bottleObj.AddComponent<SpriteRenderer>();
+        var bottle = bottleObj.AddComponent<BottleOfSpray>();
+        bottle.mainSpray = true;
+        bottle.mainSprayBottle = bottle;
+        bottle.otherBottles = new BottleOfSpray[0];
+        bottle.toSprayTime = 1f;
+        bottle.aerosolSound = new AudioClip("aerosol", 2f);
+        bottle.entryObject = Child("Entry", bottleObj, new Vector3(0, 0.5f, 0));
+        bottle.sprayEntry = bottle.entryObject;
+        bottle.targetObjects = new System.Collections.Generic.List<GameObject>();
+        bottle.rotateColliderObject = Child("RotatingCollider", bottleObj, Vector3.zero);
+        bottle.collider1 = Child("Collider1", bottleObj, Vector3.zero);
+        bottle.collider2 = Child("Collider2", bottleObj, Vector3.zero);
+        foreach (var big in new[] { false, true })
+        {
+            var prefab = Prefab(big ? "SprayBig" : "Spray");
+            prefab.AddComponent<ParticleSystem>().startLifetime = 0.5f;
+            prefab.AddComponent<ParticleSystemRenderer>();
+            if (big) bottle.sprayParticlesPrefabBig = prefab; else bottle.sprayParticlesPrefab = prefab;
+        }
+        bottle.sinkCenterObj = sinkCenter;
+        bottle.sinkDiameter = 1.5f;
+        bottle.roomBorders = Borders();
+        bottle.shelf = new GameObject("Shelf");
+        bottle.shelf.AddComponent<SpriteRenderer>();
+        bottle.shelf.transform.position = new Vector3(3, 5, 0);
+        StandIn.Step();
+
+        StandIn.Press(0, StandIn.ScreenOf(bottleObj.transform.position)); StandIn.Step();
+        for (int i = 1; i <= 10; i++) { StandIn.Move(0, StandIn.ScreenOf(new Vector3(3 - i * 0.2f, 2, 0))); StandIn.Step(); }
+        Assert.Equal(1f, bottleObj.transform.position.x, 2);    // carried by the finger
+        var particles = bottleObj.GetComponentsInChildren<ParticleSystem>();
+        Assert.Equal(2, particles.Length);
+        Assert.True(particles[0].particleCount > 0);             // spraying
+        Assert.Same(bottle.aerosolSound, AudioPlayer.instance.sfxPlayer.clip);
+        Assert.True(AudioPlayer.instance.sfxPlayer.isPlaying);
+        Assert.True(IsIn("Smelling"));
+        Assert.False(state.spray);                               // not sprayed long enough yet
+
+        StandIn.Run(0.7f);
+        StandIn.Release(0); StandIn.Step(2);
+        Assert.True(state.spray);
+        Assert.True(IsIn("IdleAnimations"));                     // stops smelling when let go
+        Assert.False(AudioPlayer.instance.sfxPlayer.isPlaying);
+        StandIn.Run(0.6f);                                       // the sprays fade out and are gone
+        Assert.Empty(bottleObj.GetComponentsInChildren<ParticleSystem>());
     }
 }
