@@ -191,4 +191,32 @@ public class ToiletTests : SceneTest
         StandIn.Run(0.6f);                                       // the sprays fade out and are gone
         Assert.Empty(bottleObj.GetComponentsInChildren<ParticleSystem>());
     }
+
+    [Fact]
+    public void Flush_PullingTheRopeFlushes_AndSetsToiletFlush()
+    {
+        state.state = CurrentToiletState.stateEnum.Paper;
+        state.paper = true;
+        var ropeObj = Touchable("Rope", new Vector3(5, 2, 0));
+        ropeObj.AddComponent<SpriteRenderer>();
+        ropeObj.AddComponent<SpringJoint2D>().distance = 1f;
+        var rope = ropeObj.AddComponent<ToiletRope>();
+        rope.ropeEntry = new GameObject("RopeEntry");
+        rope.ropeEntry.transform.position = new Vector3(5, 4, 0);
+        rope.radiusCenterObj = new GameObject("RopeCenter");
+        rope.radiusCenterObj.transform.position = new Vector3(5, 2, 0);
+        rope.ropeReachRadius = 1.5f;
+        rope.distanceToPlaySound = 1f;
+        rope.toiletFlushSound = new AudioClip("flush", 2f);
+        StandIn.Step();
+        Assert.Equal(4f, ropeObj.GetComponent<SpringJoint2D>().distance);   // a tug as a reminder
+        StandIn.Step();
+        Assert.Equal(1f, ropeObj.GetComponent<SpringJoint2D>().distance);
+
+        StandIn.Drag(ropeObj.transform.position, new Vector3(5, -2, 0));
+        Assert.Equal(new Vector3(5, 0.5f, 0), ropeObj.transform.position); // held on its reach circle
+        Assert.True(Played("flush"));
+        Assert.True(state.toiletFlush);
+        Assert.True(IsIn("Smile"));
+    }
 }
