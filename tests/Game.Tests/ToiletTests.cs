@@ -46,6 +46,78 @@ public class ToiletTests : SceneTest
         return Child(name, holder, Vector3.zero);
     }
 
+    const int Floor = 10;
+
+    static GameObject Trigger(string name, Vector3 position, Vector2 size)
+    {
+        var go = new GameObject(name);
+        go.transform.position = position;
+        var box = go.AddComponent<BoxCollider2D>();
+        box.size = size;
+        box.isTrigger = true;
+        return go;
+    }
+
+    /// <summary>
+    /// The roll with its sheet prefab, the character's bottom to wipe (at 0,-1) and the toilet at
+    /// (3,-1): its bowl locks a sheet that falls in, its drain below takes it away.
+    /// </summary>
+    static ToiletPaperRoll PaperRoll(int neededSheets)
+    {
+        var roll = Touchable("Roll", new Vector3(-4, 2, 0)).AddComponent<ToiletPaperRoll>();
+        roll.neededPaperSheetCount = neededSheets;
+        roll.toiletPaperInitialSound = new AudioClip("rollOut", 0.3f);
+        roll.paperEntry = Child("PaperEntry", roll.gameObject, new Vector3(0, -0.5f, 0));
+        roll.targetToClean = Trigger("Bottom", new Vector3(0, -1, 0), new Vector2(2, 1));
+        roll.triggerToLockPaper = Trigger("ToiletBowl", new Vector3(3, -1, 0), new Vector2(2, 1));
+        roll.paperDestroyer = Trigger("ToiletDrain", new Vector3(3, -2.5f, 0), new Vector2(2, 1));
+        roll.sinkCenterObj = new GameObject("SinkCenter");
+        roll.sinkCenterObj.transform.position = new Vector3(-6, -3, 0);
+        roll.roomBorders = Borders();
+        roll.shelf = new GameObject("Shelf");
+        roll.shelf.transform.position = new Vector3(-6, 4, 0);
+        roll.shelf.AddComponent<SpriteRenderer>();
+        roll.arrow = new GameObject("Arrow");
+
+        var sheet = Prefab("Sheet");
+        sheet.layer = LayerMask.NameToLayer("Touch");
+        sheet.AddComponent<SpriteRenderer>();
+        sheet.AddComponent<Animator>();
+        sheet.AddComponent<BoxCollider2D>();
+        sheet.AddComponent<CircleCollider2D>().enabled = false;
+        sheet.AddComponent<Touch>();
+        var paper = sheet.AddComponent<SheetOfPaper>();
+        paper.brushingParticleEffect = Child("Crumbs", sheet, Vector3.zero).AddComponent<ParticleSystem>();
+        paper.startAfterInitialPosition = new Vector3(-4, 1, 0);
+        paper.startAfterPartialComplete = new Vector3(-4, 0, 0);
+        paper.initialMoveSpeed = paper.afterInitialSpeed = 10;
+        paper.inAirLayerNumber = paper.onGroundLayerNumber = sheet.layer;
+        paper.collidableLayerNumbers = new[] { Floor };
+        paper.toiletPaperUsedSound = new AudioClip("wiped", 0.5f);
+        paper.toiletPaperFall = new AudioClip("plop", 0.5f);
+        roll.paperSheetPrefab = sheet;
+        return roll;
+    }
+
+    /// <summary>A finger takes the newest sheet, rubs it over the bottom if asked, and lets it go at dropAt.</summary>
+    static SheetOfPaper PlaySheet(ToiletPaperRoll roll, bool wipe, Vector3 dropAt)
+    {
+        StandIn.Run(0.5f);                                   // the sheet slides out of the roll
+        var sheet = roll.paperSheetList[^1].GetComponent<SheetOfPaper>();
+        Assert.True(sheet.initialCompleted);
+        StandIn.Press(0, StandIn.ScreenOf(sheet.transform.position)); StandIn.Step();
+        if (wipe)
+            foreach (var x in new[] { 0f, -0.8f, 0.8f, -0.8f, 0.8f, 0f })
+            {
+                StandIn.Move(0, StandIn.ScreenOf(new Vector3(x, -1, 0))); StandIn.Step(3);
+            }
+        StandIn.Move(0, StandIn.ScreenOf(new Vector3(dropAt.x, 1, 0))); StandIn.Step(3);   // around the bottom, not across it
+        StandIn.Move(0, StandIn.ScreenOf(dropAt)); StandIn.Step(3);
+        StandIn.Release(0); StandIn.Step();
+        StandIn.Run(1f);                                     // it falls
+        return sheet;
+    }
+
     /// <summary>The room's walls and the sink circle that dragged things are kept out of.</summary>
     static RoomBorders Borders()
     {
@@ -53,7 +125,7 @@ public class ToiletTests : SceneTest
         borders.leftBorder = new GameObject("Left");
         borders.leftBorder.transform.position = new Vector3(-7, 0, 0);
         borders.leftBorder.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 10);
-        borders.bottomBorder = new GameObject("Bottom");
+        borders.bottomBorder = new GameObject("Floor") { layer = Floor };
         borders.bottomBorder.transform.position = new Vector3(0, -5, 0);
         borders.bottomBorder.AddComponent<BoxCollider2D>().size = new Vector2(14, 0.5f);
         return borders;
@@ -218,5 +290,120 @@ public class ToiletTests : SceneTest
         Assert.True(Played("flush"));
         Assert.True(state.toiletFlush);
         Assert.True(IsIn("Smile"));
+    }
+
+    [Fact]
+    public void ToiletPaper_SheetsThatWipedAndFellInTheToilet_AreCounted_UntilPaperIsDone()
+    {
+        state.state = CurrentToiletState.stateEnum.Paper;
+        var roll = PaperRoll(2);
+        StandIn.Step();
+        Assert.Single(roll.paperSheetList);                  // the roll hands out a sheet
+        Assert.True(Played("rollOut"));
+
+        var first = PlaySheet(roll, true, new Vector3(3, -0.8f, 0));
+        Assert.True(Entered("LaughLoopStart"));               // the character laughs while wiped
+        Assert.True(Played("wiped"));
+        Assert.True(Played("plop"));
+        Assert.True(first == null);                          // gone down the toilet
+        Assert.Equal(1, roll.paperSheetCounter);
+        Assert.False(state.paper);
+
+        PlaySheet(roll, true, new Vector3(3, -0.8f, 0));
+        Assert.Equal(2, roll.paperSheetCounter);
+        Assert.True(state.paper);
+        Assert.True(IsIn("LeanBackwards"));
+        StandIn.Run(0.5f);
+        Assert.Empty(roll.paperSheetList);                   // no more sheets once done
+    }
+
+    [Fact]
+    public void ToiletPaper_ASheetOnTheFloorOrAnUnusedOne_IsNotCounted()
+    {
+        state.state = CurrentToiletState.stateEnum.Paper;
+        var roll = PaperRoll(1);
+        StandIn.Step();
+
+        var onFloor = PlaySheet(roll, true, new Vector3(-1, 0, 0));
+        Assert.True(onFloor.isUsed);
+        Assert.False(onFloor == null);                       // it lies on the floor
+        Assert.InRange(onFloor.transform.position.y, -4.3f, -4.1f);  // resting on the floor (its top is at -4.75)
+        Assert.True(IsIn("PointToAss"));
+        Assert.Equal(0, roll.paperSheetCounter);
+
+        StandIn.Tap(roll.transform.position);                // the roll gives another sheet
+        Assert.Equal(2, roll.paperSheetList.Count);
+        var unused = PlaySheet(roll, false, new Vector3(3, -0.8f, 0));
+        Assert.True(unused == null);                         // flushed away, but not counted
+        Assert.Equal(0, roll.paperSheetCounter);
+        Assert.False(state.paper);
+    }
+
+    [Fact]
+    public void HandTowel_RubbedOverAWetHand_DriesIt_ShutsTheTap_AndTheCharacterSmiles()
+    {
+        new GameObject("CharacterCreator").AddComponent<CharacterCreator>();
+        var eyes = character.gameObject.AddComponent<CharacterAnimationHandler>();
+        eyes.animator = character;
+        eyes.leftEye = Child("Eye_L", character.gameObject, Vector3.zero);
+        eyes.rightEye = Child("Eye_R", character.gameObject, Vector3.zero);
+        eyes.leftEyeBall = Child("EyeBall_L", eyes.leftEye, Vector3.zero);
+        eyes.rightEyeBall = Child("EyeBall_R", eyes.rightEye, Vector3.zero);
+
+        var tapObj = Touchable("Tap", new Vector3(5, 3, 0));
+        var tap = tapObj.AddComponent<ToiletSinkTap>();
+        tap.waterRunning = new AudioClip("water", 1f);
+        tap.waterStreamObj = Child("Stream", tapObj, new Vector3(0, -1, 0));
+
+        var hands = new[] { new Vector3(-1, 0, 0), new Vector3(1, 0, 0) }.Select(at =>
+        {
+            var hand = new GameObject("Hand");
+            hand.transform.position = at;
+            hand.AddComponent<ParticleSystem>().emissionRate = 10;
+            hand.AddComponent<EmissionDisabler>();
+            return hand;
+        }).ToList();
+
+        var soap = new GameObject("Soap");
+        soap.transform.position = new Vector3(-2, -3, 0);
+        var soapSprite = soap.AddComponent<SpriteRenderer>();
+        soap.AddComponent<SoapCommon>();
+
+        var towelObj = Touchable("Towel", new Vector3(-4, -3, 0));
+        towelObj.AddComponent<SpriteRenderer>();
+        var towel = towelObj.AddComponent<ToiletTowel>();
+        towel.inAirSprite = new Sprite();
+        towel.onGroundCollider = Child("OnGroundCollider", towelObj, Vector3.zero);
+        towel.inAirCollider = Child("InAirCollider", towelObj, Vector3.zero);
+        towel.entryObjNew = Child("Entry", towelObj, Vector3.zero);
+        towel.entryObjNew2 = Child("Entry2", towelObj, new Vector3(0, 0.3f, 0));
+        towel.hands = hands;
+        towel.otherSpriteRenderer = soapSprite;
+        towel.brushingSound = new AudioClip("rub", 1f);
+        StandIn.Step();
+
+        StandIn.Tap(tapObj.transform.position);              // the tap runs
+        Assert.True(tap.opened);
+        Assert.True(tap.waterStreamObj.activeSelf);
+        Assert.Same(tap.waterRunning, AudioPlayer.instance.sfxLoopingPlayer2.clip);
+
+        StandIn.Press(0, StandIn.ScreenOf(towelObj.transform.position)); StandIn.Step();
+        Assert.False(tap.opened);                            // taking the towel shuts the tap
+        Assert.False(tap.waterStreamObj.activeSelf);
+        Assert.Null(AudioPlayer.instance.sfxLoopingPlayer2.clip);
+        for (int i = 0; i < 18; i++)
+        {
+            StandIn.Move(0, StandIn.ScreenOf(new Vector3(i % 2 == 0 ? -1.5f : -0.5f, 0, 0))); StandIn.Step(2);
+        }
+        Assert.True(IsIn("SmileStart"));
+        Assert.True(Played("rub"));                          // rubbing sound while it moves
+        var wet = hands.Select(h => h.GetComponent<ParticleSystem>()).ToList();
+        Assert.Equal(0f, wet[0].emissionRate);               // the rubbed hand is dry
+        Assert.False(wet[0].enableEmission);
+        Assert.Equal(10f, wet[1].emissionRate);              // the other one still drips
+
+        StandIn.Release(0); StandIn.Run(0.5f);
+        Assert.True(IsIn("IdleAnimations"));
+        Assert.Null(AudioPlayer.instance.sfxLoopingPlayer.clip);
     }
 }
