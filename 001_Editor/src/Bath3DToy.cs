@@ -33,7 +33,8 @@ public class Bath3DToy : MonoBehaviour, TouchableInterface
 	public float yOffset;
 	public float minLandingY;
 	public float maxLandingY;
-	float landingY;
+	// No landing height until the first release, so a toy resting low is not taken for in water.
+	float landingY = -Mathf.Infinity;
 
 	public float colliderYOffset=-1;
 	Vector3 rayPosition;

@@ -186,7 +186,8 @@ public class Toy : Gravity2DObject, TouchableInterface, SortingOrderLowestPos {
 	private void DoDrowning() {
 		var tempYpos = LowestPosition.y;
 		// Velocity is zeroed before drowning so physics does not fight the sink tween.
-		if (tempYpos <= minYToBeginDrown && inWater == true)	{
+		// SetDrown switches touchObj off, so a sinking toy starts drowning only once.
+		if (tempYpos <= minYToBeginDrown && inWater == true && touchObj.activeSelf)	{
 			GetComponent<Rigidbody2D>().velocity = new Vector2(0, 0);
 		    SetDrown();
 		}
@@ -420,6 +421,7 @@ public class Toy : Gravity2DObject, TouchableInterface, SortingOrderLowestPos {
 
 	private void FallAndDestroy() {
 		if (needFallAndDestroy == true) {
+			needFallAndDestroy = false;
 			if ( ToyFollow.instance != null )
 			{
 			    ToyFollow.instance.DeleteOneToy(gameObject);
