@@ -50,6 +50,8 @@ namespace UnityEngine
         public float duration { get; set; } = 5f;
         /// <summary>Stand-in only: whether particles hit colliders (the asset's collision module).</summary>
         public bool collides = true;
+        /// <summary>Stand-in only: false when the collision module is in 3D mode, so only 3D colliders are hit.</summary>
+        public bool collides2D = true;
         public EmissionModule emission => new EmissionModule { ps = this };
         public int particleCount => particles.Count;
         public bool isPlaying => playing;
@@ -132,7 +134,7 @@ namespace UnityEngine
         {
             col = null; at = to;
             var d = to - from; float len = d.magnitude;
-            foreach (var c in Physics2D.Colliders()) if (!Own(c) && c.ContainsPoint(to)) { col = c; return true; }
+            if (collides2D) foreach (var c in Physics2D.Colliders()) if (!Own(c) && c.ContainsPoint(to)) { col = c; return true; }
             if (len < 1e-6f) return false;
             foreach (var h in Physics.RaycastAll(from, d, len)) { if (Own(h.collider)) continue; col = h.collider; at = h.point; return true; }
             return false;
