@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -33,6 +34,103 @@ public class BathTests : SceneTest
         go.transform.parent = parent.transform;
         go.transform.position = position;
         return go;
+    }
+
+    /// <summary>The character: animator, animation manager and handler (with eyes), hair, creator.</summary>
+    (Animator animator, CharacterHairMorpher hair) Character()
+    {
+        var go = new GameObject("Character");
+        var animator = go.AddComponent<Animator>();
+        go.AddComponent<CharacterAnimationManager>();
+        var handler = go.AddComponent<CharacterAnimationHandler>();
+        handler.animator = animator;
+        handler.leftEye = Child(go, "EyeL", new Vector3(-0.5f, 0.8f, 0));
+        handler.rightEye = Child(go, "EyeR", new Vector3(0.5f, 0.8f, 0));
+        handler.leftEyeBall = Child(handler.leftEye, "EyeBallL", new Vector3(-0.5f, 0.8f, 0));
+        handler.rightEyeBall = Child(handler.rightEye, "EyeBallR", new Vector3(0.5f, 0.8f, 0));
+        var hairPart = Child(go, "Hair", new Vector3(0, 1.5f, 0));
+        hairPart.AddComponent<SkinnedMeshRenderer>();
+        var hair = go.AddComponent<CharacterHairMorpher>();
+        hair.hairParts = new[] { hairPart };
+        hair.hairPartBrushSpeedMultipliers = new[] { 1f };
+        new GameObject("CharacterCreator").AddComponent<CharacterCreator>().characterHairMorpher = hair;
+        return (animator, hair);
+    }
+
+    /// <summary>The head's 3D collider, which the shower's water hits.</summary>
+    static GameObject Head()
+    {
+        var head = new GameObject("Head");
+        head.transform.position = new Vector3(0, 1.5f, 0);
+        head.AddComponent<BoxCollider>().size = new Vector3(2, 1, 1);
+        return head;
+    }
+
+    /// <summary>The hand shower with its water: particles falling straight down, hitting 3D colliders.</summary>
+    (Shower shower, WaterParticleCollisionHandler water) ShowerOver(GameObject head, params FoamsOnBodyGenerator[] foamPlaces)
+    {
+        var shower = Touchable("Shower", new Vector3(-4, 3, 0)).AddComponent<Shower>();
+        shower.showerRunning = new AudioClip("showerRunning", 2f);
+        var water = Child(shower.gameObject, "Water", new Vector3(-4, 2.5f, 0));
+        water.transform.rotation = Quaternion.Euler(90, 0, 0);
+        var particles = water.AddComponent<ParticleSystem>();
+        particles.collides2D = false;
+        particles.startSpeed = 8;
+        particles.startLifetime = 1;
+        particles.emissionRate = 30;
+        water.AddComponent<ParticleSystemRenderer>();
+        shower.water = water;
+        var handler = water.AddComponent<WaterParticleCollisionHandler>();
+        handler.head = head;
+        handler.shower = shower;
+        handler.needToWashCount = 3;
+        handler.foamGenerationPlaces = new List<FoamsOnBodyGenerator>(foamPlaces);
+        return (shower, handler);
+    }
+
+    /// <summary>A place on the body where shampoo makes foam; its foam falls when the water hits it.</summary>
+    FoamsOnBodyGenerator FoamPlace(string name, Vector3 position, Vector2 size)
+    {
+        var place = new GameObject(name);
+        place.transform.position = position;
+        place.AddComponent<BoxCollider2D>().size = size;
+        var generator = place.AddComponent<FoamsOnBodyGenerator>();
+        var foam = Prefab("Foam");
+        foam.AddComponent<BoxCollider2D>().size = new Vector2(0.6f, 0.6f);
+        foam.AddComponent<Foams>();
+        var trigger = Child(foam, "Trigger", new Vector3(0, 0.4f, 0));
+        trigger.AddComponent<BoxCollider>().size = new Vector3(0.6f, 1.2f, 1);
+        trigger.AddComponent<Foams3DTrigger>();
+        generator.foamPrefab = foam;
+        return generator;
+    }
+
+    /// <summary>A finger that takes hold at `from` and then goes through the points, one frame each.</summary>
+    static void HoldAndMove(Vector3 from, params Vector3[] points)
+    {
+        StandIn.Press(0, StandIn.ScreenOf(from)); StandIn.Step();
+        foreach (var p in points) { StandIn.Move(0, StandIn.ScreenOf(p)); StandIn.Step(); }
+    }
+
+    /// <summary>Points going back and forth between a and b, `times` times, in steps of 0.1.</summary>
+    static Vector3[] BackAndForth(Vector3 a, Vector3 b, int times)
+    {
+        var points = new List<Vector3>();
+        int steps = Mathf.Max(1, (int)(Vector3.Distance(a, b) / 0.1f));
+        for (int t = 0; t < times; t++)
+            for (int i = 0; i <= steps; i++)
+                points.Add(t % 2 == 0 ? Vector3.Lerp(a, b, i / (float)steps) : Vector3.Lerp(b, a, i / (float)steps));
+        return points.ToArray();
+    }
+
+    static T Build<T>(GameObject go, System.Action<T> setUp) where T : Component
+    {
+        // Fields are set before Awake, as a scene's are.
+        go.SetActive(false);
+        var component = go.AddComponent<T>();
+        setUp(component);
+        go.SetActive(true);
+        return component;
     }
 
     [Fact]
@@ -79,6 +177,36 @@ public class BathTests : SceneTest
         Assert.False(audio.sfxLoopingPlayer2.isPlaying);
         Assert.Equal(0f, top.transform.eulerAngles.z, 1);
         Assert.Equal(bubbleCount, bubbles.transform.childCount);
+    }
+
+    [Fact]
+    public void ShowerHeldOverTheHead_RunsWater_CharacterShutsEyes_AndTheHairBecomesWet()
+    {
+        var states = new GameObject("BathStates").AddComponent<BathStates>();
+        var (animator, hair) = Character();
+        var (shower, water) = ShowerOver(Head());
+        var particles = water.GetComponent<ParticleSystem>();
+        StandIn.Step();
+        Assert.Equal(CharacterHairMorpher.HairState.Washing, hair.currHairState);
+        Assert.False(particles.enableEmission);
+
+        HoldAndMove(shower.transform.position, new Vector3(-2, 4, 0), new Vector3(0, 4, 0));
+        StandIn.Run(1f);
+        Assert.True(particles.enableEmission);
+        Assert.Same(shower.showerRunning, audio.sfxLoopingPlayer.clip);
+        Assert.True(audio.sfxLoopingPlayer.isPlaying);
+        Assert.Equal("ShutEyesAndMouth", animator.history.Last());
+        Assert.InRange(hair.hairParts[0].GetComponent<SkinnedMeshRenderer>().GetBlendShapeWeight((int)CharacterHairMorpher.HairBlendShape.Wet), 20f, 80f);
+        StandIn.Run(2f);
+        Assert.Equal(CharacterHairMorpher.HairState.Wet, hair.currHairState);
+        Assert.False(states.hairWet);
+
+        StandIn.Release(0);
+        StandIn.Step(3);
+        Assert.True(states.hairWet);
+        Assert.False(particles.enableEmission);
+        Assert.False(audio.sfxLoopingPlayer.isPlaying);
+        Assert.Equal("IdleAnimations", animator.history.Last());
     }
 
     [Fact]
