@@ -6,7 +6,6 @@ using UnityEngine;
 /// time up to uberScale. Once the shower's water hits it (TurnOnGravity(true)) it leaves its
 /// generator's list, falls with gravity, fades and is destroyed.
 /// </summary>
-[RequireComponent(typeof(Rigidbody2D))]
 public class Foams : MonoBehaviour
 {
 	public FoamsOnBodyGenerator generator;
@@ -18,7 +17,7 @@ public class Foams : MonoBehaviour
 	public float scaleSpeed = 1f;
 	public float timeToDestruction = 1f;
 
-	private Rigidbody2D body;
+	private Vector3 fallVelocity;
 	private Vector3 targetScale;
 	private bool grownIn;
 	private bool falling;
@@ -26,8 +25,6 @@ public class Foams : MonoBehaviour
 
 	void Awake()
 	{
-		body = GetComponent<Rigidbody2D>();
-		body.gravityScale = 0f;
 		transform.localScale = new Vector3(0.01f, 0.01f, 1f);
 	}
 
@@ -47,6 +44,8 @@ public class Foams : MonoBehaviour
 
 		if (falling)
 		{
+			fallVelocity += (Vector3)Physics2D.gravity * Time.deltaTime;
+			transform.position += fallVelocity * Time.deltaTime;
 			timerToDestruction += Time.deltaTime;
 			if (spriteRenderer != null)
 			{
@@ -79,7 +78,6 @@ public class Foams : MonoBehaviour
 		if (on)
 		{
 			falling = true;
-			body.gravityScale = 1f;
 			if (generator != null)
 			{
 				generator.DeleteFoam(gameObject);

@@ -57,12 +57,12 @@ public class BathTests : SceneTest
         return (animator, hair);
     }
 
-    /// <summary>The head's 3D collider, which the shower's water hits.</summary>
+    /// <summary>The face's 3D collider, under the hair, which the shower's water hits.</summary>
     static GameObject Head()
     {
         var head = new GameObject("Head");
-        head.transform.position = new Vector3(0, 1.5f, 0);
-        head.AddComponent<BoxCollider>().size = new Vector3(2, 1, 1);
+        head.transform.position = new Vector3(0, 0.85f, 0);
+        head.AddComponent<BoxCollider>().size = new Vector3(2, 0.7f, 1);
         return head;
     }
 
@@ -98,8 +98,8 @@ public class BathTests : SceneTest
         var foam = Prefab("Foam");
         foam.AddComponent<BoxCollider2D>().size = new Vector2(0.6f, 0.6f);
         foam.AddComponent<Foams>();
-        var trigger = Child(foam, "Trigger", new Vector3(0, 0.4f, 0));
-        trigger.AddComponent<BoxCollider>().size = new Vector3(0.6f, 1.2f, 1);
+        var trigger = Child(foam, "Trigger", Vector3.zero);
+        trigger.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.6f, 1);
         trigger.AddComponent<Foams3DTrigger>();
         generator.foamPrefab = foam;
         return generator;
@@ -207,6 +207,192 @@ public class BathTests : SceneTest
         Assert.False(particles.enableEmission);
         Assert.False(audio.sfxLoopingPlayer.isPlaying);
         Assert.Equal("IdleAnimations", animator.history.Last());
+    }
+
+    Shampoo ShampooBottle(params GameObject[] eyes)
+    {
+        var go = Touchable("Shampoo", new Vector3(4, -3, 0));
+        var spout = Child(go, "Spout", new Vector3(4, -3.8f, 0));
+        var flow = Child(go, "Flow", spout.transform.position).AddComponent<ParticleSystem>();
+        return Build<Shampoo>(go, shampoo =>
+        {
+            shampoo.entryObj = spout;
+            shampoo.particleFlow = flow;
+            shampoo.eyePlaces = eyes;
+            shampoo.bubblePop = new AudioClip("bubblePop", 0.3f);
+        });
+    }
+
+    [Fact]
+    public void ShampooOverHairAndBody_MakesFoam_ThenTheShowerRinsesItAway_HairIsClean()
+    {
+        var states = new GameObject("BathStates").AddComponent<BathStates>();
+        var (animator, _) = Character();
+        var hairPlace = FoamPlace("HairFoamPlace", new Vector3(0, 1.5f, 0), new Vector2(2, 1));
+        var bodyPlace = FoamPlace("BodyFoamPlace", new Vector3(2.5f, -1, 0), new Vector2(1.5f, 2));
+        var (shower, water) = ShowerOver(Head(), hairPlace, bodyPlace);
+        var shampoo = ShampooBottle();
+        StandIn.Step();
+
+        // The spout hangs 0.8 below the finger.
+        var up = new Vector3(0, 0.8f, 0);
+        HoldAndMove(shampoo.transform.position, BackAndForth(new Vector3(-0.8f, 1.5f, 0) + up, new Vector3(0.8f, 1.5f, 0) + up, 2));
+        Assert.True(shampoo.particleFlow.enableEmission);
+        Assert.Equal("Wow", animator.history.Last());
+        HoldAndMove(new Vector3(2.5f, 0.2f, 0) + up, BackAndForth(new Vector3(2.5f, -1.6f, 0) + up, new Vector3(2.5f, -0.4f, 0) + up, 1));
+        StandIn.Release(0);
+        StandIn.Run(1f);
+        Assert.False(shampoo.particleFlow.enableEmission);
+        Assert.InRange(hairPlace.foamList.Count, 4, 60);
+        Assert.InRange(bodyPlace.foamList.Count, 2, 60);
+        Assert.All(hairPlace.foamList, f => Assert.True(f.GetComponent<Foams>().IsAtMaximumScale()));
+        Assert.Contains(AudioSource.played, p => p.clip == shampoo.bubblePop);
+        Assert.Equal(new Vector3(4, -3, 0), shampoo.transform.position);
+        Assert.True(water.isAtLeastOneFoamOnHead);
+
+        var foam = hairPlace.foamList[0];
+        HoldAndMove(shower.transform.position, BackAndForth(new Vector3(-1.2f, 4, 0), new Vector3(1.2f, 4, 0), 8));
+        HoldAndMove(new Vector3(2.5f, 4, 0), BackAndForth(new Vector3(1.8f, 4, 0), new Vector3(3.2f, 4, 0), 8));
+        Assert.Empty(hairPlace.foamList);
+        Assert.Empty(bodyPlace.foamList);
+        Assert.True(foam == null || foam.transform.position.y < 1.5f);
+        StandIn.Release(0);
+        StandIn.Run(1.5f);
+        Assert.True(foam == null);
+        Assert.False(water.isAtLeastOneFoamOnHead);
+        Assert.True(states.hairClean);
+        Assert.Equal("ThankYou", animator.history.Last());
+    }
+
+    [Fact]
+    public void ShampooHeldOverTheEyes_MakesTheCharacterAngry_AndNoFoam()
+    {
+        var (animator, _) = Character();
+        var eye = new GameObject("EyePlace");
+        eye.transform.position = new Vector3(-0.5f, 0.8f, 0);
+        eye.AddComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
+        var hairPlace = FoamPlace("HairFoamPlace", new Vector3(0, 1.5f, 0), new Vector2(2, 1));
+        var shampoo = ShampooBottle(eye);
+        StandIn.Step();
+
+        HoldAndMove(shampoo.transform.position, new Vector3(-0.5f, 1.6f, 0));
+        StandIn.Run(1.5f);
+        Assert.DoesNotContain("Angry", animator.history);
+        StandIn.Run(1f);
+        Assert.Equal("Angry", animator.history.Last());
+        Assert.False(shampoo.particleFlow.enableEmission);
+        Assert.Empty(hairPlace.foamList);
+        StandIn.Release(0);
+        StandIn.Step();
+    }
+
+    [Fact]
+    public void SpongeRubbedOverTheDirtyFeet_CleansThemLevelByLevel_ThenTheCharacterThanks()
+    {
+        var states = new GameObject("BathStates").AddComponent<BathStates>();
+        var (animator, _) = Character();
+        var feet = new List<Feet>();
+        foreach (var x in new[] { -1.5f, 1.5f })
+        {
+            var foot = new GameObject("Foot");
+            foot.transform.position = new Vector3(x, -3, 0);
+            foot.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 1);
+            var dirt = Child(foot, "Dirt", foot.transform.position).AddComponent<SpriteRenderer>();
+            var f = foot.AddComponent<Feet>();
+            f.dirt = dirt;
+            f.dirtLevels = 3;
+            feet.Add(f);
+        }
+        var go = Touchable("Sponge", new Vector3(4, 0, 0));
+        var mousse = Child(go, "Mousse", go.transform.position);
+        var sponge = go.AddComponent<BathSponge>();
+        sponge.entryObj = Child(go, "Entry", go.transform.position);
+        sponge.spongeAnimationObj = mousse;
+        sponge.needToShowMousse = true;
+        sponge.brushingParticleEffect = Child(go, "Brushing", go.transform.position).AddComponent<ParticleSystem>();
+        sponge.brushingSound = new AudioClip("brushing", 1f);
+        sponge.dirtyFootPlaces = feet.Select(f => f.gameObject).ToList();
+        sponge.areasForMousse = sponge.dirtyFootPlaces;
+        StandIn.Step();
+
+        HoldAndMove(go.transform.position, BackAndForth(new Vector3(-2.1f, -3, 0), new Vector3(-0.9f, -3, 0), 3));
+        Assert.True(mousse.activeSelf);
+        Assert.Same(sponge.brushingSound, audio.sfxLoopingPlayer.clip);
+        Assert.Equal("LaughLoopStart", animator.history.Last());
+        Assert.False(feet[0].clean);
+        Assert.InRange(feet[0].dirt.color.a, 0.3f, 0.7f);
+        foreach (var p in BackAndForth(new Vector3(-2.1f, -3, 0), new Vector3(-0.9f, -3, 0), 3)
+            .Concat(BackAndForth(new Vector3(0.9f, -3, 0), new Vector3(2.1f, -3, 0), 6)))
+        {
+            StandIn.Move(0, StandIn.ScreenOf(p)); StandIn.Step();
+        }
+        Assert.True(feet[0].clean && feet[1].clean);
+        Assert.Equal(0f, feet[1].dirt.color.a);
+        Assert.False(states.legsClean);
+
+        StandIn.Release(0);
+        StandIn.Run(0.2f);
+        Assert.True(states.legsClean);
+        Assert.Equal("ThankYou", animator.history.Last());
+        Assert.False(mousse.activeSelf);
+        StandIn.Run(1f);
+        Assert.Equal(new Vector3(4, 0, 0), go.transform.position);
+    }
+
+    [Fact]
+    public void ToyDraggedAndDroppedInTheWater_Splashes_FloatsAndBobs_AndTheCharacterSmilesWhileItIsPlayed()
+    {
+        var (animator, _) = Character();
+        var follow = new GameObject("ToyFollow").AddComponent<ToyFollow>();
+        var place = new GameObject("ToyPlace");
+        place.transform.position = new Vector3(3.5f, -4, 0);
+        var go = new GameObject("Duck");
+        go.transform.parent = place.transform;
+        go.transform.localPosition = Vector3.zero;
+        go.AddComponent<BoxCollider2D>();
+        go.AddComponent<Rigidbody2D>();
+        var touch = Child(go, "TouchObj", go.transform.position);
+        touch.layer = LayerMask.NameToLayer("Touch");
+        touch.AddComponent<BoxCollider2D>();
+        touch.AddComponent<Touch>().isToy = true;
+        var sprite = Child(go, "Sprite", go.transform.position);
+        var splash = Prefab("Splash").AddComponent<ParticleSystem>();
+        var toy = Build<Toy>(go, t =>
+        {
+            t.touchObj = touch;
+            t.objectWithSprite = t.spriteParent = sprite;
+            t.toySpriteRenderers = new[] { sprite.AddComponent<SpriteRenderer>() };
+            t.inAirSortingOrders = new[] { 50 };
+            t.inWaterSortingOrders = new[] { 10 };
+            t._lowestPositionGameObject = Child(go, "Lowest", go.transform.position + new Vector3(0, -0.5f, 0));
+            t.ripples = Child(go, "Ripples", go.transform.position).AddComponent<ParticleSystem>();
+            t.splashParticles = splash;
+            t.inActionSound = new AudioClip("squeak", 1f);
+            t.waterSplash = new AudioClip("splash", 1f);
+            t.inAirZOrder = -2;
+        });
+        StandIn.Run(0.5f);
+        Assert.Equal(-3f, go.transform.position.y, 2);
+
+        HoldAndMove(go.transform.position, new Vector3(2, 0, 0), new Vector3(0, 3, 0), new Vector3(0, 2, 0), new Vector3(0, 1, 0));
+        Assert.Same(go, follow.FindMainDraggingToy());
+        Assert.Equal("SmileStart", animator.history.Last());
+        Assert.Same(toy.inActionSound, audio.sfxLoopingPlayer2.clip);
+        Assert.Equal(50, toy.toySpriteRenderers[0].sortingOrder);
+        StandIn.Release(0);
+        StandIn.Run(1.5f);
+        Assert.True(toy.inWater);
+        Assert.Equal(-1f, go.transform.position.y, 0);
+        Assert.Equal(10, toy.toySpriteRenderers[0].sortingOrder);
+        Assert.Contains(AudioSource.played, p => p.clip == toy.waterSplash);
+        Assert.False(audio.sfxLoopingPlayer2.isPlaying);
+        Assert.Null(follow.FindMainDraggingToy());
+        Assert.Equal("IdleAnimations", animator.history.Last());
+        Assert.Equal(2f, toy.ripples.emissionRate);
+        var angles = new List<float>();
+        for (int i = 0; i < 10; i++) { StandIn.Step(); float z = sprite.transform.eulerAngles.z; angles.Add(z > 180 ? z - 360 : z); }
+        Assert.All(angles, a => Assert.InRange(a, -5.01f, 5.01f));
+        Assert.True(angles.Max() - angles.Min() > 1f);
     }
 
     [Fact]
