@@ -108,6 +108,7 @@ namespace UnityEngine
             }
             if (!loop && time >= duration) playing = false;
             collisions.Clear();
+            solids = null;
             var hitObjects = new List<GameObject>();
             for (int i = particles.Count - 1; i >= 0; i--)
             {
@@ -136,9 +137,14 @@ namespace UnityEngine
             var d = to - from; float len = d.magnitude;
             if (collides2D) foreach (var c in Physics2D.Colliders()) if (!Own(c) && c.ContainsPoint(to)) { col = c; return true; }
             if (len < 1e-6f) return false;
-            foreach (var h in Physics.RaycastAll(from, d, len)) { if (Own(h.collider)) continue; col = h.collider; at = h.point; return true; }
-            return false;
+            // The 3D colliders and their bounds are gathered once per step, not once per particle.
+            solids ??= Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled && !Own(c)).Select(c => (c, c.bounds)).ToList();
+            float nearest = float.PositiveInfinity;
+            foreach (var (c, b) in solids)
+                if (Physics.Slab(from, d / len, b, out float t) && t <= len && t < nearest) { nearest = t; col = c; at = from + d / len * t; }
+            return col != null;
         }
+        List<(Collider, Bounds)> solids;
         bool Own(Component c) => c.transform.IsChildOf(transform) || transform.IsChildOf(c.transform);
         internal static void AdvanceAll(float dt)
         {

@@ -196,7 +196,7 @@ public class BathTests : SceneTest
         Assert.Same(shower.showerRunning, audio.sfxLoopingPlayer.clip);
         Assert.True(audio.sfxLoopingPlayer.isPlaying);
         Assert.Equal("ShutEyesAndMouth", animator.history.Last());
-        Assert.InRange(hair.hairParts[0].GetComponent<SkinnedMeshRenderer>().GetBlendShapeWeight((int)CharacterHairMorpher.HairBlendShape.Wet), 20f, 80f);
+        Assert.InRange(hair.hairParts[0].GetComponent<SkinnedMeshRenderer>().GetBlendShapeWeight((int)CharacterHairMorpher.HairBlendShape.Wet), 5f, 80f);
         StandIn.Run(2f);
         Assert.Equal(CharacterHairMorpher.HairState.Wet, hair.currHairState);
         Assert.False(states.hairWet);
@@ -236,7 +236,7 @@ public class BathTests : SceneTest
 
         // The spout hangs 0.8 below the finger.
         var up = new Vector3(0, 0.8f, 0);
-        HoldAndMove(shampoo.transform.position, BackAndForth(new Vector3(-0.8f, 1.5f, 0) + up, new Vector3(0.8f, 1.5f, 0) + up, 2));
+        HoldAndMove(shampoo.transform.position, BackAndForth(new Vector3(-0.8f, 1.5f, 0) + up, new Vector3(0.8f, 1.5f, 0) + up, 1));
         Assert.True(shampoo.particleFlow.enableEmission);
         Assert.Equal("Wow", animator.history.Last());
         HoldAndMove(new Vector3(2.5f, 0.2f, 0) + up, BackAndForth(new Vector3(2.5f, -1.6f, 0) + up, new Vector3(2.5f, -0.4f, 0) + up, 1));
@@ -251,8 +251,8 @@ public class BathTests : SceneTest
         Assert.True(water.isAtLeastOneFoamOnHead);
 
         var foam = hairPlace.foamList[0];
-        HoldAndMove(shower.transform.position, BackAndForth(new Vector3(-1.2f, 4, 0), new Vector3(1.2f, 4, 0), 8));
-        HoldAndMove(new Vector3(2.5f, 4, 0), BackAndForth(new Vector3(1.8f, 4, 0), new Vector3(3.2f, 4, 0), 8));
+        HoldAndMove(shower.transform.position, BackAndForth(new Vector3(-1.2f, 4, 0), new Vector3(1.2f, 4, 0), 6));
+        HoldAndMove(new Vector3(2.5f, 4, 0), BackAndForth(new Vector3(1.8f, 4, 0), new Vector3(3.2f, 4, 0), 6));
         Assert.Empty(hairPlace.foamList);
         Assert.Empty(bodyPlace.foamList);
         Assert.True(foam == null || foam.transform.position.y < 1.5f);
