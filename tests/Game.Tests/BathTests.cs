@@ -339,11 +339,9 @@ public class BathTests : SceneTest
         Assert.Equal(new Vector3(4, 0, 0), go.transform.position);
     }
 
-    [Fact]
-    public void ToyDraggedAndDroppedInTheWater_Splashes_FloatsAndBobs_AndTheCharacterSmilesWhileItIsPlayed()
+    /// <summary>A 2D bath toy that shows up at its place, with its touch object, sprite and water collider.</summary>
+    Toy Duck()
     {
-        var (animator, _) = Character();
-        var follow = new GameObject("ToyFollow").AddComponent<ToyFollow>();
         var place = new GameObject("ToyPlace");
         place.transform.position = new Vector3(3.5f, -4, 0);
         var go = new GameObject("Duck");
@@ -355,9 +353,10 @@ public class BathTests : SceneTest
         touch.layer = LayerMask.NameToLayer("Touch");
         touch.AddComponent<BoxCollider2D>();
         touch.AddComponent<Touch>().isToy = true;
+        Child(go, "3DCollider", go.transform.position).AddComponent<BoxCollider>();
         var sprite = Child(go, "Sprite", go.transform.position);
         var splash = Prefab("Splash").AddComponent<ParticleSystem>();
-        var toy = Build<Toy>(go, t =>
+        return Build<Toy>(go, t =>
         {
             t.touchObj = touch;
             t.objectWithSprite = t.spriteParent = sprite;
@@ -366,11 +365,23 @@ public class BathTests : SceneTest
             t.inWaterSortingOrders = new[] { 10 };
             t._lowestPositionGameObject = Child(go, "Lowest", go.transform.position + new Vector3(0, -0.5f, 0));
             t.ripples = Child(go, "Ripples", go.transform.position).AddComponent<ParticleSystem>();
+            t.toyParticles = Child(go, "ToyParticles", go.transform.position).AddComponent<ParticleSystem>();
+            t.toyParticles.startLifetime = 3;
             t.splashParticles = splash;
             t.inActionSound = new AudioClip("squeak", 1f);
             t.waterSplash = new AudioClip("splash", 1f);
             t.inAirZOrder = -2;
         });
+    }
+
+    [Fact]
+    public void ToyDraggedAndDroppedInTheWater_Splashes_FloatsAndBobs_AndTheCharacterSmilesWhileItIsPlayed()
+    {
+        var (animator, _) = Character();
+        var follow = new GameObject("ToyFollow").AddComponent<ToyFollow>();
+        var toy = Duck();
+        var go = toy.gameObject;
+        var sprite = toy.objectWithSprite;
         StandIn.Run(0.5f);
         Assert.Equal(-3f, go.transform.position.y, 2);
 
@@ -393,6 +404,31 @@ public class BathTests : SceneTest
         for (int i = 0; i < 10; i++) { StandIn.Step(); float z = sprite.transform.eulerAngles.z; angles.Add(z > 180 ? z - 360 : z); }
         Assert.All(angles, a => Assert.InRange(a, -5.01f, 5.01f));
         Assert.True(angles.Max() - angles.Min() > 1f);
+    }
+
+    [Fact]
+    public void FloatingToyPushedUnderByTheShower_DrownsOnce_AndIsRemoved()
+    {
+        var follow = new GameObject("ToyFollow").AddComponent<ToyFollow>();
+        var toy = Duck();
+        var (shower, _) = ShowerOver(new GameObject("NoHead"));
+        StandIn.Run(0.5f);
+        HoldAndMove(toy.transform.position, new Vector3(0, 1, 0));
+        StandIn.Release(0);
+        StandIn.Step(2);
+        Assert.True(toy.inWater);
+
+        HoldAndMove(shower.transform.position, new Vector3(0, 4, 0));
+        StandIn.Run(0.5f);
+        StandIn.Release(0);
+        StandIn.Run(1.5f);
+        Assert.False(toy.touchObj.activeSelf);
+        Assert.Null(follow.FindMainDraggingToy());
+        StandIn.Run(1.5f);
+        // The sink tween runs once, to drownYAmount over 2 s, and is not restarted every frame.
+        Assert.InRange(toy.spriteParent.transform.localPosition.y, -3.5f, -0.5f);
+        StandIn.Run(1.5f);
+        Assert.True(toy == null);
     }
 
     [Fact]
