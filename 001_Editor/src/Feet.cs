@@ -7,7 +7,7 @@ using UnityEngine;
 public class Feet : MonoBehaviour
 {
 	public SpriteRenderer dirt;
-	public int dirtLevels = 20;
+	public int dirtLevels = 5;
 	public bool clean;
 
 	private int levelsLeft;
