@@ -118,7 +118,7 @@ public class ToiletTests : SceneTest
         return sheet;
     }
 
-    /// <summary>The room's walls and the sink circle that dragged things are kept out of.</summary>
+    /// <summary>The room's left wall and floor, which bound where a thing pushed out of the sink circle may go.</summary>
     static RoomBorders Borders()
     {
         var borders = new GameObject("Borders").AddComponent<RoomBorders>();
