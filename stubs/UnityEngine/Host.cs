@@ -106,6 +106,8 @@ namespace UnityEngine
             SceneBuilder = null;
             SceneManagement.SceneManager.activeName = "";
             PlayerPrefs.Reload();
+            Random.InitState(12345);
+            Physics2D.Reset();
         }
         public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
 

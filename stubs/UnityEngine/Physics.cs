@@ -142,6 +142,7 @@ namespace UnityEngine
         static readonly HashSet<(Collider2D, Collider2D)> ignored = new HashSet<(Collider2D, Collider2D)>();
 
         static readonly HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
+        internal static void Reset() { touching.Clear(); ignored.Clear(); ignoredLayers.Clear(); }
         internal static void Simulate(float dt)
         {
             foreach (var rb in Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody2D>()).ToList()) rb.Integrate(dt);
