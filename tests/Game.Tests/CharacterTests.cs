@@ -131,4 +131,74 @@ public class CharacterTests : SceneTest
         Assert.Equal(0f, W(CharacterHairMorpher.HairBlendShape.Tidy));
         Assert.Equal(0f, mesh.material.color.a);
     }
+
+    [Fact]
+    public void Shampoo_FollowsTheFinger_AndFliesBackToItsPlaceWhenReleased()
+    {
+        var inAir = new GameObject("InAirChecker").AddComponent<InAirChecker>();
+        var start = new Vector3(-3, -2, 0);
+        var bottle = Touchable("Shampoo", start);
+        var sprite = bottle.AddComponent<SpriteRenderer>();
+        sprite.sortingOrder = 3;
+        bottle.SetActive(false);
+        var shampoo = bottle.AddComponent<Shampoo>();
+        shampoo.particleFlow = new GameObject("Flow").AddComponent<ParticleSystem>();
+        bottle.SetActive(true);
+        StandIn.Step();
+
+        StandIn.Press(0, StandIn.ScreenOf(start)); StandIn.Step();
+        Assert.Equal(shampoo.inAirSortingOrder, sprite.sortingOrder);
+        Assert.True(inAir.isSomethingInAirNow);
+        StandIn.Move(0, StandIn.ScreenOf(new Vector3(2, 1, 0))); StandIn.Run(0.2f);
+        Assert.Equal(2f, bottle.transform.position.x, 2); Assert.Equal(1f, bottle.transform.position.y, 2);
+
+        StandIn.Release(0); StandIn.Step(2);
+        Assert.InRange(bottle.transform.position.x, -2.9f, 1.9f);   // on its way back
+        StandIn.Run(1f);
+        Assert.Equal(start, bottle.transform.position);
+        Assert.Equal(3, sprite.sortingOrder);
+        Assert.False(inAir.isSomethingInAirNow);
+    }
+
+    [Fact]
+    public void PaperSheet_DroppedInTheAir_FallsOntoTheFloorAndStaysThere()
+    {
+        new GameObject("AudioPlayer").AddComponent<AudioPlayer>();
+        new GameObject("State").AddComponent<CurrentToiletState>();
+        new GameObject("Sort").AddComponent<SortDragableObjects>();
+        Character("Boy", false);
+        var floor = new GameObject("Floor") { layer = 10 };
+        floor.transform.position = new Vector3(0, -4, 0);
+        floor.AddComponent<BoxCollider2D>().size = new Vector2(20, 1);
+        var shelf = new GameObject("Shelf");
+        shelf.transform.position = new Vector3(-8, 3, 0);
+        shelf.AddComponent<SpriteRenderer>();
+
+        var sheetObj = Touchable("Sheet", new Vector3(0, 2, 0));
+        sheetObj.AddComponent<SpriteRenderer>();
+        sheetObj.AddComponent<Animator>();
+        sheetObj.AddComponent<CircleCollider2D>().enabled = false;
+        var sheet = sheetObj.AddComponent<SheetOfPaper>();
+        sheet.brushingParticleEffect = new GameObject("Particles").AddComponent<ParticleSystem>();
+        sheet.shelf = shelf;
+        sheet.sinkCenterObj = shelf;
+        sheet.targetToClean = sheet.triggerToLock = sheet.paperDestroyer = new GameObject("Elsewhere");
+        sheet.startAfterInitialPosition = sheet.startAfterPartialComplete = sheetObj.transform.position;
+        sheet.inAirLayerNumber = sheet.onGroundLayerNumber = sheetObj.layer;
+        sheet.collidableLayerNumbers = new[] { floor.layer };
+        StandIn.Step(3);
+
+        StandIn.Press(0, StandIn.ScreenOf(sheetObj.transform.position)); StandIn.Step();
+        StandIn.Move(0, StandIn.ScreenOf(new Vector3(3, 1, 0))); StandIn.Run(0.3f);
+        StandIn.Release(0); StandIn.Step();
+        Assert.Equal(3f, sheetObj.transform.position.x, 2);
+        Assert.True(sheetObj.transform.position.y > -3f);            // still in the air
+
+        StandIn.Run(1.5f);
+        var rigidbody = sheetObj.GetComponent<Rigidbody2D>();
+        Assert.Equal(-3.5f, sheetObj.GetComponent<BoxCollider2D>().bounds.min.y, 3);   // on the floor's top
+        Assert.True(rigidbody.isKinematic);
+        Assert.Equal(Vector2.zero, rigidbody.velocity);
+        Assert.Equal(3f, sheetObj.transform.position.x, 2);
+    }
 }
