@@ -112,19 +112,9 @@ public class SinkTests : SceneTest
 		StandIn.Run(1.5f);
 	}
 
-	SinkHandsCommon Hand(string name, Vector3 position, out GameObject handCollider)
+	/// <summary>Foam is made only on the created character, with its eyes' handler, as in the scene.</summary>
+	void FoamCharacter()
 	{
-		handCollider = Sprite(name, position, 2);
-		var dirt = new GameObject(name + "Dirt").AddComponent<SpriteRenderer>();
-		var hand = Add<SinkHandsCommon>(new GameObject(name + "Common"), h => h.dirt = dirt);
-		handCollider.AddComponent<HandsDirtCollider>().hands = hand;
-		return hand;
-	}
-
-	/// <summary>The tube, the brush (its head is where the paste goes and what brushes), the mouth.</summary>
-	ToothBrush BuildTeeth(out Pasta pasta, out MouthSoaps mouth)
-	{
-		// Foam in the mouth needs the created character and its eyes' handler, as in the scene.
 		Add<CharacterCreator>(new GameObject("CharacterCreator"), c => { });
 		var eyes = new[] { new GameObject("LeftEye"), new GameObject("RightEye") };
 		var eyeBalls = eyes.Select(e => { var ball = new GameObject(e.name + "Ball"); ball.transform.parent = e.transform; return ball; }).ToArray();
@@ -134,6 +124,26 @@ public class SinkTests : SceneTest
 			h.leftEye = eyes[0]; h.rightEye = eyes[1];
 			h.leftEyeBall = eyeBalls[0]; h.rightEyeBall = eyeBalls[1];
 		});
+	}
+
+	SinkHandsCommon Hand(string name, Vector3 position, out GameObject handCollider)
+	{
+		handCollider = Sprite(name, position, 2);
+		var dirt = new GameObject(name + "Dirt").AddComponent<SpriteRenderer>();
+		var hand = Add<SinkHandsCommon>(new GameObject(name + "Common"), h => h.dirt = dirt);
+		handCollider.AddComponent<HandsDirtCollider>().hands = hand;
+		var foam = new GameObject("BodyFoam");
+		foam.transform.parent = prefabs.transform;
+		foam.AddComponent<CircleCollider2D>();
+		foam.AddComponent<Foams>();
+		handCollider.AddComponent<FoamsOnBodyGenerator>().foamPrefab = foam;
+		return hand;
+	}
+
+	/// <summary>The tube, the brush (its head is where the paste goes and what brushes), the mouth.</summary>
+	ToothBrush BuildTeeth(out Pasta pasta, out MouthSoaps mouth)
+	{
+		FoamCharacter();
 		var foam = new GameObject("Foam");
 		foam.transform.parent = prefabs.transform;
 		foam.AddComponent<CircleCollider2D>();
@@ -219,6 +229,58 @@ public class SinkTests : SceneTest
 		Assert.False(tap.waterStreamObj.activeSelf);
 		Assert.Null(audioPlayer.sfxLoopingPlayer2.clip);
 		Assert.True(tap.waterInTheSink.transform.position.y < water - 0.4f);
+	}
+
+	[Fact]
+	public void Hands_SoapRubbedOverEachDirtyHandFoamsAndWashesIt_BothWashed_CharacterThanks_ThenAmazedByTheFoam()
+	{
+		var tap = BuildTap();
+		FoamCharacter();
+		var left = Hand("LeftHand", new Vector3(-2, 0, 0), out var leftCollider);
+		var right = Hand("RightHand", new Vector3(2, 0, 0), out var rightCollider);
+		var mousse = new GameObject("Mousse");
+		mousse.SetActive(false);
+		var soap = Add<ReturnableSoap>(Touchable("Soap", new Vector3(-4, -3, 0)), s =>
+		{
+			s.brushingParticleEffect = new GameObject("SoapParticles").AddComponent<ParticleSystem>();
+			s.mousse = mousse;
+			s.leftHand = left;
+			s.rightHand = right;
+			s.leftHandColl = s.leftHandForMousse = leftCollider;
+			s.rightHandColl = s.rightHandForMousse = rightCollider;
+			s.needFadeOutDirt = true;
+		});
+		StandIn.Step();
+		StandIn.Tap(tap.transform.position);
+
+		Finger(soap.transform.position, true, 5);
+		Assert.False(tap.opened);
+		foreach (var (hand, handCollider) in new[] { (left, leftCollider), (right, rightCollider) })
+		{
+			for (int i = 0; i < 4; i++)
+				Finger(handCollider.transform.position + new Vector3(i % 2 == 0 ? -0.9f : 0.9f, 0, 0));
+			Assert.True(mousse.activeSelf);
+			Assert.True(soap.brushingParticleEffect.enableEmission);
+			for (int i = 0; i < 8; i++)
+				Finger(handCollider.transform.position + new Vector3(i % 2 == 0 ? -0.9f : 0.9f, 0, 0));
+			Assert.Equal(0f, hand.dirt.color.a);
+			Assert.True(hand.IsFadedOutInvisibleEnough());
+			Assert.False(soap.brushingParticleEffect.enableEmission);
+		}
+		Assert.True(states.washedHandLeft);
+		Assert.True(states.washedHandRight);
+		Assert.Equal("ThankYou", character.history.Last());
+
+		// On a washed hand the soap makes foam, and the foam amazes the character now and then.
+		for (int i = 0; i < 40; i++)
+			Finger(rightCollider.transform.position + new Vector3(i % 2 == 0 ? -0.9f : 0.9f, 0, 0));
+		Assert.NotEmpty(rightCollider.GetComponent<FoamsOnBodyGenerator>().foamList);
+		Assert.StartsWith("Wow", character.history.Last());
+
+		StandIn.Release(0);
+		StandIn.Run(1f);
+		Assert.False(mousse.activeSelf);
+		Assert.Equal(new Vector3(-4, -3, 0), soap.transform.position);
 	}
 
 	[Fact]
