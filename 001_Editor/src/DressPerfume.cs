@@ -201,7 +201,6 @@ public class DressPerfume : Returnable2DObject, TouchableInterface
         timerBeetweenPerfumeSprays += Time.deltaTime;
         if (perfumeParticlesPrefab != null)
         {
-            timerBeetweenPerfumeSprays += Time.deltaTime;
             if (timerBeetweenPerfumeSprays >= timeBeetweenPerfumeSprays)
             {
                 RaycastForSprayParticles();
@@ -242,10 +241,11 @@ public class DressPerfume : Returnable2DObject, TouchableInterface
 
                     Spray();
                     timerBeetweenPerfumeSprays = 0f;
-                    // A pass whose hits include both the face and the body counts two sprays.
+                    // One spray a pass, even where the face and the body overlap.
                     currentPerfumeSpraysToChangeState++;
 
                     everythingCool = true;
+                    break;
                 }
             }
         }

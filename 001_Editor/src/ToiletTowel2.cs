@@ -65,6 +65,11 @@ public class ToiletTowel2 : Returnable2DObject, TouchableInterface {
 		{
 			SetDry();
 		}
+		// The hair counts as dry once rubbing with the towel has dried it (CharacterHairMorpher).
+		if(DressStates.instance != null)
+		{
+			DressStates.instance.dryHairs = characterCreator.characterHairMorpher.isHairDry;
+		}
 		
 		// Puts the resting sprite back only when the towel sits exactly at its start position and
 		// is not being dragged.
@@ -101,6 +106,10 @@ public class ToiletTowel2 : Returnable2DObject, TouchableInterface {
 			}
 		}
 		wet = false;
+		if(DressStates.instance != null)
+		{
+			DressStates.instance.dryBody = true;
+		}
 
 	
 	}
@@ -217,6 +226,8 @@ public class ToiletTowel2 : Returnable2DObject, TouchableInterface {
 			StopCoroutine("StopBrushingSoundAfter");
 				
 			StartBrushingSound();
+			// Rubbing with the towel dries the hair too (and musses it once combed).
+			characterCreator.characterHairMorpher.currHairState = CharacterHairMorpher.HairState.DryingActive;
 			
 			if(CharacterAnimationManager.instance != null)
 			{
@@ -228,6 +239,7 @@ public class ToiletTowel2 : Returnable2DObject, TouchableInterface {
             // Each frame without rubbing starts another delayed idle; rubbing again stops them.
             StartCoroutine("EndAnimationAfter", 0.3f);
 			StopBrushingSound(0.1f);
+			characterCreator.characterHairMorpher.currHairState = CharacterHairMorpher.HairState.Drying;
 		}
 
 
@@ -241,6 +253,7 @@ public class ToiletTowel2 : Returnable2DObject, TouchableInterface {
        
 		brushingParticleEffect.enableEmission = false;
 		StopBrushingSound(0.1f);
+		characterCreator.characterHairMorpher.currHairState = CharacterHairMorpher.HairState.Drying;
 
 		StartCoroutine("EndAnimationAfter", 0.3f);
 		
