@@ -65,11 +65,6 @@ public class ToiletTowel2 : Returnable2DObject, TouchableInterface {
 		{
 			SetDry();
 		}
-		// The hair counts as dry once rubbing with the towel has dried it (CharacterHairMorpher).
-		if(DressStates.instance != null)
-		{
-			DressStates.instance.dryHairs = characterCreator.characterHairMorpher.isHairDry;
-		}
 		
 		// Puts the resting sprite back only when the towel sits exactly at its start position and
 		// is not being dragged.
@@ -109,6 +104,7 @@ public class ToiletTowel2 : Returnable2DObject, TouchableInterface {
 		if(DressStates.instance != null)
 		{
 			DressStates.instance.dryBody = true;
+			DressStates.instance.dryHairs = true;
 		}
 
 	

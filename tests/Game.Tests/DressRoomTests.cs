@@ -1,0 +1,153 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The dressing room: towel, comb, perfume, skin dye, wardrobe and the way out.</summary>
+public class DressRoomTests : SceneTest
+{
+    readonly DressStates states;
+    readonly Animator animator;
+    readonly CharacterCreator creator;
+    readonly CharacterHairMorpher hair;
+    readonly GameObject center;
+    /// <summary>Holds the prefabs: inactive itself, so they do not run, while their clones do.</summary>
+    readonly GameObject assets = new GameObject("Assets");
+
+    /// <summary>The room as its scene holds it: state, sound, the boy with his hair and body slots.</summary>
+    public DressRoomTests()
+    {
+        assets.SetActive(false);
+        new GameObject("InAirChecker").AddComponent<InAirChecker>();
+        new GameObject("AudioPlayer").AddComponent<AudioPlayer>();
+        states = new GameObject("DressStates").AddComponent<DressStates>();
+        var boy = new GameObject("Boy");
+        animator = boy.AddComponent<Animator>();
+        animator.Play("IdleAnimations");
+        boy.AddComponent<CharacterAnimationManager>();
+        var handler = boy.AddComponent<CharacterAnimationHandler>();
+        handler.animator = animator;
+        handler.leftEyeBall = Child(handler.leftEye = Child(boy, "eye_L"), "eyeBall_L");
+        handler.rightEyeBall = Child(handler.rightEye = Child(boy, "eye_R"), "eyeBall_R");
+
+        hair = Child(boy, "Hair", new Vector3(0, 3, 0)).AddComponent<CharacterHairMorpher>();
+        hair.hairParts = new[] { Child(hair.gameObject, "hairPart") };
+        hair.hairParts[0].AddComponent<SkinnedMeshRenderer>();
+        hair.hairPartBrushSpeedMultipliers = new[] { 1f };
+        hair.dryingSpeed = 5;
+        hair.brushingSpeed = 20;
+
+        center = Child(boy, "center");
+        center.AddComponent<BoxCollider2D>().size = new Vector2(2, 4);
+        creator = new GameObject("CharacterCreator").AddComponent<CharacterCreator>();
+        creator.characterHairMorpher = hair;
+        creator.characterCenter = center;
+        creator.top = Child(boy, "top"); creator.bottom = Child(boy, "bottom");
+        creator.socks = Child(boy, "socks"); creator.boots = Child(boy, "boots");
+        foreach (var slot in new[] { creator.top, creator.bottom, creator.socks, creator.boots })
+            slot.AddComponent<MeshRenderer>();
+    }
+
+    static GameObject Child(GameObject parent, string name, Vector3 local = default)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        go.transform.localPosition = local;
+        return go;
+    }
+
+    static GameObject Area(string name, Vector3 at, float width, float height)
+    {
+        var go = new GameObject(name);
+        go.transform.position = at;
+        go.AddComponent<BoxCollider2D>().size = new Vector2(width, height);
+        return go;
+    }
+
+    static Texture2D Texture(string name) => new Texture2D(4, 4) { name = name };
+
+    /// <summary>A finger goes down on the first point and moves through the others, 8 frames a leg.</summary>
+    static void Stroke(params Vector3[] points)
+    {
+        StandIn.Press(0, StandIn.ScreenOf(points[0])); StandIn.Step();
+        for (int i = 1; i < points.Length; i++)
+            for (int s = 1; s <= 8; s++)
+            {
+                StandIn.Move(0, StandIn.ScreenOf(Vector3.Lerp(points[i - 1], points[i], s / 8f)));
+                StandIn.Step();
+            }
+    }
+
+    static void Lift() { StandIn.Release(0); StandIn.Step(); }
+
+    /// <summary>
+    /// A tool as the room holds it: hidden until it appears, touched through its touchObj child, with
+    /// a shadow. The object stays inactive while set up, so Awake sees the scene's fields.
+    /// </summary>
+    T Tool<T>(string name, Vector3 at, System.Action<T> setUp) where T : Returnable2DObject
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        go.transform.position = at;
+        go.AddComponent<SpriteRenderer>();
+        var tool = go.AddComponent<T>();
+        tool.shadowObj = Child(go, "shadow");
+        setUp(tool);
+        go.SetActive(true);
+        return tool;
+    }
+
+    static GameObject TouchObj(GameObject parent, float size = 1.5f)
+    {
+        var touchObj = Touchable(parent.name + "Touch", parent.transform.position, size);
+        touchObj.transform.SetParent(parent.transform, true);
+        touchObj.SetActive(false);
+        return touchObj;
+    }
+
+    [Fact]
+    public void Perfume_SpraysOncePerIntervalOverFaceAndBody_ThenPerfumeIsSetAndTheCharacterThanks()
+    {
+        var face = Area("face", new Vector3(0, 3, 0), 2, 2);
+        var body = Area("body", new Vector3(0, 0, 0), 2, 6);
+        var spray = new AudioClip("spray", 0.1f);
+        var particles = Child(assets, "perfumeParticles");
+        particles.AddComponent<ParticleSystem>().startLifetime = 0.1f;
+        particles.AddComponent<ParticleSystemRenderer>();
+        Child(particles, "mist").AddComponent<ParticleSystemRenderer>();
+        var perfume = Tool<DressPerfume>("Perfume", new Vector3(-5, -3, 0), p =>
+        {
+            p.touchObj = TouchObj(p.gameObject);
+            p.sprayEndObj = Child(p.gameObject, "nozzle", new Vector3(0, 0.5f, 0));
+            p.sprayEndObj.AddComponent<SpriteRenderer>();
+            p.perfumeEntry = Child(p.gameObject, "entry", new Vector3(0, 0.5f, 0));
+            p.perfumeParticlesPrefab = particles;
+            p.face = face; p.body = body;
+            p.perfume = spray;
+            p.timeBeetweenPerfumeSprays = 0.3f;
+            p.timeToScaleSpayEndObj = 0.05f;
+        });
+        StandIn.Run(0.5f);
+        Assert.False(perfume.touchObj.activeSelf);
+
+        // Dry, the bottle appears and falls back to its place.
+        states.dryBody = states.dryHairs = true;
+        StandIn.Run(1f);
+        Assert.True(perfume.touchObj.activeSelf);
+        Assert.Equal(new Vector3(-5, -3, 0), perfume.transform.position);
+
+        // Held where face and body overlap: each spray counts once, one every 0.3 s while held.
+        int Sprays() => AudioSource.played.Count(p => p.clip == spray);
+        Stroke(perfume.transform.position, new Vector3(0, 1.6f, 0));
+        for (int i = 0; i < 60 && Sprays() < 4; i++) StandIn.Step();
+        Assert.Equal(4, Sprays());
+        Assert.False(states.perfume);
+        Assert.Contains("Smelling", animator.history);
+        StandIn.Run(0.2f);
+        Assert.Equal(4, Sprays());
+        StandIn.Run(0.15f);
+        Assert.Equal(5, Sprays());
+        Assert.True(states.perfume);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("ThankYou"));
+        Lift();
+    }
+}
