@@ -175,6 +175,11 @@ public class SkinDyes : MonoBehaviour, TouchableInterface
     public void MouseDrag(Vector3 inputPosition)
     {
         this.inputPosition = inputPosition;
+        // The finger that took the ball from the pot carries it.
+        if (dyeBallInstance != null)
+        {
+            dyeBallInstance.GetComponent<SkinDye>().MouseDrag(inputPosition);
+        }
     }
 
     public void MouseUp(Vector3 inputPosition)

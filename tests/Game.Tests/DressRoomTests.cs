@@ -11,11 +11,12 @@ public class DressRoomTests : SceneTest
     readonly CharacterHairMorpher hair;
     readonly GameObject center;
     /// <summary>Holds the prefabs: inactive itself, so they do not run, while their clones do.</summary>
-    readonly GameObject assets = new GameObject("Assets");
+    readonly GameObject assets;
 
     /// <summary>The room as its scene holds it: state, sound, the boy with his hair and body slots.</summary>
     public DressRoomTests()
     {
+        assets = new GameObject("Assets");
         assets.SetActive(false);
         new GameObject("InAirChecker").AddComponent<InAirChecker>();
         new GameObject("AudioPlayer").AddComponent<AudioPlayer>();
@@ -149,5 +150,53 @@ public class DressRoomTests : SceneTest
         Assert.True(states.perfume);
         Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("ThankYou"));
         Lift();
+    }
+    [Fact]
+    public void SkinDye_ATapOnThePotGivesABall_ThatDyesTheBodyPartsItIsMovedOver()
+    {
+        // The dyed character's view: a camera drawing into one render texture shown on a material.
+        var dyeCamera = new GameObject("DyeCamera");
+        var view = dyeCamera.AddComponent<Create1ViewRenderTexture>();
+        dyeCamera.AddComponent<ChangeRenderOrderForDyeChar>().replacementShader = Shader.Find("DyeChar");
+        var viewMaterial = new Material((Shader)null);
+        var applier = new GameObject("DyeView").AddComponent<View1RenderTextureApplier>();
+        applier.renderTexMaterial = viewMaterial;
+        applier.renderTextureCreator = view;
+
+        var parts = new[] { Area("arm", new Vector3(-2, 0, 0), 1, 1), Area("leg", new Vector3(1, -3, 0), 1, 1) };
+        var drops = Child(assets, "dye").AddComponent<ParticleSystem>();
+        drops.startSpeed = 0; drops.collides = false; drops.emissionRate = 60; drops.startLifetime = 0.5f;
+        var ball = Child(assets, "dyeBall");
+        ball.AddComponent<SpriteRenderer>();
+        ball.AddComponent<SkinDye>().dyePrefab = drops.gameObject;
+
+        var potObj = Area("Dyes", new Vector3(-5, -3, 0), 1.5f, 1.5f);
+        potObj.AddComponent<SpriteRenderer>().enabled = false;
+        var pot = potObj.AddComponent<SkinDyes>();
+        pot.touchObj = TouchObj(potObj);
+        pot.shadowObj = Child(potObj, "shadow");
+        pot.topObject = Child(potObj, "lid");
+        pot.topSpriteRenderer = pot.topObject.AddComponent<SpriteRenderer>();
+        pot.entryObject = potObj;
+        pot.dyeBallPrefabs = new[] { ball };
+        pot.targetObjects = parts;
+        pot.bodyClothes = new GameObject("BodyClothes").AddComponent<BodyClothes>();
+        StandIn.Step();
+        Assert.Same(view.renderTexture, viewMaterial.GetTexture("_MainTex"));
+        Assert.Same(view.renderTexture, dyeCamera.GetComponent<Camera>().targetTexture);
+
+        // Hidden while wet; undressed and dry, the pot appears.
+        Assert.False(pot.touchObj.activeSelf);
+        states.dryBody = states.dryHairs = true;
+        StandIn.Run(0.5f);
+        Assert.True(pot.touchObj.activeSelf);
+
+        // The finger that takes a ball from the pot carries it over the arm and the leg.
+        Stroke(potObj.transform.position, potObj.transform.position, new Vector3(-2, 0, 0), new Vector3(-2, 0, 0), new Vector3(1, -3, 0), new Vector3(1, -3, 0));
+        Assert.NotNull(pot.dyeBallInstance);
+        Assert.True(Vector2.Distance(new Vector2(1, -3), pot.dyeBallInstance.transform.position) < 0.01f);
+        Lift();
+        Assert.True(states.dyed);
+        Assert.Contains("Smile", animator.history);
     }
 }
