@@ -105,6 +105,182 @@ public class DressRoomTests : SceneTest
         return touchObj;
     }
 
+    /// <summary>
+    /// The wardrobe at x 4: closed doors over a cupboard whose rail holds one hook of each given
+    /// clothe type, 2 apart from y 3 down; cupboard, rail and hooks drive in together.
+    /// </summary>
+    DressCupboard Wardrobe(out Doors doors, params int[] hookTypes)
+    {
+        var wardrobe = new GameObject("Wardrobe");
+        wardrobe.transform.position = new Vector3(4, -0.5f, 0);
+        var rail = Touchable("Rail", wardrobe.transform.position);
+        rail.transform.SetParent(wardrobe.transform, true);
+        rail.transform.localScale = new Vector3(4, 8, 1);
+        rail.AddComponent<SpriteRenderer>();
+        var cupboard = rail.AddComponent<DressCupboard>();
+        cupboard.boundsOfCupboard = rail;
+        cupboard.swipeSpeedLoweringMultiplayer = 1.5f;
+        cupboard.placesForClothes = hookTypes.Select((type, i) =>
+        {
+            var hook = Child(wardrobe, "hook" + i, new Vector3(0, 3.5f - 2 * i, 0)).AddComponent<PlaceInCupboard>();
+            hook.gameObject.AddComponent<SpriteRenderer>();
+            hook.clotheType = type;
+            hook.placeToHang = Child(hook.gameObject, "hanger", new Vector3(0, -0.5f, 0));
+            return hook.gameObject;
+        }).ToList();
+        cupboard.clothes = new System.Collections.Generic.List<GameObject>();
+        cupboard.firstHangling = cupboard.placesForClothes[0];
+        cupboard.lastHangling = cupboard.placesForClothes.Last();
+
+        var doorsObj = Child(wardrobe, "Doors");
+        doorsObj.layer = LayerMask.NameToLayer("Touch");
+        doorsObj.AddComponent<Touch>();
+        doors = doorsObj.AddComponent<Doors>();
+        doors.closedDoorsCollider = doorsObj.AddComponent<BoxCollider2D>();
+        doors.closedDoorsCollider.GetComponent<BoxCollider2D>().size = new Vector2(5, 8);
+        doors.openedDoorsCollider = doorsObj.AddComponent<BoxCollider2D>();
+        doors.openedDoorsCollider.enabled = false;
+        doors.relevantOpenedPosition = new Vector3(3, 0, 0);
+        doors.cupboardObj = wardrobe;
+        doors.closedCupboardPos = wardrobe.transform.position;
+        doors.openedCupboardPos = new Vector3(4, 0, 0);
+        doors.speed = 2;
+        doors.canBeOpened = true;
+        cupboard.cupboardDoors = doors;
+        return cupboard;
+    }
+
+    /// <summary>A garment hung on the cupboard's hook.</summary>
+    DressClothes Garment(DressCupboard cupboard, int hookIndex, string name, bool top, bool bottom, bool boots = false)
+    {
+        var hook = cupboard.placesForClothes[hookIndex].GetComponent<PlaceInCupboard>();
+        var go = Child(hook.placeToHang, name);
+        go.AddComponent<SpriteRenderer>();
+        var garment = go.AddComponent<DressClothes>();
+        garment.top = top; garment.bottom = bottom; garment.boots = boots;
+        garment.clotheType = hook.clotheType;
+        garment.textureOnBody = Texture(name);
+        garment.touchObj = TouchObj(go);
+        garment.shadowObjs = new GameObject[0];
+        garment.characterCenterAcctual = center;
+        garment.comeBackSpeed = 20;
+        hook.isSomethingOnIt = true;
+        cupboard.clothes.Add(go);
+        return garment;
+    }
+
+    /// <summary>The wearer's slots, under the character's center.</summary>
+    BodyClothes Body()
+    {
+        var body = new GameObject("BodyClothes").AddComponent<BodyClothes>();
+        body.topClotheParentPlace = Child(center, "topPlace", new Vector3(0, 1, 0));
+        body.bottomClotheParentPlace = Child(center, "bottomPlace", new Vector3(0, -1, 0));
+        body.socksClotheParentPlace = body.bootsClotheParentPlace = Child(center, "feetPlace", new Vector3(0, -2, 0));
+        return body;
+    }
+
+    /// <summary>
+    /// A sideways drag on the rail beside a garment pulls it out; the finger carries it (1.5 above
+    /// the finger) and lets it go with the garment at dropAt.
+    /// </summary>
+    static void PullOut(DressClothes garment, Vector3 dropAt)
+    {
+        var at = garment.transform.position;
+        Stroke(at + new Vector3(1, 0, 0), at, dropAt - new Vector3(0, 1.5f, 0));
+        Lift();
+    }
+
+    [Fact]
+    public void Wardrobe_TappedDoorsOpen_TheRailScrolls_AndAGarmentDroppedOnTheCharacterIsWorn()
+    {
+        var cupboard = Wardrobe(out var doors, 1, 2, 1, 2, 3);
+        var dress = Garment(cupboard, 2, "dress", true, true);
+        var hooks = cupboard.placesForClothes;
+        var body = Body();
+        StandIn.Step();
+
+        StandIn.Tap(new Vector3(1.7f, 0, 0));
+        Assert.True(doors.isOpened);
+        StandIn.Run(1.5f);
+        Assert.True(cupboard.canBeDragedClothes);
+        Assert.True(doors.transform.position == new Vector3(7, 0, 0));
+        Assert.True(doors.cupboardObj.transform.position == new Vector3(4, 0, 0));
+
+        // A swipe up moves the rail with the finger; lifted while still moving, the rail glides on.
+        float hookY = hooks[0].transform.position.y;
+        Stroke(new Vector3(5, -2, 0), new Vector3(5, -0.5f, 0));
+        float withFinger = hooks[0].transform.position.y;
+        StandIn.Move(0, StandIn.ScreenOf(new Vector3(5, 0, 0)));
+        Lift();
+        StandIn.Run(1f);
+        Assert.InRange(withFinger - hookY, 0.9f, 1.1f);
+        Assert.InRange(hooks[0].transform.position.y - withFinger, 0.8f, 1f);
+
+        PullOut(dress, Vector3.zero);
+        Assert.False(hooks[2].GetComponent<PlaceInCupboard>().isSomethingOnIt);
+        StandIn.Run(1f);
+        Assert.True(dress.onBodyNow);
+        Assert.True(body.topNBottom);
+        Assert.Same(body.topClotheParentPlace.transform, dress.transform.parent);
+        Assert.Same(dress.textureOnBody, creator.top.GetComponent<Renderer>().material.mainTexture);
+        Assert.True(states.dressTop && states.dressBottom);
+        Assert.False(states.dressBoots);
+        Assert.True(dress.touchObj.activeSelf);
+        Assert.Contains("Wow", animator.history);
+    }
+
+    [Fact]
+    public void GarmentDroppedOffTheCharacter_HangsBackOnTheFirstFreeHookOfItsType_AndSetsNoFlag()
+    {
+        var cupboard = Wardrobe(out var doors, 1, 2, 1);
+        Garment(cupboard, 1, "boots", false, false, true);
+        var dress = Garment(cupboard, 2, "dress", true, true);
+        var freeHook = cupboard.placesForClothes[0].GetComponent<PlaceInCupboard>();
+        Body();
+        doors.Open();
+        StandIn.Run(1.5f);
+
+        PullOut(dress, new Vector3(-5, 3, 0));
+        StandIn.Run(1.5f);
+        Assert.Same(freeHook.placeToHang.transform, dress.transform.parent);
+        Assert.True(freeHook.placeToHang.transform.position == dress.transform.position);
+        Assert.True(freeHook.isSomethingOnIt);
+        Assert.False(cupboard.placesForClothes[2].GetComponent<PlaceInCupboard>().isSomethingOnIt);
+        Assert.False(dress.onBodyNow || dress.touchObj.activeSelf);
+        Assert.False(states.dressTop || states.dressBottom);
+        Assert.Null(creator.top.GetComponent<Renderer>().material.mainTexture);
+        Assert.DoesNotContain("Wow", animator.history);
+    }
+
+    [Fact]
+    public void Exit_FullyDressedAfterTheOtherJobs_IsReadyTwoSecondsAfterTheLastFingerLifts()
+    {
+        var exit = new GameObject("ExitButton").AddComponent<ExitButton>();
+        states.dryBody = states.dryHairs = states.hairCombed = states.perfume = true;
+        var cupboard = Wardrobe(out var doors, 1, 2);
+        var dress = Garment(cupboard, 0, "dress", true, true);
+        var boots = Garment(cupboard, 1, "boots", false, false, true);
+        Body();
+        doors.Open();
+        StandIn.Run(1.5f);
+
+        PullOut(dress, Vector3.zero);
+        StandIn.Run(1f);
+        Assert.Contains("Wow", animator.history);
+        PullOut(boots, new Vector3(0, -1, 0));
+        StandIn.Press(1, StandIn.ScreenOf(new Vector3(-6, 4, 0)));
+        StandIn.Run(3f);
+        Assert.True(states.dressBoots);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("ThankYou"));
+        Assert.False(exit.gameObject.activeSelf);
+
+        StandIn.Release(1);
+        StandIn.Run(1.8f);
+        Assert.False(exit.gameObject.activeSelf);
+        StandIn.Run(0.3f);
+        Assert.True(exit.gameObject.activeSelf);
+    }
+
     [Fact]
     public void Perfume_SpraysOncePerIntervalOverFaceAndBody_ThenPerfumeIsSetAndTheCharacterThanks()
     {
@@ -134,7 +310,7 @@ public class DressRoomTests : SceneTest
         states.dryBody = states.dryHairs = true;
         StandIn.Run(1f);
         Assert.True(perfume.touchObj.activeSelf);
-        Assert.Equal(new Vector3(-5, -3, 0), perfume.transform.position);
+        Assert.True(perfume.transform.position == new Vector3(-5, -3, 0));
 
         // Held where face and body overlap: each spray counts once, one every 0.3 s while held.
         int Sprays() => AudioSource.played.Count(p => p.clip == spray);
