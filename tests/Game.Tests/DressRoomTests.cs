@@ -105,6 +105,96 @@ public class DressRoomTests : SceneTest
         return touchObj;
     }
 
+    /// <summary>The towel at its place, and two wet spots on the body, each dripping.</summary>
+    ToiletTowel2 Towel(out GameObject[] spots)
+    {
+        spots = new[] { new Vector3(0, 1, 0), new Vector3(0, -1, 0) }.Select(at =>
+        {
+            var spot = Area("wet", at, 1.5f, 1.5f);
+            spot.AddComponent<EmissionDisabler>();
+            return spot;
+        }).ToArray();
+        var wetPlaces = spots;
+        return Tool<ToiletTowel2>("Towel", new Vector3(-5, -3, 0), t =>
+        {
+            Touchable("TowelTouch", t.transform.position, 1.5f).transform.SetParent(t.transform, true);
+            t.wetPlaces.AddRange(wetPlaces);
+            t.brushingParticleEffect = Child(t.gameObject, "rubParticles").AddComponent<ParticleSystem>();
+            t.entryObj = Child(t.gameObject, "entry", new Vector3(0, 0.3f, 0));
+            t.entryObj2 = Child(t.gameObject, "entry2", new Vector3(0, -0.3f, 0));
+            t.characterCreator = creator;
+        });
+    }
+
+    /// <summary>Rubs the towel up and down over both spots, then lets go.</summary>
+    static void Rub(ToiletTowel2 towel, int passes)
+    {
+        var up = new Vector3(0, 1.5f, 0); var down = new Vector3(0, -1.5f, 0);
+        Stroke(new[] { towel.transform.position }.Concat(Enumerable.Range(0, passes).SelectMany(_ => new[] { up, down })).ToArray());
+        Lift();
+    }
+
+    [Fact]
+    public void Towel_RubbedOverTheWetBody_DriesBodyAndHair_AndTheWardrobeDrivesIn()
+    {
+        var towel = Towel(out var spots);
+        towel.percentageToBeDry = 0.4f;
+        var bath = new GameObject("Bath"); var wardrobe = new GameObject("Wardrobe");
+        var driveIn = new GameObject("DriveIn").AddComponent<DriveIn>();
+        driveIn.bath = bath; driveIn.cupboard = wardrobe; driveIn.speed = 10;
+        driveIn.startBathPosition = new Vector3(-3, 0, 0); driveIn.endBathPosition = new Vector3(-12, 0, 0);
+        driveIn.startCupboardPosition = new Vector3(12, 0, 0); driveIn.endCupboardPosition = new Vector3(4, 0, 0);
+        StandIn.Step();
+
+        Rub(towel, 1);
+        Assert.False(states.dryBody || states.driveIn);
+        Assert.Contains("SmileStart", animator.history);
+        Rub(towel, 3);
+        Assert.All(spots, s => Assert.Equal(0, s.GetComponent<ParticleSystem>().emissionRate));
+        Assert.True(states.dryBody && states.dryHairs && states.driveIn);
+        // The hair dried under the towel and, left alone, looks messy.
+        Assert.True(hair.isHairDry);
+        Assert.Equal(100, hair.hairParts[0].GetComponent<SkinnedMeshRenderer>().GetBlendShapeWeight((int)CharacterHairMorpher.HairBlendShape.Messy));
+
+        StandIn.Run(1f);
+        Assert.True(wardrobe.transform.position == new Vector3(4, 0, 0));
+        Assert.True(bath.transform.position == new Vector3(-12, 0, 0));
+    }
+
+    [Fact]
+    public void Comb_AppearsOnceDry_AngersOnWetHair_CombsDryHairTidy_AndTheCharacterThanks()
+    {
+        var towel = Towel(out _);
+        var comb = Tool<CombDress>("Comb", new Vector3(5, -3, 0), c =>
+        {
+            c.touchObj = TouchObj(c.gameObject);
+            c.entryObj = Child(c.gameObject, "teeth");
+        });
+        StandIn.Run(0.5f);
+        Assert.False(comb.touchObj.activeSelf);
+
+        // A short rub dries the body; the hair is still wet when the comb appears.
+        Stroke(towel.transform.position, new Vector3(0, -0.4f, 0), new Vector3(0, -1.7f, 0), new Vector3(0, -0.4f, 0));
+        Lift();
+        Assert.True(states.dryBody && states.dryHairs);
+        Assert.False(hair.isHairDry);
+        StandIn.Run(1f);
+        Assert.True(comb.touchObj.activeSelf);
+        StandIn.Tap(comb.transform.position);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Angry"));
+
+        Rub(towel, 4);
+        Assert.True(hair.isHairDry);
+        var part = hair.hairParts[0].GetComponent<SkinnedMeshRenderer>();
+        Stroke(comb.transform.position, new Vector3(-0.4f, 3, 0), new Vector3(0.4f, 3, 0), new Vector3(-0.4f, 3, 0), new Vector3(0.4f, 3, 0));
+        Assert.Equal(CharacterHairMorpher.HairState.Tidy, hair.currHairState);
+        Assert.Equal(100, part.GetBlendShapeWeight((int)CharacterHairMorpher.HairBlendShape.Tidy));
+        Lift();
+        StandIn.Run(0.5f);
+        Assert.True(states.hairCombed);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("ThankYou"));
+    }
+
     /// <summary>
     /// The wardrobe at x 4: closed doors over a cupboard whose rail holds one hook of each given
     /// clothe type, 2 apart from y 3 down; cupboard, rail and hooks drive in together.
