@@ -81,8 +81,8 @@ public class DressRoomTests : SceneTest
     static void Lift() { StandIn.Release(0); StandIn.Step(); }
 
     /// <summary>
-    /// A tool as the room holds it: hidden until it appears, touched through its touchObj child, with
-    /// a shadow. The object stays inactive while set up, so Awake sees the scene's fields.
+    /// A draggable tool with its shadow. It stays inactive while set up, so Awake sees the scene's
+    /// fields.
     /// </summary>
     T Tool<T>(string name, Vector3 at, System.Action<T> setUp) where T : Returnable2DObject
     {
@@ -97,6 +97,7 @@ public class DressRoomTests : SceneTest
         return tool;
     }
 
+    /// <summary>The object's touch area, switched on when the object appears.</summary>
     static GameObject TouchObj(GameObject parent, float size = 1.5f)
     {
         var touchObj = Touchable(parent.name + "Touch", parent.transform.position, size);
