@@ -39,7 +39,7 @@ public class SinkTests : SceneTest
 		return component;
 	}
 
-	static GameObject Sprite(string name, Vector3 position, float size = 1f, Transform parent = null, bool trigger = true)
+	static GameObject Sprite(string name, Vector3 position, float size = 1f, Transform parent = null)
 	{
 		var go = new GameObject(name);
 		go.transform.parent = parent;
@@ -47,7 +47,7 @@ public class SinkTests : SceneTest
 		go.AddComponent<SpriteRenderer>();
 		var box = go.AddComponent<BoxCollider2D>();
 		box.size = new Vector2(size, size);
-		box.isTrigger = trigger;
+		box.isTrigger = true;
 		return go;
 	}
 
