@@ -192,15 +192,24 @@ namespace UnityEngine
                 {
                     if (f.IsInitOnly && !engineType) continue;
                     bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField));
-                    if (!engineType && (!serialized || f.IsNotSerialized)) continue;
+                    if (f.IsNotSerialized || (!engineType && !serialized)) continue;
+                    if (engineType && f.IsInitOnly) { CopyInto(f.GetValue(src), f.GetValue(dst), map); continue; }
                     f.SetValue(dst, CopyValue(f.GetValue(src), map, engineType));
                 }
             }
+        }
+        /// <summary>A read-only collection of an engine component gets the original's entries.</summary>
+        static void CopyInto(object from, object to, Dictionary<Object, Object> map)
+        {
+            if (from is IDictionary fd && to is IDictionary td) { td.Clear(); foreach (DictionaryEntry e in fd) td[e.Key] = CopyValue(e.Value, map, true); }
+            else if (from is IList fl && to is IList tl && !(to is Array)) { tl.Clear(); foreach (var e in fl) tl.Add(CopyValue(e, map, true)); }
         }
         static object CopyValue(object v, Dictionary<Object, Object> map, bool shallow)
         {
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
+            // An engine component's own arrays are copied, their entries shared, as Unity copies them.
+            if (shallow && v is Array sa) { var na = (Array)sa.Clone(); for (int i = 0; i < na.Length; i++) if (na.GetValue(i) is Object e && map.TryGetValue(e, out var me)) na.SetValue(me, i); return na; }
             if (shallow) return v;
             if (v is Array a)
             {

@@ -216,7 +216,7 @@ namespace UnityEngine
     public partial class MeshFilter : Component
     {
         Mesh shared, own;
-        MeshFilter owner;
+        [NonSerialized] MeshFilter owner;
         public Mesh sharedMesh { get => own != null && owner == this ? own : shared; set { shared = value; own = null; } }
         /// <summary>As in Unity, the first use of mesh gives this filter a copy of its own to edit.</summary>
         public Mesh mesh
