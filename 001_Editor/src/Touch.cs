@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The touch receiver of an object on layer "Touch", driven by MultiTouch. It turns the finger's
-/// screen position into a world position and hands it on to every TouchableInterface on its object.
+/// The touch receiver of an object on layer "Touch", driven by MultiTouch. It hands the finger's
+/// screen position on to every TouchableInterface on its object (they turn it into a world position
+/// themselves with Camera.ScreenToWorldPoint).
 /// CurrentTouch is the id of the finger holding it, -1 when none; a finger that stops being over it
 /// sends MouseExit.
 /// </summary>
@@ -15,23 +16,23 @@ public class Touch : MonoBehaviour
 	bool wasOver;
 	Vector3 lastPosition;
 
-	Vector3 ToWorld(UnityEngine.Touch touch)
+	Vector3 ScreenPosition(UnityEngine.Touch touch)
 	{
-		lastPosition = Camera.main.ScreenToWorldPoint(touch.position);
+		lastPosition = touch.position;
 		return lastPosition;
 	}
 
 	public void MouseDown(UnityEngine.Touch touch)
 	{
 		CurrentTouch = touch.fingerId;
-		Vector3 pos = ToWorld(touch);
+		Vector3 pos = ScreenPosition(touch);
 		foreach (TouchableInterface t in GetComponents<TouchableInterface>())
 			t.MouseDown(pos);
 	}
 
 	public void MouseDrag(UnityEngine.Touch touch)
 	{
-		Vector3 pos = ToWorld(touch);
+		Vector3 pos = ScreenPosition(touch);
 		foreach (TouchableInterface t in GetComponents<TouchableInterface>())
 			t.MouseDrag(pos);
 	}
@@ -39,7 +40,7 @@ public class Touch : MonoBehaviour
 	public void MouseUp(UnityEngine.Touch touch)
 	{
 		CurrentTouch = -1;
-		Vector3 pos = ToWorld(touch);
+		Vector3 pos = ScreenPosition(touch);
 		foreach (TouchableInterface t in GetComponents<TouchableInterface>())
 			t.MouseUp(pos);
 	}
@@ -47,7 +48,7 @@ public class Touch : MonoBehaviour
 	public void MouseOver(UnityEngine.Touch touch)
 	{
 		overThisFrame = true;
-		Vector3 pos = ToWorld(touch);
+		Vector3 pos = ScreenPosition(touch);
 		foreach (TouchableInterface t in GetComponents<TouchableInterface>())
 			t.MouseOver(pos);
 	}

@@ -18,7 +18,7 @@ public class TouchChainTests : SceneTest
     }
 
     [Fact]
-    public void FingerReachesTheObjectUnderIt_AsWorldPositions()
+    public void FingerReachesTheObjectUnderIt_AsScreenPositions()
     {
         var target = Touchable("target", new Vector3(2, 1, 0));
         var rec = target.AddComponent<Recorder>();
@@ -27,12 +27,12 @@ public class TouchChainTests : SceneTest
 
         StandIn.Press(0, StandIn.ScreenOf(new Vector3(2.2f, 1.1f, 0))); StandIn.Step();
         Assert.Equal(new[] { "down" }, rec.calls);
-        Assert.Equal(2.2f, rec.last.x, 2); Assert.Equal(1.1f, rec.last.y, 2);
+        Assert.Equal(StandIn.ScreenOf(new Vector3(2.2f, 1.1f, 0)), (Vector2)rec.last);
         Assert.Equal(0, target.GetComponent<Touch>().CurrentTouch);
 
         // dragged off the object: it is still held, and the finger is no longer over it
         StandIn.Move(0, StandIn.ScreenOf(new Vector3(4, 3, 0))); StandIn.Step();
-        Assert.Equal(4f, rec.last.x, 2); Assert.Equal(3f, rec.last.y, 2);
+        Assert.Equal(StandIn.ScreenOf(new Vector3(4, 3, 0)), (Vector2)rec.last);
         StandIn.Release(0); StandIn.Step();
         Assert.Equal(new[] { "down", "drag", "exit", "drag", "up" }, rec.calls);
         Assert.Equal(-1, target.GetComponent<Touch>().CurrentTouch);
