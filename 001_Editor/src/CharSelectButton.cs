@@ -133,7 +133,7 @@ public class CharSelectButton : MonoBehaviour, TouchableInterface
                         DriveOutHandler.instance.lastNeedToDriveOut = false;
                         NextLevelName.character = characterNumber;
                         NextLevelName.nextLevelName = levelName;
-                        StartCoroutine(LoadLevelAsync(levelName));
+                        StartCoroutine(LoadLevelAsync("Loading"));
                     }
                 }
             }

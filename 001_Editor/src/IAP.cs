@@ -270,6 +270,8 @@ public class IAP : MonoBehaviour, IStoreListener
     public void SaveKey(string key)
     {
         PlayerPrefs.SetInt(key, 1); 
+        Load();
+        m_PurchaseInfo.SetUnlocked(key);
         if (RuntimePermisions.HasPermision())
         {
             Save();

@@ -155,6 +155,10 @@ public class IAPController : MonoBehaviour
 
 	void InitButtons()
 	{
+		// The panel outlives the menu scene, so the listeners bound on an earlier visit are cleared first.
+		foreach (UnityEngine.UI.Button button in m_Panel.transform.Find ("Background1").GetComponentsInChildren<UnityEngine.UI.Button> (true))
+			button.onClick.RemoveAllListeners ();
+
 		m_Panel.transform.Find ("Background1/Buy_Toilet").GetComponent<UnityEngine.UI.Button> ().onClick.AddListener (() => 
 		{
 			CallBuy("unlock_toilet");

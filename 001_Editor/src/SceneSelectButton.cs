@@ -72,7 +72,9 @@ public class SceneSelectButton : Button
 
 			if (needToDriveOutButtons)
 			{
+				// Button.Update loads once the drive-out has ended.
 				DriveOutButtons();
+				return;
 			}
 			else
 			{

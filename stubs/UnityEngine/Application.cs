@@ -137,6 +137,7 @@ namespace UnityEngine.SceneManagement
     {
         internal static string activeName = "";
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        internal static void ClearListeners() => sceneLoaded = null;
         public static Scene GetActiveScene() => new Scene { name = activeName };
         public static void LoadScene(string name) { Engine.pendingScene = name; }
         public static void LoadScene(string name, LoadSceneMode mode) => LoadScene(name);

@@ -94,7 +94,7 @@ namespace UnityEngine
         /// <summary>Builds the objects of a scene when the game loads it (scenes are not written).</summary>
         public static Action<string> SceneBuilder;
 
-        /// <summary>Destroys every object and resets time, input, logs and the current scene.</summary>
+        /// <summary>Destroys every object and resets time, input, logs, the current scene and its sceneLoaded listeners.</summary>
         public static void Reset()
         {
             Engine.Reset();
@@ -105,6 +105,7 @@ namespace UnityEngine
             AudioSource.played.Clear();
             SceneBuilder = null;
             SceneManagement.SceneManager.activeName = "";
+            SceneManagement.SceneManager.ClearListeners();
             PlayerPrefs.Reload();
         }
         public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
