@@ -107,6 +107,8 @@ namespace UnityEngine
             SceneManagement.SceneManager.activeName = "";
             SceneManagement.SceneManager.ClearListeners();
             PlayerPrefs.Reload();
+            Random.InitState(12345);
+            Physics2D.Reset();
         }
         public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
 

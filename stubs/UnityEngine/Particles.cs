@@ -50,6 +50,8 @@ namespace UnityEngine
         public float duration { get; set; } = 5f;
         /// <summary>Stand-in only: whether particles hit colliders (the asset's collision module).</summary>
         public bool collides = true;
+        /// <summary>Stand-in only: false when the collision module is in 3D mode, so only 3D colliders are hit.</summary>
+        public bool collides2D = true;
         public EmissionModule emission => new EmissionModule { ps = this };
         public int particleCount => particles.Count;
         public bool isPlaying => playing;
@@ -106,6 +108,7 @@ namespace UnityEngine
             }
             if (!loop && time >= duration) playing = false;
             collisions.Clear();
+            solids = null;
             var hitObjects = new List<GameObject>();
             for (int i = particles.Count - 1; i >= 0; i--)
             {
@@ -132,11 +135,16 @@ namespace UnityEngine
         {
             col = null; at = to;
             var d = to - from; float len = d.magnitude;
-            foreach (var c in Physics2D.Colliders()) if (!Own(c) && c.ContainsPoint(to)) { col = c; return true; }
+            if (collides2D) foreach (var c in Physics2D.Colliders()) if (!Own(c) && c.ContainsPoint(to)) { col = c; return true; }
             if (len < 1e-6f) return false;
-            foreach (var h in Physics.RaycastAll(from, d, len)) { if (Own(h.collider)) continue; col = h.collider; at = h.point; return true; }
-            return false;
+            // The 3D colliders and their bounds are gathered once per step, not once per particle.
+            solids ??= Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled && !Own(c)).Select(c => (c, c.bounds)).ToList();
+            float nearest = float.PositiveInfinity;
+            foreach (var (c, b) in solids)
+                if (Physics.Slab(from, d / len, b, out float t) && t <= len && t < nearest) { nearest = t; col = c; at = from + d / len * t; }
+            return col != null;
         }
+        List<(Collider, Bounds)> solids;
         bool Own(Component c) => c.transform.IsChildOf(transform) || transform.IsChildOf(c.transform);
         internal static void AdvanceAll(float dt)
         {
