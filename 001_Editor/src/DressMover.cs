@@ -123,9 +123,7 @@ public class DressMover : MonoBehaviour, TouchableInterface {
         if (needToPlayAutoReminder) {
             needToPlayAutoReminder = false;
         }
-        // HOTween.Kill with no arguments stops every running tween, including those of other
-        // garments.
-        HOTween.Kill();
+        HOTween.Kill(binParentTransform);
         yield return null;
     }
 
@@ -136,7 +134,7 @@ public class DressMover : MonoBehaviour, TouchableInterface {
 
         // Stops any reminder bob so the holder no longer moves the garment once it is picked up.
         needToPlayAutoReminder = false;
-        HOTween.Kill();
+        HOTween.Kill(binParentTransform);
         needToScaleToInAirScale = true;
         isInBin = false;
         toEnableObject.enabled = true;
@@ -370,7 +368,7 @@ public class DressMover : MonoBehaviour, TouchableInterface {
             gameObject.transform.eulerAngles = Vector3.Lerp(rotationOnLastMouseUp, onTableRotation, timerToCome / timeToCome);
 
             if (timerToCome > timeToCome) {
-                if (AudioPlayer.instance != null && takeClotheSound != null) {
+                if (AudioPlayer.instance != null && putClotheToTable != null) {
                     AudioPlayer.instance.PlayOneShot(putClotheToTable, 0, 1);
                 }
                 timerToCome = 0;
@@ -422,7 +420,7 @@ public class DressMover : MonoBehaviour, TouchableInterface {
                 shuffle.CloseNDisable();
                 timerToCome = 0;
                 needComeToDresser = false;
-                if (AudioPlayer.instance != null && takeClotheSound != null) {
+                if (AudioPlayer.instance != null && putClotheToDrawer != null) {
                     AudioPlayer.instance.PlayOneShot(putClotheToDrawer, 0, 1);
                 }
                 if (CharacterAnimationManager.instance != null) {

@@ -101,6 +101,11 @@ public class ToiletTowel2 : Returnable2DObject, TouchableInterface {
 			}
 		}
 		wet = false;
+		if(DressStates.instance != null)
+		{
+			DressStates.instance.dryBody = true;
+			DressStates.instance.dryHairs = true;
+		}
 
 	
 	}
@@ -217,6 +222,8 @@ public class ToiletTowel2 : Returnable2DObject, TouchableInterface {
 			StopCoroutine("StopBrushingSoundAfter");
 				
 			StartBrushingSound();
+			// Rubbing with the towel dries the hair too (and musses it once combed).
+			characterCreator.characterHairMorpher.currHairState = CharacterHairMorpher.HairState.DryingActive;
 			
 			if(CharacterAnimationManager.instance != null)
 			{
@@ -228,6 +235,7 @@ public class ToiletTowel2 : Returnable2DObject, TouchableInterface {
             // Each frame without rubbing starts another delayed idle; rubbing again stops them.
             StartCoroutine("EndAnimationAfter", 0.3f);
 			StopBrushingSound(0.1f);
+			characterCreator.characterHairMorpher.currHairState = CharacterHairMorpher.HairState.Drying;
 		}
 
 
@@ -241,6 +249,7 @@ public class ToiletTowel2 : Returnable2DObject, TouchableInterface {
        
 		brushingParticleEffect.enableEmission = false;
 		StopBrushingSound(0.1f);
+		characterCreator.characterHairMorpher.currHairState = CharacterHairMorpher.HairState.Drying;
 
 		StartCoroutine("EndAnimationAfter", 0.3f);
 		

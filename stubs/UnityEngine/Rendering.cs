@@ -15,7 +15,9 @@ namespace UnityEngine
         public int cullingMask = -1;
         public RenderTexture targetTexture;
         public Rect rect = new Rect(0, 0, 1, 1);
-        public float aspect => pixelWidth / (float)pixelHeight;
+        float? aspectSet;
+        /// <summary>Width over height of the view, unless set (as Unity, a set value stays).</summary>
+        public float aspect { get => aspectSet ?? pixelWidth / (float)pixelHeight; set => aspectSet = value; }
         public int pixelWidth => targetTexture != null ? targetTexture.width : (int)(Screen.width * rect.width);
         public int pixelHeight => targetTexture != null ? targetTexture.height : (int)(Screen.height * rect.height);
         public static Camera main => Engine.AllObjects().Where(g => g.activeInHierarchy && g.tag == "MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
@@ -208,13 +210,24 @@ namespace UnityEngine
         public void RecalculateNormals() { normals = new Vector3[v.Length]; }
         public void RecalculateBounds() { }
         public void MarkDynamic() { }
+        internal static Mesh Copy(Mesh m) => m == null ? new Mesh() : new Mesh { v = m.v, uv = m.uv, colors = m.colors, normals = m.normals, triangles = m.triangles, name = m.name };
         public void Clear() { v = new Vector3[0]; triangles = new int[0]; }
     }
     public partial class MeshFilter : Component
     {
-        Mesh m;
-        public Mesh sharedMesh { get => m; set => m = value; }
-        public Mesh mesh { get { if (m == null) m = new Mesh(); return m; } set => m = value; }
+        Mesh shared, own;
+        [NonSerialized] MeshFilter owner;
+        public Mesh sharedMesh { get => own != null && owner == this ? own : shared; set { shared = value; own = null; } }
+        /// <summary>As in Unity, the first use of mesh gives this filter a copy of its own to edit.</summary>
+        public Mesh mesh
+        {
+            get
+            {
+                if (own == null || owner != this) { own = Mesh.Copy(own ?? shared); owner = this; }
+                return own;
+            }
+            set { shared = value; own = value; owner = this; }
+        }
     }
 
     public partial class Renderer : Component
