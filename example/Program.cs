@@ -33,7 +33,7 @@ class Program
         StandIn.Release(0);
         StandIn.Step();
         Console.WriteLine($"finger 0 up: held by {touch.CurrentTouch}");
-        StandIn.Run(2.8f);
+        StandIn.Run(2.5f);
         Console.WriteLine($"after {Time.time:F1} s the star has blinked and is shrinking back: scale {star.transform.localScale}");
 
         // The character reacts to a touch: its trousers make it angry, and it says so after the

@@ -3,8 +3,8 @@ using System.Collections;
 
 /// <summary>
 /// The scene's sound player. voicePlayer speaks for the character, sfxPlayer plays a single effect,
-/// and the two looping players hold running sounds such as water. Callers test a player's clip to
-/// know what it is playing, so stopping a player also clears its clip. A delay really delays the
+/// and the two looping players hold running sounds such as water. Callers test an effect player's
+/// clip to know what it is playing, so stopping one also clears its clip. A delay really delays the
 /// sound.
 /// </summary>
 public class AudioPlayer : MonoBehaviour
@@ -36,7 +36,6 @@ public class AudioPlayer : MonoBehaviour
 
 	public void PlayOneShot(AudioClip clip, float delay = 0f, float volume = 1f)
 	{
-		if (clip == null) return;
 		if (delay > 0f)
 			StartCoroutine(PlayOneShotAfter(sfxPlayer, clip, delay, volume));
 		else
@@ -46,7 +45,6 @@ public class AudioPlayer : MonoBehaviour
 	/// <summary>A one-shot on the second looping player, so it does not cut the first one's sounds.</summary>
 	public void PlayOneShot2(AudioClip clip, float delay = 0f, float volume = 1f)
 	{
-		if (clip == null) return;
 		if (delay > 0f)
 			StartCoroutine(PlayOneShotAfter(sfxLoopingPlayer2, clip, delay, volume));
 		else

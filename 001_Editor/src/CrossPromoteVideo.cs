@@ -2,9 +2,9 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The game's cross-promotion video, offered at most once a day in place of a rewarded ad. Play
-/// starts it; the video player reports its end through OnVideoEnd, which runs the finish action. It
-/// is an ad: without a device's video player nothing plays to its end here.
+/// Stand-in for the game's cross-promotion video, offered at most once a day in place of a rewarded
+/// ad. Play records the day it was offered. It is an ad: there is no video player here, so nothing
+/// plays to its end and the finish action never runs.
 /// </summary>
 public class CrossPromoteVideo : MonoBehaviour
 {
@@ -35,16 +35,5 @@ public class CrossPromoteVideo : MonoBehaviour
 	public void Play()
 	{
 		PlayerPrefs.SetString(ShowedDayKey, DateTime.Now.ToString("yyyy-MM-dd"));
-	}
-
-	/// <summary>Called by the video player once the video has played to its end.</summary>
-	public void OnVideoEnd()
-	{
-		Action action = m_FinishAction;
-		m_FinishAction = null;
-		if (action != null)
-		{
-			action();
-		}
 	}
 }

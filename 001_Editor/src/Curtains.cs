@@ -31,7 +31,6 @@ public class Curtains : MonoBehaviour
 			if (leftCurtain.transform.position == leftClosedPosition && rightCurtain.transform.position == rightClosedPosition)
 			{
 				closed = true;
-				NextLevelName.nextLevelName = levelName;
 				StartCoroutine(LoadLevelAsync(levelName));
 			}
 		}

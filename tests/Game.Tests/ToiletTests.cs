@@ -206,7 +206,6 @@ public class ToiletTests : SceneTest
         StandIn.Run(1.5f);
         Assert.True(curtains.closed);
         Assert.Equal("SinkScene", loaded);
-        Assert.Equal("SinkScene", NextLevelName.nextLevelName);
     }
 
     [Fact]

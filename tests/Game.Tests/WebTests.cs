@@ -39,8 +39,14 @@ public class WebTests : SceneTest
         SceneDivider.whichScreen = "MainMenu";
     }
 
+    public override void Dispose()
+    {
+        base.Dispose();
+        if (Directory.Exists(data)) Directory.Delete(data, true);
+    }
+
     /// <summary>Steps frames, giving the background downloads real time, until the condition holds.</summary>
-    static void RunUntil(Func<bool> done, float seconds = 10f)
+    static void RunUntil(Func<bool> done, float seconds = 30f)
     {
         var end = DateTime.Now.AddSeconds(seconds);
         while (!done())
