@@ -13,14 +13,11 @@ namespace UnityEngine
         public float length { get; internal set; }
         public float speed { get; internal set; }
         public int shortNameHash => Animator.StringToHash(stateName ?? "");
-        public int fullPathHash => shortNameHash;
         public bool loop => false;
         public bool IsName(string name) => stateName != null && (stateName == name || name.EndsWith("." + stateName));
     }
 
     public partial class RuntimeAnimatorController : Object { }
-    public partial class AnimatorOverrideController : RuntimeAnimatorController { }
-    public partial class Avatar : Object { }
 
     public partial class Animator : Behaviour
     {
@@ -38,9 +35,6 @@ namespace UnityEngine
         readonly Dictionary<int, (string name, float time)> layers = new Dictionary<int, (string, float)>();
         public float speed { get; set; } = 1f;
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public Avatar avatar { get; set; }
-        public bool applyRootMotion { get; set; }
-        public int layerCount => Math.Max(1, layers.Count);
 
         public static int StringToHash(string name) { unchecked { int h = 23; foreach (var c in name) h = h * 31 + c; return h; } }
         float Length(string s) => s != null && stateLengths.TryGetValue(s, out var l) ? l : 1f;
@@ -56,7 +50,6 @@ namespace UnityEngine
         public void CrossFade(string stateName, float duration) => Play(stateName, -1, 0f);
         public void CrossFade(string stateName, float duration, int layer) => Play(stateName, layer, 0f);
         public void CrossFade(string stateName, float duration, int layer, float normalizedTime) => Play(stateName, layer, normalizedTime);
-        public void CrossFadeInFixedTime(string stateName, float duration) => Play(stateName, -1, 0f);
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
         {
@@ -67,15 +60,10 @@ namespace UnityEngine
         public bool IsInTransition(int layer) => false;
 
         public void SetTrigger(string n) => parameters[n] = true;
-        public void ResetTrigger(string n) => parameters[n] = false;
-        public void SetBool(string n, bool v) => parameters[n] = v;
-        public bool GetBool(string n) => parameters.TryGetValue(n, out var v) && v is bool b && b;
         public void SetInteger(string n, int v) => parameters[n] = v;
         public int GetInteger(string n) => parameters.TryGetValue(n, out var v) && v is int i ? i : 0;
         public void SetFloat(string n, float v) => parameters[n] = v;
         public float GetFloat(string n) => parameters.TryGetValue(n, out var v) && v is float f ? f : 0f;
-        public void SetLayerWeight(int layer, float w) { }
-        public void Rebind() { }
         public void Update(float dt) => Advance(dt);
 
         void Advance(float dt)
@@ -102,37 +90,10 @@ namespace UnityEngine
         public AnimationClip clip;
         public WrapMode wrapMode;
         public bool isPlaying { get; private set; }
-        public bool playAutomatically = true;
         public bool Play() { isPlaying = true; return true; }
         public bool Play(string name) { isPlaying = true; return true; }
         public void Stop() { isPlaying = false; }
         public void Stop(string name) { isPlaying = false; }
-        public bool IsPlaying(string name) => isPlaying;
     }
 
-    [Serializable]
-    public partial struct Keyframe
-    {
-        public float time, value, inTangent, outTangent;
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0; }
-        public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
-    }
-    [Serializable]
-    public partial class AnimationCurve
-    {
-        public Keyframe[] keys;
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-        public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-        public int length => keys.Length;
-        /// <summary>Piecewise-linear between keys (tangents are not used).</summary>
-        public float Evaluate(float t)
-        {
-            if (keys == null || keys.Length == 0) return 0;
-            if (t <= keys[0].time) return keys[0].value;
-            for (int i = 1; i < keys.Length; i++)
-                if (t <= keys[i].time) { var a = keys[i - 1]; var b = keys[i]; return a.value + (b.value - a.value) * (t - a.time) / (b.time - a.time); }
-            return keys[keys.Length - 1].value;
-        }
-    }
 }

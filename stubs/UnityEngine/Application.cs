@@ -9,13 +9,11 @@ namespace UnityEngine
 {
     public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Icelandic = 19, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
     public partial class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
     }
 
@@ -25,24 +23,13 @@ namespace UnityEngine
         public static readonly List<string> openedUrls = new List<string>();
         static string dataPath_ = Path.Combine(Path.GetTempPath(), "unity-standin-" + Environment.ProcessId);
         public static string persistentDataPath { get { Directory.CreateDirectory(dataPath_); return dataPath_; } set { dataPath_ = value; PlayerPrefs.Reload(); } }
-        public static string temporaryCachePath => persistentDataPath;
-        public static string dataPath => persistentDataPath;
-        public static string streamingAssetsPath => Path.Combine(persistentDataPath, "StreamingAssets");
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => true;
         public static string version { get; set; } = "1.0";
         public static string identifier { get; set; } = "com.example.game";
-        public static string bundleIdentifier => identifier;
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static string loadedLevelName => SceneManagement.SceneManager.activeName;
-        public static int loadedLevel => 0;
         public static bool isPlaying => true;
         public static void OpenURL(string url) => openedUrls.Add(url);
-        public static void Quit() { }
         public static void LoadLevel(string name) => SceneManagement.SceneManager.LoadScene(name);
         public static AsyncOperation LoadLevelAsync(string name) => SceneManagement.SceneManager.LoadSceneAsync(name);
     }
@@ -76,7 +63,6 @@ namespace UnityEngine
         public static float GetFloat(string k, float d = 0) => V.TryGetValue(k, out var v) && v.StartsWith("f") ? float.Parse(v.Substring(1), System.Globalization.CultureInfo.InvariantCulture) : d;
         public static string GetString(string k, string d = "") => V.TryGetValue(k, out var v) && v.StartsWith("s") ? v.Substring(1) : d;
         public static bool HasKey(string k) => V.ContainsKey(k);
-        public static void DeleteKey(string k) { V.Remove(k); Save(); }
         public static void DeleteAll() { V.Clear(); Save(); }
     }
 
@@ -112,7 +98,6 @@ namespace UnityEngine
                 }
             return null;
         }
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true, progress = 1 };
     }
 
     public static partial class JsonUtility
@@ -135,15 +120,12 @@ namespace UnityEngine.SceneManagement
     public partial struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex => 0;
-        public bool isLoaded => true;
     }
     public static partial class SceneManager
     {
         internal static string activeName = "";
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         internal static void ClearListeners() => sceneLoaded = null;
-        public static Scene GetActiveScene() => new Scene { name = activeName };
         public static void LoadScene(string name) { Engine.pendingScene = name; }
         public static void LoadScene(string name, LoadSceneMode mode) => LoadScene(name);
         public static AsyncOperation LoadSceneAsync(string name)

@@ -11,16 +11,10 @@ namespace UnityEngine
         public float length { get; set; } = 1f;
         public int samples => (int)(length * frequency);
         public int frequency { get; set; } = 44100;
-        public int channels { get; set; } = 1;
         public AudioClip() { }
         public AudioClip(string name, float length) { this.name = name; this.length = length; }
     }
 
-    public partial class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
-    }
 
     public partial class AudioSource : Behaviour
     {
@@ -46,8 +40,6 @@ namespace UnityEngine
         }
         public void Stop() { playing = false; oneShotLeft = 0; time = 0; delay = -1; }
         public void Pause() { playing = false; }
-        public void UnPause() { if (clip != null) playing = true; }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 p) { if (c != null) played.Add((null, c)); }
 
         void Advance(float dt)
         {

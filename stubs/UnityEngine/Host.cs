@@ -9,12 +9,9 @@ namespace UnityEngine
     public static partial class Time
     {
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime => deltaTime;
         public static float time { get; private set; }
-        public static float timeSinceLevelLoad => time - levelLoadTime;
         internal static float levelLoadTime;
         public static float realtimeSinceStartup => time;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         internal static void Advance(float dt) { deltaTime = dt * timeScale; time += deltaTime; frameCount++; }
@@ -37,17 +34,12 @@ namespace UnityEngine
     {
         internal static readonly List<Touch> touches = new List<Touch>();
         internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        public static bool multiTouchEnabled { get; set; } = true;
         public static int touchCount => touches.Count;
         public static Touch GetTouch(int i) => touches[i];
-        public static Touch[] GetTouches() => touches.ToArray();
         public static Vector3 mousePosition => touches.Count > 0 ? (Vector3)touches[0].position : lastMouse;
         static Vector3 lastMouse;
         public static bool GetMouseButton(int b) => b == 0 && touches.Count > 0;
-        public static bool GetMouseButtonDown(int b) => b == 0 && touches.Any(t => t.phase == TouchPhase.Began);
-        public static bool GetMouseButtonUp(int b) => b == 0 && touches.Any(t => t.phase == TouchPhase.Ended);
         public static bool GetKeyDown(KeyCode k) => keysDown.Contains(k);
-        public static bool GetKey(KeyCode k) => keysDown.Contains(k);
         internal static void EndFrame()
         {
             if (touches.Count > 0) lastMouse = touches[0].position;
@@ -61,9 +53,6 @@ namespace UnityEngine
     {
         public static int width { get; internal set; } = 1024;
         public static int height { get; internal set; } = 768;
-        public static float dpi => 132f;
-        public static bool fullScreen { get; set; } = true;
-        public static int sleepTimeout { get; set; }
     }
 
     public static partial class Debug
@@ -78,7 +67,6 @@ namespace UnityEngine
         public static void LogWarning(object m, Object context) => Write("warning: ", m);
         public static void LogError(object m) => Write("error: ", m);
         public static void LogError(object m, Object context) => Write("error: ", m);
-        public static void LogException(Exception e) => Write("exception: ", e);
         public static void DrawLine(Vector3 a, Vector3 b) { }
         public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
         public static void DrawRay(Vector3 a, Vector3 d) { }

@@ -27,7 +27,6 @@ namespace UnityEngine
             public float startLifetime { get; set; }
             public float lifetime { get => remainingLifetime; set => remainingLifetime = value; }
             public float startSize { get; set; }
-            public Color32 startColor { get; set; }
         }
         public partial struct EmissionModule
         {
@@ -55,8 +54,6 @@ namespace UnityEngine
         public EmissionModule emission => new EmissionModule { ps = this };
         public int particleCount => particles.Count;
         public bool isPlaying => playing;
-        public bool isStopped => !playing && particles.Count == 0;
-        public bool isEmitting => playing && enableEmission;
         public float time { get; private set; }
 
         public void Play() { playing = true; }

@@ -55,10 +55,8 @@ namespace UnityEngine
             get { var b = new Bounds(points[0] + offset, Vector3.zero); foreach (var p in points) b.Encapsulate(p + offset); return b; }
         }
     }
-    public partial class EdgeCollider2D : Collider2D { }
     public partial class PhysicsMaterial2D : Object { public float bounciness, friction; }
 
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
     public enum ForceMode2D { Force, Impulse }
     public partial class Rigidbody2D : Component
     {
@@ -70,15 +68,10 @@ namespace UnityEngine
         public bool isKinematic;
         public bool simulated = true;
         public bool freezeRotation;
-        public RigidbodyType2D bodyType { get => isKinematic ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; set => isKinematic = value != RigidbodyType2D.Dynamic; }
         Vector2 force;
         public void AddForce(Vector2 f) => force += f;
         public void AddForce(Vector2 f, ForceMode2D mode) { if (mode == ForceMode2D.Impulse) velocity += f / mass; else force += f; }
-        public void AddTorque(float t) { }
         public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        public void MovePosition(Vector2 p) => position = p;
-        public void Sleep() { velocity = Vector2.zero; }
-        public void WakeUp() { }
         internal void Integrate(float dt)
         {
             if (!simulated || !gameObject.activeInHierarchy) return;
@@ -93,7 +86,6 @@ namespace UnityEngine
     }
     public partial class Joint2D : Behaviour { public Rigidbody2D connectedBody; }
     public partial class SpringJoint2D : Joint2D { public float distance = 1f, frequency, dampingRatio; }
-    public partial class HingeJoint2D : Joint2D { }
 
     public partial class Collision2D
     {
@@ -210,7 +202,6 @@ namespace UnityEngine
     }
     public partial class BoxCollider : Collider { public Vector3 center, size = Vector3.one; internal override Bounds LocalBounds => new Bounds(center, size); }
     public partial class SphereCollider : Collider { public Vector3 center; public float radius = 0.5f; internal override Bounds LocalBounds => new Bounds(center, Vector3.one * radius * 2); }
-    public partial class MeshCollider : Collider { internal override Bounds LocalBounds => new Bounds(Vector3.zero, Vector3.one); }
 
     public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
     public partial class Rigidbody : Component
@@ -276,7 +267,5 @@ namespace UnityEngine
     {
         static readonly string[] layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Touch" };
         public static int NameToLayer(string name) => Array.IndexOf(layers, name);
-        public static string LayerToName(int layer) => layer >= 0 && layer < layers.Length ? layers[layer] : "";
-        public static int GetMask(params string[] names) => names.Select(NameToLayer).Where(i => i >= 0).Aggregate(0, (m, i) => m | (1 << i));
     }
 }

@@ -10,9 +10,6 @@ namespace UnityEngine
     {
         public bool orthographic = true;
         public float orthographicSize = 5f;
-        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
-        public Color backgroundColor;
-        public int cullingMask = -1;
         public RenderTexture targetTexture;
         public Rect rect = new Rect(0, 0, 1, 1);
         float? aspectSet;
@@ -22,7 +19,6 @@ namespace UnityEngine
         public int pixelHeight => targetTexture != null ? targetTexture.height : (int)(Screen.height * rect.height);
         public static Camera main => Engine.AllObjects().Where(g => g.activeInHierarchy && g.tag == "MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
         public static Camera current => main;
-        public static Camera[] allCameras => Engine.AllObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Camera>()).Where(c => c != null && c.enabled).ToArray();
 
         public Vector3 ScreenToWorldPoint(Vector3 s)
         {
@@ -36,13 +32,8 @@ namespace UnityEngine
             var local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
             return new Vector3((local.x / w + 1f) / 2f * pixelWidth, (local.y / h + 1f) / 2f * pixelHeight, local.z);
         }
-        public Vector3 ViewportToWorldPoint(Vector3 v) => ScreenToWorldPoint(new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z));
-        public Vector3 WorldToViewportPoint(Vector3 p) { var s = WorldToScreenPoint(p); return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z); }
-        public Ray ScreenPointToRay(Vector3 s) => new Ray(ScreenToWorldPoint(s), transform.forward);
         public Shader replacementShader; public string replacementTag;
         public void SetReplacementShader(Shader shader, string tag) { replacementShader = shader; replacementTag = tag; }
-        public void ResetReplacementShader() { replacementShader = null; }
-        public void Render() { }
     }
 
     public partial class Shader : Object
@@ -58,8 +49,6 @@ namespace UnityEngine
         public Material(Material source) { shader = source.shader; foreach (var kv in source.props) props[kv.Key] = kv.Value; name = source.name; }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-        public int renderQueue { get; set; } = 2000;
         T Get<T>(string k, T d) => props.TryGetValue(k, out var v) && v is T t ? t : d;
         public void SetColor(string n, Color c) => props[n] = c;
         public Color GetColor(string n) => Get(n, Color.white);
@@ -70,8 +59,6 @@ namespace UnityEngine
         public Texture GetTexture(string n) => Get<Texture>(n, null);
         public void SetTextureOffset(string n, Vector2 o) => props[n + "_ST_offset"] = o;
         public Vector2 GetTextureOffset(string n) => Get(n + "_ST_offset", Vector2.zero);
-        public void SetTextureScale(string n, Vector2 s) => props[n + "_ST_scale"] = s;
-        public bool HasProperty(string n) => true;
     }
 
     public enum FilterMode { Point, Bilinear, Trilinear }
@@ -96,18 +83,14 @@ namespace UnityEngine
             this.width = width; this.height = height; this.format = format;
             pixels = Enumerable.Repeat(Color.white, Math.Max(1, width * height)).ToArray();
         }
-        public static Texture2D whiteTexture => new Texture2D(4, 4);
         public Color GetPixel(int x, int y)
         {
             x = Mathf.Clamp(x, 0, width - 1); y = Mathf.Clamp(y, 0, height - 1);
             return pixels[y * width + x];
         }
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
-        public Color[] GetPixels() => (Color[])pixels.Clone();
-        public void SetPixels(Color[] c) { pixels = (Color[])c.Clone(); }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
-        public void Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; }
         /// <summary>Reads the size of a PNG or JPEG; the picture itself stays blank (nothing is drawn).</summary>
         public bool LoadImage(byte[] data)
         {
@@ -205,11 +188,8 @@ namespace UnityEngine
         public int[] triangles { get; set; } = new int[0];
         public int vertexCount => v.Length;
         public Bounds bounds { get { if (v.Length == 0) return new Bounds(); var b = new Bounds(v[0], Vector3.zero); foreach (var p in v) b.Encapsulate(p); return b; } }
-        public int blendShapeCount { get; set; }
         public void SetTriangles(int[] t, int submesh) => triangles = t;
         public void RecalculateNormals() { normals = new Vector3[v.Length]; }
-        public void RecalculateBounds() { }
-        public void MarkDynamic() { }
         internal static Mesh Copy(Mesh m) => m == null ? new Mesh() : new Mesh { v = m.v, uv = m.uv, colors = m.colors, normals = m.normals, triangles = m.triangles, name = m.name };
         public void Clear() { v = new Vector3[0]; triangles = new int[0]; }
     }
@@ -237,10 +217,7 @@ namespace UnityEngine
         public Material sharedMaterial { get => mats.Length > 0 ? mats[0] : null; set { if (mats.Length == 0) mats = new Material[1]; mats[0] = value; } }
         public Material material { get => sharedMaterial; set => sharedMaterial = value; }
         public Material[] materials { get => mats; set => mats = value; }
-        public Material[] sharedMaterials { get => mats; set => mats = value; }
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
         public bool isVisible => enabled && gameObject.activeInHierarchy;
         internal virtual Bounds LocalBounds => new Bounds(Vector3.zero, Vector3.one);
         public Bounds bounds
@@ -259,7 +236,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
         internal override Bounds LocalBounds => sprite != null ? sprite.bounds : new Bounds(Vector3.zero, new Vector3(1, 1, 0));
     }
     public partial class MeshRenderer : Renderer
@@ -273,8 +249,6 @@ namespace UnityEngine
         public void SetBlendShapeWeight(int index, float value) => weights[index] = value;
         public float GetBlendShapeWeight(int index) => weights.TryGetValue(index, out var w) ? w : 0f;
     }
-    public partial class LineRenderer : Renderer { }
-    public partial class TrailRenderer : Renderer { }
 
     public partial class TextMesh : Component
     {

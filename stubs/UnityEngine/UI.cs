@@ -14,8 +14,6 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction a) => listeners.Remove(a);
         public void RemoveAllListeners() => listeners.Clear();
         public void Invoke() { foreach (var l in listeners.ToArray()) l(); }
-        /// <summary>Stand-in only: how many listeners are attached.</summary>
-        public int listenerCount => listeners.Count;
     }
     public partial class UnityEvent<T0>
     {
@@ -31,7 +29,6 @@ namespace UnityEngine.EventSystems
 {
     using UnityEngine.Events;
     public partial class BaseEventData { }
-    public partial class PointerEventData : BaseEventData { public Vector2 position; }
     public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
     public partial class UIBehaviour : MonoBehaviour { }
     public partial class EventTrigger : MonoBehaviour
@@ -39,8 +36,6 @@ namespace UnityEngine.EventSystems
         public partial class TriggerEvent : UnityEvent<BaseEventData> { }
         public partial class Entry { public EventTriggerType eventID; public TriggerEvent callback = new TriggerEvent(); }
         public List<Entry> triggers = new List<Entry>();
-        /// <summary>Stand-in only: what the event system does when a pointer event reaches this object.</summary>
-        public void Raise(EventTriggerType type, BaseEventData data = null) { foreach (var e in triggers.ToArray()) if (e.eventID == type) e.callback.Invoke(data ?? new BaseEventData()); }
     }
 }
 
@@ -50,7 +45,6 @@ namespace UnityEngine.UI
     public partial class Graphic : EventSystems.UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
         public RectTransform rectTransform => transform as RectTransform;
         public virtual void SetAllDirty() { }
         public virtual void SetNativeSize() { }
@@ -59,17 +53,12 @@ namespace UnityEngine.UI
     public partial class Text : MaskableGraphic
     {
         public string text = "";
-        public int fontSize = 14;
-        public Font font;
     }
-    public partial class Font : Object { }
     public partial class Image : MaskableGraphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
         public override void SetNativeSize() { if (sprite != null && rectTransform != null) rectTransform.sizeDelta = sprite.rect.size; }
     }
-    public partial class RawImage : MaskableGraphic { public Texture texture; }
     public partial class Selectable : EventSystems.UIBehaviour { public bool interactable = true; }
     public partial class Button : Selectable
     {

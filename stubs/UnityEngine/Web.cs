@@ -60,6 +60,5 @@ namespace UnityEngine
         object IEnumerator.Current => null;
         bool IEnumerator.MoveNext() => !isDone;
         void IEnumerator.Reset() { }
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s);
     }
 }

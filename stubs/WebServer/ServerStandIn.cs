@@ -60,7 +60,6 @@ public static class ServerStandIn
         Directory.CreateDirectory(Path.GetDirectoryName(path));
         File.WriteAllBytes(path, bytes);
     }
-    public static void Remove(string url) => File.Delete(FileOf(url));
 
     /// <summary>The requests received so far, oldest first.</summary>
     public static List<Request> Requests { get { lock (requests) return requests.ToList(); } }
