@@ -123,6 +123,9 @@ namespace UnityEngine
         }
         public static void PressKey(KeyCode k) => Input.keysDown.Add(k);
 
+        /// <summary>What the event system does when a finger taps a UI button.</summary>
+        public static void Click(UI.Button button) { if (button.interactable && button.isActiveAndEnabled) button.onClick.Invoke(); }
+
         /// <summary>The screen point where the main camera sees a world position.</summary>
         public static Vector2 ScreenOf(Vector3 world) => Camera.main.WorldToScreenPoint(world);
 

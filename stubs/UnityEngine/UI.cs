@@ -64,8 +64,6 @@ namespace UnityEngine.UI
     {
         public partial class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
-        /// <summary>Stand-in only: what a tap on the button does in the event system.</summary>
-        public void Click() { if (interactable && isActiveAndEnabled) onClick.Invoke(); }
     }
     public partial class InputField : Selectable
     {

@@ -54,7 +54,7 @@ public class MenuTests : SceneTest
 		go.transform.SetParent(parent, false);
 		return go.transform;
 	}
-	static void Click(Transform button) => button.GetComponent<UnityEngine.UI.Button>().Click();
+	static void Click(Transform button) => StandIn.Click(button.GetComponent<UnityEngine.UI.Button>());
 
 	/// <summary>The adult types the digits on the gate's keypad; the gate then slides away.</summary>
 	void Answer(string digits)

@@ -219,7 +219,7 @@ public class WebTests : SceneTest
         }
         return parent.GetComponent<T>() ?? parent.gameObject.AddComponent<T>();
     }
-    static void Click(Component root, string path) => root.transform.Find(path).GetComponent<UnityEngine.UI.Button>().Click();
+    static void Click(Component root, string path) => StandIn.Click(root.transform.Find(path).GetComponent<UnityEngine.UI.Button>());
     static bool Shown(Component root, string path) => root.transform.Find(path).gameObject.activeSelf;
 
     /// <summary>The parental gate (KidLockPanel) and the lock object a ButtonLockEnabler shows.</summary>
@@ -534,7 +534,7 @@ public class WebTests : SceneTest
         StandIn.Phone.AnswerPermission(true);
         Assert.Equal(new[] { "0Free.png", "0Paid.png", "1Free.png", "MainBanner.png", "moreApps.png" }, Directory.GetFiles(data + "/5").Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
 
-        Banner(m, -196, -780).GetComponent<UnityEngine.UI.Button>().Click();
+        StandIn.Click(Banner(m, -196, -780).GetComponent<UnityEngine.UI.Button>());
         AnswerGate("12");
         Assert.Equal("market://details?id=com.example.paid", Application.openedUrls.Single());
         Assert.Equal("MoreApps_Click", FirebaseAnalytics.logged.Last().name);
