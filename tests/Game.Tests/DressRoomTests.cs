@@ -328,7 +328,8 @@ public class DressRoomTests : SceneTest
         var dress = Garment(cupboard, 2, "dress", true, true);
         var freeHook = cupboard.placesForClothes[0].GetComponent<PlaceInCupboard>();
         Body();
-        doors.Open();
+        StandIn.Step();
+        StandIn.Tap(new Vector3(1.7f, 0, 0));
         StandIn.Run(1.5f);
 
         PullOut(dress, new Vector3(-5, 3, 0));
@@ -352,7 +353,8 @@ public class DressRoomTests : SceneTest
         var dress = Garment(cupboard, 0, "dress", true, true);
         var boots = Garment(cupboard, 1, "boots", false, false, true);
         Body();
-        doors.Open();
+        StandIn.Step();
+        StandIn.Tap(new Vector3(1.7f, 0, 0));
         StandIn.Run(1.5f);
 
         PullOut(dress, Vector3.zero);
