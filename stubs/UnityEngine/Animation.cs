@@ -79,7 +79,7 @@ namespace UnityEngine
         }
         internal static void AdvanceAll(float dt)
         {
-            foreach (var a in Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Animator>()).Where(a => a.enabled).ToList()) a.Advance(dt);
+            foreach (var a in Engine.Active<Animator>().Where(a => a.enabled)) a.Advance(dt);
         }
     }
 

@@ -51,7 +51,7 @@ namespace UnityEngine
         }
         internal static void AdvanceAll(float dt)
         {
-            foreach (var a in Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<AudioSource>()).ToList()) a.Advance(dt);
+            foreach (var a in Engine.Active<AudioSource>()) a.Advance(dt);
         }
     }
 }

@@ -20,6 +20,8 @@ namespace UnityEngine
 
         internal static void Register(GameObject go) => objects.Add(go);
         internal static IEnumerable<GameObject> AllObjects() => objects.Where(g => !g.destroyed).ToList();
+        /// <summary>The components of type T on the objects active in the hierarchy.</summary>
+        internal static List<T> Active<T>() => objects.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToList();
 
         internal static void Reset()
         {

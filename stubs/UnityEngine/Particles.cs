@@ -135,7 +135,7 @@ namespace UnityEngine
             if (collides2D) foreach (var c in Physics2D.Colliders()) if (!Own(c) && c.ContainsPoint(to)) { col = c; return true; }
             if (len < 1e-6f) return false;
             // The 3D colliders and their bounds are gathered once per step, not once per particle.
-            solids ??= Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled && !Own(c)).Select(c => (c, c.bounds)).ToList();
+            solids ??= Engine.Active<Collider>().Where(c => c.enabled && !Own(c)).Select(c => (c, c.bounds)).ToList();
             float nearest = float.PositiveInfinity;
             foreach (var (c, b) in solids)
                 if (Physics.Slab(from, d / len, b, out float t) && t <= len && t < nearest) { nearest = t; col = c; at = from + d / len * t; }
@@ -145,7 +145,7 @@ namespace UnityEngine
         bool Own(Component c) => c.transform.IsChildOf(transform) || transform.IsChildOf(c.transform);
         internal static void AdvanceAll(float dt)
         {
-            foreach (var ps in Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<ParticleSystem>()).ToList()) ps.Advance(dt);
+            foreach (var ps in Engine.Active<ParticleSystem>()) ps.Advance(dt);
         }
     }
 }

@@ -17,10 +17,7 @@ namespace UnityEngine
         {
             get
             {
-                var lb = LocalBounds;
-                var b = new Bounds(transform.TransformPoint(lb.min), Vector3.zero);
-                foreach (var c in new[] { new Vector3(lb.max.x, lb.min.y), new Vector3(lb.min.x, lb.max.y), new Vector3(lb.max.x, lb.max.y) })
-                    b.Encapsulate(transform.TransformPoint(c));
+                var b = transform.TransformBounds(LocalBounds);
                 // 2D colliders are flat: they reach through every depth, as 2D physics ignores z.
                 b.extents = new Vector3(b.extents.x, b.extents.y, float.MaxValue / 4);
                 b.center = new Vector3(b.center.x, b.center.y, 0);
@@ -109,7 +106,7 @@ namespace UnityEngine
     public static partial class Physics2D
     {
         public static Vector2 gravity = new Vector2(0, -9.81f);
-        internal static IEnumerable<Collider2D> Colliders() => Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider2D>()).Where(c => c.Live);
+        internal static IEnumerable<Collider2D> Colliders() => Engine.Active<Collider2D>().Where(c => c.Live);
 
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction) => RaycastAll(origin, direction, float.PositiveInfinity);
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance)
@@ -137,8 +134,8 @@ namespace UnityEngine
         internal static void Reset() { touching.Clear(); ignored.Clear(); ignoredLayers.Clear(); }
         internal static void Simulate(float dt)
         {
-            foreach (var rb in Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody2D>()).ToList()) rb.Integrate(dt);
-            foreach (var rb in Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody>()).ToList()) rb.Integrate(dt);
+            foreach (var rb in Engine.Active<Rigidbody2D>()) rb.Integrate(dt);
+            foreach (var rb in Engine.Active<Rigidbody>()) rb.Integrate(dt);
             var cols = Colliders().ToList();
             var now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < cols.Count; i++)
@@ -188,17 +185,7 @@ namespace UnityEngine
         public bool isTrigger;
         internal virtual Bounds LocalBounds => new Bounds(Vector3.zero, Vector3.zero);
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
-        public Bounds bounds
-        {
-            get
-            {
-                var lb = LocalBounds;
-                var b = new Bounds(transform.TransformPoint(lb.min), Vector3.zero);
-                for (int i = 1; i < 8; i++)
-                    b.Encapsulate(transform.TransformPoint(new Vector3((i & 1) != 0 ? lb.max.x : lb.min.x, (i & 2) != 0 ? lb.max.y : lb.min.y, (i & 4) != 0 ? lb.max.z : lb.min.z)));
-                return b;
-            }
-        }
+        public Bounds bounds => transform.TransformBounds(LocalBounds);
     }
     public partial class BoxCollider : Collider { public Vector3 center, size = Vector3.one; internal override Bounds LocalBounds => new Bounds(center, size); }
     public partial class SphereCollider : Collider { public Vector3 center; public float radius = 0.5f; internal override Bounds LocalBounds => new Bounds(center, Vector3.one * radius * 2); }
@@ -256,7 +243,7 @@ namespace UnityEngine
         {
             var d = direction.normalized;
             var hits = new List<RaycastHit>();
-            foreach (var c in Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled))
+            foreach (var c in Engine.Active<Collider>().Where(c => c.enabled))
                 if (Slab(origin, d, c.bounds, out float t) && t <= maxDistance) hits.Add(new RaycastHit { collider = c, point = origin + d * t, distance = t });
             return hits.OrderBy(h => h.distance).ToArray();
         }

@@ -220,17 +220,7 @@ namespace UnityEngine
         public int sortingOrder { get; set; }
         public bool isVisible => enabled && gameObject.activeInHierarchy;
         internal virtual Bounds LocalBounds => new Bounds(Vector3.zero, Vector3.one);
-        public Bounds bounds
-        {
-            get
-            {
-                var lb = LocalBounds;
-                var b = new Bounds(transform.TransformPoint(lb.min), Vector3.zero);
-                for (int i = 1; i < 8; i++)
-                    b.Encapsulate(transform.TransformPoint(new Vector3((i & 1) != 0 ? lb.max.x : lb.min.x, (i & 2) != 0 ? lb.max.y : lb.min.y, (i & 4) != 0 ? lb.max.z : lb.min.z)));
-                return b;
-            }
-        }
+        public Bounds bounds => transform.TransformBounds(LocalBounds);
     }
     public partial class SpriteRenderer : Renderer
     {

@@ -53,6 +53,14 @@ namespace UnityEngine
             return new Vector3(s.x != 0 ? v.x / s.x : 0, s.y != 0 ? v.y / s.y : 0, s.z != 0 ? v.z / s.z : 0);
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
+        /// <summary>The world box around a local box: its eight corners, transformed.</summary>
+        internal Bounds TransformBounds(Bounds lb)
+        {
+            var b = new Bounds(TransformPoint(lb.min), Vector3.zero);
+            for (int i = 1; i < 8; i++)
+                b.Encapsulate(TransformPoint(new Vector3((i & 1) != 0 ? lb.max.x : lb.min.x, (i & 2) != 0 ? lb.max.y : lb.min.y, (i & 4) != 0 ? lb.max.z : lb.min.z)));
+            return b;
+        }
 
         public Transform parent { get => parentField; set => SetParent(value, true); }
         public void SetParent(Transform p) => SetParent(p, true);
