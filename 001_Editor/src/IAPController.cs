@@ -34,6 +34,7 @@ public class IAPController : MonoBehaviour
 		else if (m_Instance != this)
 		{
 			Destroy (gameObject);
+			return;
 		}
 
 		DontDestroyOnLoad (gameObject);

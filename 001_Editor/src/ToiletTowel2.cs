@@ -76,12 +76,11 @@ public class ToiletTowel2 : Returnable2DObject, TouchableInterface {
 	
 	public bool IsDry()
 	{
-		float allEmissionRate = 1f;
+		float allEmissionRate = 0f;
 		foreach (GameObject go in wetPlaces)
 		{
-			// Each pass overwrites the value, so only the last spot in the list decides IsDry;
-			// every spot here needs a ParticleSystem.
-			allEmissionRate = go.GetComponent<ParticleSystem>().emissionRate/startingEmmisionRate;
+			// The wettest spot decides IsDry; every spot here needs a ParticleSystem.
+			allEmissionRate = Mathf.Max(allEmissionRate, go.GetComponent<ParticleSystem>().emissionRate/startingEmmisionRate);
 		}
 		if(allEmissionRate > percentageToBeDry )
 		{	

@@ -102,7 +102,6 @@ public class ToothBrush : Returnable2DObject, TouchableInterface
 
 		if (timerToCleanTeeth >= timeToCleanTeeth)
 		{
-			timerToCleanTeeth = 0;
 			isPastaOnIt = false;
 			pastaOnBrushObj.SetActive(false);
 			if (SinkSceneStates.instance != null)

@@ -147,8 +147,14 @@ public class DressRoomTests : SceneTest
         driveIn.startCupboardPosition = new Vector3(12, 0, 0); driveIn.endCupboardPosition = new Vector3(4, 0, 0);
         StandIn.Step();
 
-        Rub(towel, 1);
-        Assert.False(states.dryBody || states.driveIn);
+        // Rubbing only the legs dries them, but the chest is still wet: the body is not dry yet.
+        float chest = spots[0].GetComponent<ParticleSystem>().emissionRate;
+        Stroke(towel.transform.position, new Vector3(0, -0.6f, 0), new Vector3(0, -1.4f, 0), new Vector3(0, -0.6f, 0),
+            new Vector3(0, -1.4f, 0), new Vector3(0, -0.6f, 0), new Vector3(0, -1.4f, 0), new Vector3(0, -0.6f, 0));
+        Lift();
+        Assert.True(spots[1].GetComponent<ParticleSystem>().emissionRate <= 0.4f * chest);
+        Assert.Equal(chest, spots[0].GetComponent<ParticleSystem>().emissionRate);
+        Assert.False(states.dryBody || states.dryHairs || states.driveIn);
         Assert.Contains("SmileStart", animator.history);
         Rub(towel, 3);
         Assert.All(spots, s => Assert.Equal(0, s.GetComponent<ParticleSystem>().emissionRate));
@@ -174,8 +180,8 @@ public class DressRoomTests : SceneTest
         StandIn.Run(0.5f);
         Assert.False(comb.touchObj.activeSelf);
 
-        // A short rub dries the body; the hair is still wet when the comb appears.
-        Stroke(towel.transform.position, new Vector3(0, -0.4f, 0), new Vector3(0, -1.7f, 0), new Vector3(0, -0.4f, 0));
+        // A short rub over both spots dries the body; the hair is still wet when the comb appears.
+        Stroke(towel.transform.position, new Vector3(-0.5f, 0, 0), new Vector3(0.5f, 0, 0), new Vector3(-0.5f, 0, 0));
         Lift();
         Assert.True(states.dryBody && states.dryHairs);
         Assert.False(hair.isHairDry);

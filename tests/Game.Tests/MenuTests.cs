@@ -9,8 +9,9 @@ using Xunit;
 
 /// <summary>
 /// The menus: main menu, scene select with its locks and shop, character select, the Loading step
-/// and the parental gate. The shop, the gate and the persistent services are built once as at
-/// launch; the scene-select room buttons are built when the game loads "MainMenu".
+/// and the parental gate. The gate and the persistent services are built once as at launch; the
+/// scene-select room buttons and the shop are built each time the game loads "MainMenu", where the
+/// first shop stays for good and every later copy destroys itself.
 /// </summary>
 public class MenuTests : SceneTest
 {
@@ -43,7 +44,12 @@ public class MenuTests : SceneTest
 		{
 			loaded.Add(name);
 			if (name == "Loading") new GameObject("Loading").AddComponent<LoadingScene>();
-			if (name == "MainMenu") BuildSceneSelect();
+			if (name == "MainMenu")
+			{
+				BuildSceneSelect();
+				IAPController copy = BuildShop();
+				shop = shop ?? copy;
+			}
 		};
 	}
 
@@ -77,7 +83,6 @@ public class MenuTests : SceneTest
 		iap.AddComponent<AdsController>();
 		iap.AddComponent<IAP>();
 		gate = BuildGate();
-		shop = BuildShop();
 		StandIn.Step();
 		Application.LoadLevel("MainMenu");
 		StandIn.Step(2);
@@ -118,7 +123,7 @@ public class MenuTests : SceneTest
 		}
 		panel.gameObject.SetActive(false);
 		var controller = root.AddComponent<IAPController>();
-		controller.m_Buttons = new SceneSelectButton[4];
+		controller.m_Buttons = rooms;
 		return controller;
 	}
 
@@ -287,6 +292,18 @@ public class MenuTests : SceneTest
 		StandIn.Run(0.5f);
 		Assert.True(NextLevelName.bathMode);
 		Assert.Equal(new[] { "MainMenu", "Loading", "BathroomScene" }, loaded);
+
+		// Back to the menu and into the bath again, and back: the shop's later copies destroy
+		// themselves, and the first one rebinds to each new menu.
+		Application.LoadLevel("MainMenu");
+		StandIn.Step(2);
+		StandIn.Tap(rooms[1].transform.position);
+		StandIn.Run(1.2f);
+		Application.LoadLevel("MainMenu");
+		StandIn.Step(2);
+		Assert.Equal(new[] { "MainMenu", "Loading", "BathroomScene", "MainMenu", "Loading", "BathroomScene", "MainMenu" }, loaded);
+		Assert.Single(Object.FindObjectsOfType<IAPController>());
+		Assert.Same(rooms[0], shop.m_Buttons[0]);
 	}
 
 	[Fact]
@@ -367,7 +384,7 @@ public class MenuTests : SceneTest
 	}
 
 	[Fact]
-	public void Shop_NoVideoNoOffer_VideosWithoutRewardUnlockNothing_OnlyTheNetworksRewardDoes()
+	public void Shop_NoVideoNoOffer_VideosUnlockOnlyWhenTheyEnd_TheDaysFirstIsTheCrossPromoThenTheNetworks()
 	{
 		Launch();
 		Transform background = shop.transform.Find("UI/Panel/Background1");
@@ -377,21 +394,43 @@ public class MenuTests : SceneTest
 		Click(background.Find("Exit"));
 		StandIn.Run(1.2f);
 
+		// The day's first offer is the cross-promotion video: nothing opens until it has played.
 		IronSource.standInVideoLoaded = true;
 		StandIn.Tap(rooms[3].transform.position);
 		StandIn.Run(2f);
 		Click(background.Find("Ads_Unlock"));
-		// The storage permission is asked once per tap, though the menu bound the shop twice.
-		Assert.Single(AndroidMessage.shown);
 		Answer("12");
+		Assert.Equal(0, IronSource.standInVideosShown);
+		Assert.True(IAP.m_Instance.IsLevelLocked("unlock_iron"));
+		Assert.Equal(new[] { "MainMenu" }, loaded);
+		CrossPromoteVideo.m_Instance.StandInVideoEnded();
+		StandIn.Run(1f);
+		Assert.Equal(new[] { "MainMenu", "Loading", "Ironing" }, loaded);
+		Assert.True(AdsController.m_Instance.IsUnlockedWithAds());
+
+		// The video's last unlock opens the toilet; after that the rooms are locked again.
+		Application.LoadLevel("MainMenu");
+		StandIn.Step(2);
+		StandIn.Tap(rooms[0].transform.position);
+		StandIn.Run(1.2f);
+		Assert.Equal("ToiletScene", loaded.Last());
+		Assert.False(AdsController.m_Instance.IsUnlockedWithAds());
+		Application.LoadLevel("MainMenu");
+		StandIn.Step(2);
+
+		// Later offers today are the ad network's videos, which unlock only with its reward.
+		StandIn.Tap(rooms[3].transform.position);
+		StandIn.Run(2f);
 		Click(background.Find("Ads_Unlock"));
+		// The storage permission is asked once per tap, though each menu visit bound the shop again.
+		Assert.Equal(2, AndroidMessage.shown.Count);
 		Answer("12");
 		Assert.Equal(1, IronSource.standInVideosShown);
 		Assert.True(IAP.m_Instance.IsLevelLocked("unlock_iron"));
-		Assert.Equal(new[] { "MainMenu" }, loaded);
+		Assert.Equal("MainMenu", loaded.Last());
 
 		IronSourceEvents.StandInReward(new IronSourcePlacement());
 		StandIn.Run(1f);
-		Assert.Equal(new[] { "MainMenu", "Loading", "Ironing" }, loaded);
+		Assert.Equal("Ironing", loaded.Last());
 	}
 }

@@ -290,10 +290,14 @@ public class SinkTests : SceneTest
 		StandIn.Step();
 
 		// The tube's nozzle is carried over the brush head.
-		Finger(pasta.transform.position, true, 5);
-		Finger(brush.brushHead.transform.position - (pasta.pastaEntry.transform.position - pasta.transform.position), false, 2);
-		StandIn.Release(0);
-		StandIn.Run(1f);
+		void Paste()
+		{
+			Finger(pasta.transform.position, true, 5);
+			Finger(brush.brushHead.transform.position - (pasta.pastaEntry.transform.position - pasta.transform.position), false, 2);
+			StandIn.Release(0);
+			StandIn.Run(1f);
+		}
+		Paste();
 		Assert.True(brush.isPastaOnIt);
 		Assert.True(brush.pastaOnBrushObj.activeSelf);
 		Assert.Contains("Smile", character.history);
@@ -312,6 +316,14 @@ public class SinkTests : SceneTest
 		Assert.True(brush.teethBlinkStars[0].activeSelf);
 		Assert.True(brush.teethBlinkStars[0].transform.localScale.x > 0.1f);
 		Assert.Contains(AudioSource.played, p => p.clip == brush.teethBlinkStars[0].GetComponent<TeethBlinkStar>().teethBlink);
+
+		// Brushing the clean teeth again with new paste leaves them clean.
+		StandIn.Release(0);
+		StandIn.Run(1f);
+		Paste();
+		Scrub(brush, mouth, 3);
+		Assert.Equal(0f, brush.teethForDirt[0].GetComponent<SpriteRenderer>().color.a);
+		Assert.True(states.washedTeeths);
 	}
 
 	[Fact]
