@@ -23,6 +23,7 @@ public class DriveOutHandler : MonoBehaviour
 		else
 		{
 			instance = this;
+			DontDestroyOnLoad(gameObject);
 		}
 	}
 

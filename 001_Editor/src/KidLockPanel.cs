@@ -146,8 +146,9 @@ public class KidLockPanel : MonoBehaviour
 	void CheckAnswer()
 	{
 		// Answers are checked at two digits, so each answer must be two digits from 1 to 9. A
-		// wrong answer denies and closes, with no retry.
-		if (m_CurrentAnswer.Length < 2)
+		// wrong answer denies and closes, with no retry; a digit typed while the panel slides
+		// closed is not checked again.
+		if (m_CurrentAnswer.Length != 2)
 			return;
 		
 		if (m_CurrentAnswer == m_Answers [m_QuestionID]) 

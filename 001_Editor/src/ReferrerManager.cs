@@ -81,14 +81,17 @@ public class ReferrerManager : MonoBehaviour
     {
         if (HasLocationCode() == false)
         {
-            // On error the code stays empty and is still saved, so later launches reuse the empty
-            // code instead of asking again.
+            // On error, or a reply without a country code, the code stays empty and is still saved,
+            // so later launches reuse the empty code instead of asking again.
             WWW w = new WWW("http://ip-api.com/json");
             yield return w;
             if (w.error == null)
             {
                 var dict = SupersonicJSON.Json.Deserialize(w.text) as Dictionary<string, object>;
-                m_LocationCode = dict["countryCode"].ToString();
+                if (dict != null && dict.ContainsKey("countryCode"))
+                {
+                    m_LocationCode = dict["countryCode"].ToString();
+                }
             }
             else
             {
@@ -117,7 +120,7 @@ public class ReferrerManager : MonoBehaviour
             WWWForm form = new WWWForm();
             form.AddField("table_name", m_TableName);
             form.AddField("device_id", GetDeviceID());
-            form.AddField("life_time_value", price.ToString());
+            form.AddField("life_time_value", price.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
             WWW w = new WWW(m_UpdateIAPLink, form);
             yield return w;
@@ -241,15 +244,19 @@ public class ReferrerManager : MonoBehaviour
         Debug.Log("spliting ref " + text);
 
         // For example, "utm_source=a&utm_medium=b" stores utm_source as a and utm_medium as b in
-        // both PlayerPrefs and the dictionary. Each pair must contain "=", and a repeated key
-        // throws on Add.
+        // both PlayerPrefs and the dictionary. A part without "=" is skipped, and a repeated key
+        // keeps its last value.
         string[] splitter = text.Split(new string[] { "&" }, StringSplitOptions.None);
 
         for (int i = 0; i < splitter.Length; ++i)
         {
             string[] tag = splitter[i].Split(new string[] { "=" }, StringSplitOptions.None);
+            if (tag.Length < 2)
+            {
+                continue;
+            }
             PlayerPrefs.SetString(tag[0], tag[1]);
-            m_UTMTag.Add(tag[0], tag[1]);
+            m_UTMTag[tag[0]] = tag[1];
         }
     }
 

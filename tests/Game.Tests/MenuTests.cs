@@ -241,14 +241,16 @@ public class MenuTests : SceneTest
 	[Fact]
 	public void CharacterSelect_ATapStoresTheCharacter_AndTheRoomThroughLoadingShowsIt()
 	{
-		new GameObject("DriveOutHandler").AddComponent<DriveOutHandler>().gameObject.AddComponent<DontDestroyOnLoad>();
+		new GameObject("DriveOutHandler").AddComponent<DriveOutHandler>();
 		CharSelectButton boy = Touchable("Boy", new Vector3(-2, 0, 0), 2f).AddComponent<CharSelectButton>();
 		CharSelectButton girl = Touchable("Girl", new Vector3(2, 0, 0), 2f).AddComponent<CharSelectButton>();
 		boy.characterNumber = 1;
 		girl.characterNumber = 2;
 		boy.levelName = girl.levelName = "DressScene";
+		bool handlerInLoading = false;
 		StandIn.SceneBuilder += name =>
 		{
+			handlerInLoading |= name == "Loading" && DriveOutHandler.instance != null;
 			if (name != "DressScene") return;
 			var room = new GameObject("CharacterCreator");
 			room.SetActive(false);
@@ -264,6 +266,8 @@ public class MenuTests : SceneTest
 		Assert.Equal(2, CharacterCreator.instance.whichToCreate);
 		Assert.True(CharacterCreator.instance.characters[1].activeSelf);
 		Assert.False(CharacterCreator.instance.characters[0].activeSelf);
+		Assert.True(handlerInLoading);
+		Assert.Null(DriveOutHandler.instance);
 	}
 
 	[Fact]

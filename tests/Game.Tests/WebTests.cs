@@ -172,7 +172,7 @@ public class WebTests : SceneTest
         ServerStandIn.Put(tracking + "Register.php", "ok");
         ServerStandIn.Put(tracking + "LTVIncrease.php", "ok");
         StandIn.Phone.androidId = "a1b2c3";
-        StandIn.Phone.preferences["referrer"] = "utm_source=google&utm_medium=cpc&utm_term=bath&utm_content=ad1&utm_campaign=spring";
+        StandIn.Phone.preferences["referrer"] = "utm_source=google&utm_medium=cpc&utm_term=bath&utm_content=ad1&utm_campaign=spring&";
 
         var manager = new GameObject("Referrer").AddComponent<ReferrerManager>();
         RunUntil(() => PlayerPrefs.HasKey("DataReg"));
