@@ -77,6 +77,9 @@ public class CharacterAnimationManager : MonoBehaviour
 	private int lastShitAnimation = 0;
 	private int lastPeeAnimation = 0;
 
+	// animationState as the previous Update left it.
+	private string lastCheckedAnimationState = "IdleAnimations";
+
 	// Use this for initialization
 	void Start () 
 	{
@@ -212,9 +215,10 @@ public class CharacterAnimationManager : MonoBehaviour
 		// returned to "IdleAnimations" on its own. Without the reset, the field would keep the old
 		// name and the matching Is* check would block the next Make* call for that state. Loop
 		// states such as "Shaking" or "SmileStart" are not listed, so they are left only through
-		// another Make* call.
-		if( animationState.Equals("Laugh") || animationState.Equals("ThankYou") || animationState.Equals("Smile") || animationState.Equals("Wow2") ||  animationState.Equals("Wow") 
-			|| animationState.Equals("Angry") || animationState.Equals("EndTeethBrush") || animationState.Equals("Idle2") || animationState.Equals("LeanBackwards") )
+		// another Make* call. A state requested since the previous Update is left for a frame: the
+		// animator starts its cross-fade only after this frame's scripts have run.
+		if( animationState.Equals(lastCheckedAnimationState) && ( animationState.Equals("Laugh") || animationState.Equals("ThankYou") || animationState.Equals("Smile") || animationState.Equals("Wow2") ||  animationState.Equals("Wow") 
+			|| animationState.Equals("Angry") || animationState.Equals("EndTeethBrush") || animationState.Equals("Idle2") || animationState.Equals("LeanBackwards") ) )
 		{
 			// Skipping frames with an active transition keeps the field from being reset during
 			// the cross-fade that the Make* call has just started.
@@ -226,6 +230,7 @@ public class CharacterAnimationManager : MonoBehaviour
 				}
 			} 
 		}
+		lastCheckedAnimationState = animationState;
 	}
 		
 //----------------------------------- IDLE

@@ -498,7 +498,7 @@ public class ReturnableSoap : Returnable2DObject, TouchableInterface
                         }
                     }
 
-                    if (CharacterAnimationManager.instance.IsAmazed() == false && beetweenAmazmentTimer >= beetweenAmazmentTime)
+                    if (CharacterAnimationManager.instance != null && CharacterAnimationManager.instance.IsAmazed() == false && beetweenAmazmentTimer >= beetweenAmazmentTime)
                     {
                         CharacterAnimationManager.instance.MakeAmazed(0.2f, true);
 

@@ -53,7 +53,7 @@ public class SinkSceneStates : MonoBehaviour
     {
         // Waits until nothing is being touched, so the exit does not appear mid-drag.
         // endStateChanged is set even without an ExitButton, so this block runs only once.
-        if (washedHandLeft && washedHandRight && washedTeeths && washedFace && scissors && comb && nose && noTissue && noWool && !endStateChanged && !InAirChecker.instance.isTouchingSomethingNow)
+        if (washedHandLeft && washedHandRight && washedTeeths && washedFace && scissors && comb && nose && noTissue && noWool && !endStateChanged && (InAirChecker.instance == null || !InAirChecker.instance.isTouchingSomethingNow))
         {
             if (ExitButton.instance != null)
             {

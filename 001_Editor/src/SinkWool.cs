@@ -475,7 +475,7 @@ public class SinkWool : MonoBehaviour, TouchableInterface
 			}
 			SetScaleUp();
 
-			if(AudioPlayer.instance!=null&&pickUpItemSound!=null)
+			if(AudioPlayer.instance!=null&&pickUpItemSound!=null&&needToPlayPickUpItemSound)
 			{
 				AudioPlayer.instance.PlayOneShot(pickUpItemSound,0f,1f);
 			}
@@ -485,14 +485,13 @@ public class SinkWool : MonoBehaviour, TouchableInterface
 			{
 				recycleBin.Open();
 			}
-			
+
+			lastPosition=gameObject.transform.position;
+			positionOnMouseDown=gameObject.transform.position;
+			timerToSmoothFollow=0;
+
+			PositionChange(inputPosition);
 		}
-
-		lastPosition=gameObject.transform.position;
-		positionOnMouseDown=gameObject.transform.position;
-		timerToSmoothFollow=0;
-
-		PositionChange(inputPosition);
 	}
 
 	void MouseDown2()

@@ -166,6 +166,17 @@ public class Tissue : MonoBehaviour, TouchableInterface
 
         tmpPosition = Camera.main.ScreenToWorldPoint(new Vector3(x, y, z));
 
+        // The animator object being destroyed is taken as the end of this tissue; it is dropped
+        // from the reorder list and the box's list first so neither keeps a dead reference. The
+        // rest of the frame reads the animator, so it is skipped.
+        if (!animatorObj)
+        {
+            SortDragableObjects.instance.RemoveFromReorderList(gameObject);
+            tissueBox.woolObjects.Remove(gameObject);
+            Destroy(gameObject);
+            return;
+        }
+
         CleanNose();
 
         UsingTissueNow();
@@ -178,14 +189,6 @@ public class Tissue : MonoBehaviour, TouchableInterface
 
         PlayAfterUseSound();
 
-        // The animator object being destroyed is taken as the end of this tissue; it is dropped
-        // from the reorder list and the box's list first so neither keeps a dead reference.
-        if (!animatorObj)
-        {
-            SortDragableObjects.instance.RemoveFromReorderList(gameObject);
-            tissueBox.woolObjects.Remove(gameObject);
-            Destroy(gameObject);
-        }
         if (needToMoveToDestroyer)
         {
             Vector3 pos = gameObject.transform.position;
@@ -513,6 +516,11 @@ public class Tissue : MonoBehaviour, TouchableInterface
             {
                 AudioPlayer.instance.PlayOneShot(pickUpSound, 0f, 1f);
             }
+
+            positionOnMouseDown = gameObject.transform.position;
+            timerToSmoothFollow = 0;
+
+            PositionChange(inputPosition);
         }
 
         // Runs even when control is disabled: any touch on a tissue shuts the sink tap.
@@ -520,11 +528,6 @@ public class Tissue : MonoBehaviour, TouchableInterface
         {
             SinkTap.instance.Close();
         }
-
-        positionOnMouseDown = gameObject.transform.position;
-        timerToSmoothFollow = 0;
-
-        PositionChange(inputPosition);
     }
 
     public void SetPositionChangeSmooth(Vector3 tmpPosition)

@@ -281,6 +281,15 @@ public class SinkTests : SceneTest
 		StandIn.Run(1f);
 		Assert.False(mousse.activeSelf);
 		Assert.Equal(new Vector3(-4, -3, 0), soap.transform.position);
+
+		// Without the animation manager the soap still foams the washed hand.
+		Object.Destroy(character.GetComponent<CharacterAnimationManager>());
+		var foams = rightCollider.GetComponent<FoamsOnBodyGenerator>().foamList;
+		int foamed = foams.Count;
+		Finger(soap.transform.position, true, 5);
+		for (int i = 0; i < 10; i++)
+			Finger(rightCollider.transform.position + new Vector3(i % 2 == 0 ? -0.9f : 0.9f, 0, 0));
+		Assert.True(foams.Count > foamed);
 	}
 
 	[Fact]
@@ -385,7 +394,18 @@ public class SinkTests : SceneTest
 			Assert.Equal(0f, spot.GetComponent<SpriteRenderer>().color.a);
 			Assert.Contains("ShutEyesAndMouth", character.history);
 			Assert.True(held.GetComponent<SinkWool>().dirtOnWoolSpirteRenderer.color.a >= 1f);
-			DropIntoBin(binCollider);
+			if (spot == spots[0])
+			{
+				// A tap on the wool falling into the open bin leaves it on its way.
+				Finger(binCollider.transform.position, false, 20);
+				StandIn.Release(0);
+				StandIn.Step(2);
+				float x = held.transform.position.x;
+				StandIn.Tap(held.transform.position + new Vector3(0.3f, 0, 0));
+				Assert.Equal(x, held.transform.position.x);
+				StandIn.Run(1.5f);
+			}
+			else DropIntoBin(binCollider);
 			Assert.True(held == null);
 		}
 
@@ -458,5 +478,13 @@ public class SinkTests : SceneTest
 		StandIn.Run(1.2f);
 		Assert.True(exit.readyForExit);
 		Assert.True(exit.gameObject.activeSelf);
+
+		// A room without the touch checker offers its exit all the same.
+		Object.Destroy(InAirChecker.instance.gameObject);
+		StandIn.Step();
+		exit = Add<ExitButton>(new GameObject("ExitButton2"), e => { });
+		Add<SinkSceneStates>(new GameObject("SinkSceneStates2"), s => s.washedHandLeft = s.washedHandRight = s.washedTeeths = s.washedFace = s.scissors = s.comb = s.nose = s.noTissue = s.noWool = true);
+		StandIn.Run(1.2f);
+		Assert.True(exit.readyForExit);
 	}
 }
