@@ -190,19 +190,18 @@ public class BodyClothes : MonoBehaviour
     }
 
     /// <summary>
-    /// Flags are set even without CharacterCreator; the texture, reference and parenting are then
-    /// skipped. Clearing topNBottom stops a later RemoveBottom from treating this top as covering
+    /// Flags and the reference are set even without CharacterCreator; the texture and parenting are
+    /// then skipped. Clearing topNBottom stops a later RemoveBottom from treating this top as covering
     /// the bottom.
     /// </summary>
     public void PutTop(Texture textureOnBody, GameObject dressObj)
     {
         top = true;
         topNBottom = false;
+        topObj = dressObj;
         if (CharacterCreator.instance != null)
         {
             CharacterCreator.instance.top.GetComponent<Renderer>().material.mainTexture = textureOnBody;
-
-            topObj = dressObj;
 
             // Parenting to the slot anchor makes the garment follow the body; its position snaps
             // onto the anchor.
@@ -306,11 +305,10 @@ public class BodyClothes : MonoBehaviour
         top = true;
         topNBottom = true;
         bottom = true;
+        topObj = dressObj;
         if (CharacterCreator.instance != null)
         {
             CharacterCreator.instance.top.GetComponent<Renderer>().material.mainTexture = textureOnBody;
-
-            topObj = dressObj;
 
             dressObj.transform.parent = topClotheParentPlace.transform;
             dressObj.transform.position = topClotheParentPlace.transform.position;
@@ -379,11 +377,10 @@ public class BodyClothes : MonoBehaviour
     public void PutBottom(Texture textureOnBody, GameObject dressObj)
     {
         bottom = true;
+        bottomObj = dressObj;
         if (CharacterCreator.instance != null)
         {
             CharacterCreator.instance.bottom.GetComponent<Renderer>().material.mainTexture = textureOnBody;
-
-            bottomObj = dressObj;
 
             dressObj.transform.parent = bottomClotheParentPlace.transform;
             dressObj.transform.position = bottomClotheParentPlace.transform.position;
@@ -428,11 +425,10 @@ public class BodyClothes : MonoBehaviour
     public void PutSocks(Texture textureOnBody, GameObject dressObj)
     {
         socks = true;
+        socksObj = dressObj;
         if (CharacterCreator.instance != null)
         {
             CharacterCreator.instance.socks.GetComponent<Renderer>().material.mainTexture = textureOnBody;
-
-            socksObj = dressObj;
 
             dressObj.transform.parent = socksClotheParentPlace.transform;
             dressObj.transform.position = socksClotheParentPlace.transform.position;
@@ -474,11 +470,10 @@ public class BodyClothes : MonoBehaviour
     public void PutBoots(Texture textureOnBody, GameObject dressObj)
     {
         boots = true;
+        bootsObj = dressObj;
         if (CharacterCreator.instance != null)
         {
             CharacterCreator.instance.boots.GetComponent<Renderer>().material.mainTexture = textureOnBody;
-
-            bootsObj = dressObj;
 
             dressObj.transform.parent = bootsClotheParentPlace.transform;
             dressObj.transform.position = bootsClotheParentPlace.transform.position;

@@ -20,9 +20,9 @@ public class ClothesOnBody : MonoBehaviour
 
     void PutClotheOnBody()
     {
-        // CharacterCreator.instance is read for the index before any null check. whichToCreate is
-        // 1-based, e.g. 1 picks element 0.
-        if (textureOnBody[CharacterCreator.instance.whichToCreate - 1] != null)
+        // Nothing is put on without a CharacterCreator. whichToCreate is 1-based, e.g. 1 picks
+        // element 0.
+        if (CharacterCreator.instance != null && textureOnBody[CharacterCreator.instance.whichToCreate - 1] != null)
         {
             // Top takes precedence over bottom. Socks and boots are checked only when neither top
             // nor bottom is set.

@@ -243,7 +243,7 @@ public class CombDress : Returnable2DObject, TouchableInterface
 
 		// The first release on tidy hair arms needThankYou, and Update then thanks once. Every
 		// other release only returns a smiling face to idle after 0.3 s.
-		if (CharacterCreator.instance.characterHairMorpher.currHairState == CharacterHairMorpher.HairState.Tidy && !needThankYou)
+		if (CharacterCreator.instance != null && CharacterCreator.instance.characterHairMorpher.currHairState == CharacterHairMorpher.HairState.Tidy && !needThankYou)
 		{
 			needThankYou = true;
 		}

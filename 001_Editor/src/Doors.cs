@@ -108,6 +108,7 @@ public class Doors : MonoBehaviour, TouchableInterface
 		StartCoroutine(SetOpenedAfter(0.2f));
 		isOpened = true;
 		needToOpen = true;
+		needToClose = false;
 		closedDoorsCollider.enabled = false;
 		openedDoorsCollider.enabled = true;
 
@@ -159,9 +160,13 @@ public class Doors : MonoBehaviour, TouchableInterface
 		if (DressStates.instance != null)
 		{
 			// Does nothing until both are dry, or when the doors already sit at closedPosition.
+			// A close already under way is not started again.
 			if (gameObject.transform.position != closedPosition && DressStates.instance.dryBody && DressStates.instance.dryHairs)
 			{
-				Close();
+				if (!needToClose)
+				{
+					Close();
+				}
 				needToDriveIn = false;
 				needToDriveOut = true;
 			}

@@ -183,7 +183,7 @@ public class DressClothes : MonoBehaviour, TouchableInterface
                 // Not dropped on the body: reserve a hook and fly back.
                 SetComeBackToCupboard();
 
-                if (DressCupboard.instance != null)
+                if (DressCupboard.instance != null && placeToComeBack != null)
                 {
                     // If the hook lies above or below the cupboard renderer's bounds, the garment
                     // first passes through the cupboard's centre.
@@ -482,14 +482,14 @@ public class DressClothes : MonoBehaviour, TouchableInterface
         tmpPosition.y += yOffset;
         tmpPosition.z = zOffset;
 
-        SetPositionChangeSmooth(tmpPosition);
-
         minXYZ = Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0));
         maxXYZ = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0));
         if (tmpPosition.x < minXYZ.x) tmpPosition.x = minXYZ.x;
         else if (tmpPosition.x > maxXYZ.x) tmpPosition.x = maxXYZ.x;
         if (tmpPosition.y < minXYZ.y) tmpPosition.y = minXYZ.y;
         else if (tmpPosition.y > maxXYZ.y) tmpPosition.y = maxXYZ.y;
+
+        SetPositionChangeSmooth(tmpPosition);
     }
 
     /// <summary>

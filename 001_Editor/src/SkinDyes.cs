@@ -249,6 +249,12 @@ public class SkinDyes : MonoBehaviour, TouchableInterface
     {
         yield return new WaitForSeconds(delayTime);
 
+        // Hidden again while waiting: the next appearance starts its own run.
+        if (needToDisapear || disapeared)
+        {
+            yield break;
+        }
+
         if (!touchObj.activeInHierarchy)
         {
             touchObj.SetActive(true);

@@ -303,6 +303,14 @@ public class DressRoomTests : SceneTest
         Assert.True(doors.transform.position == new Vector3(7, 0, 0));
         Assert.True(doors.cupboardObj.transform.position == new Vector3(4, 0, 0));
 
+        // Tapped shut, then tapped again while still closing: the doors open and stay open.
+        StandIn.Tap(new Vector3(7, 0, 0));
+        Assert.False(doors.isOpened);
+        StandIn.Run(0.5f);
+        StandIn.Tap(new Vector3(8, 0, 0));
+        StandIn.Run(2f);
+        Assert.True(doors.isOpened && doors.transform.position == new Vector3(7, 0, 0));
+
         // A swipe up moves the rail with the finger; lifted while still moving, the rail glides on.
         float hookY = hooks[0].transform.position.y;
         Stroke(new Vector3(5, -2, 0), new Vector3(5, -0.5f, 0));
@@ -348,6 +356,25 @@ public class DressRoomTests : SceneTest
         Assert.False(states.dressTop || states.dressBottom);
         Assert.Null(creator.top.GetComponent<Renderer>().material.mainTexture);
         Assert.DoesNotContain("Wow", animator.history);
+    }
+
+    [Fact]
+    public void GarmentDroppedOffTheCharacter_WithEveryHookOfItsTypeTaken_StaysWhereItIsLetGo()
+    {
+        // The shirt hangs on the type-2 hook; the one hook of its own type holds the dress.
+        var cupboard = Wardrobe(out _, 1, 2);
+        Garment(cupboard, 0, "dress", true, true);
+        var shirt = Garment(cupboard, 1, "shirt", true, false);
+        shirt.clotheType = 1;
+        Body();
+        StandIn.Step();
+        StandIn.Tap(new Vector3(1.7f, 0, 0));
+        StandIn.Run(1.5f);
+
+        PullOut(shirt, new Vector3(-5, 3, 0));
+        StandIn.Run(1f);
+        Assert.True(Vector2.Distance(new Vector2(-5, 3), shirt.transform.position) < 0.01f);
+        Assert.False(shirt.onBodyNow || states.dressTop);
     }
 
     [Fact]
