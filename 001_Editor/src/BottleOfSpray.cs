@@ -118,7 +118,7 @@ public class BottleOfSpray : Gravity2DObject, TouchableInterface {
 	}
 		// Goes back from smelling only when no bottle in the group is being dragged, so letting go
 		// of one bottle does not stop the reaction while another one is spraying.
-		if (CharacterAnimationManager.instance.IsSmelling () && !IsInUseAnyBottles ()) {
+		if (CharacterAnimationManager.instance != null && CharacterAnimationManager.instance.IsSmelling () && !IsInUseAnyBottles ()) {
 			if (tmpSmile) {
 				CharacterAnimationManager.instance.MakeSmile (0.2f, true);
 			} 
@@ -282,7 +282,7 @@ public class BottleOfSpray : Gravity2DObject, TouchableInterface {
 		}
 
 		if (CharacterAnimationManager.instance != null) {
-			if (CharacterAnimationManager.instance.IsSmelling ()) { 
+			if (CharacterAnimationManager.instance.IsSmelling () && !IsInUseAnyBottles ()) { 
 				CharacterAnimationManager.instance.MakeIdle (0.2f, true);
 			}
 		}

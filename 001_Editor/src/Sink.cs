@@ -202,8 +202,8 @@ public class Sink : MonoBehaviour, TouchableInterface {
 
 		//play particle animation
 		if (needToDrop) {
-			// Reads CurrentToiletState.instance without the null check used above.
-			if ((CurrentToiletState.instance.state == CurrentToiletState.stateEnum.Paper) && (CurrentToiletState.instance.paper == true) &&
+			// Without a toilet state there is nothing to remind of, so no drops are shown.
+			if ((CurrentToiletState.instance != null) && (CurrentToiletState.instance.state == CurrentToiletState.stateEnum.Paper) && (CurrentToiletState.instance.paper == true) &&
 			   (CurrentToiletState.instance.toiletFlush == true) && (CurrentToiletState.instance.spray == true)) {
 				if (CurrentToiletState.instance.leftHandIsWahsed == false ||
 				    CurrentToiletState.instance.rightHandIsWashed == false ||

@@ -126,14 +126,15 @@ public class Stomach : MonoBehaviour, TouchableInterface
 		}
 		else if ( playReminderAnimation )
 		{
-			// Wraps the counter so it indexes the scene's push clips; stomachPushSounds on this
-			// object is wrapped again with its own length.
-			if(pressCounter >= SceneSounds.instance.stomachPushSounds.Length)
+			// Wraps a copy of the counter to index the scene's push clips, so the counter itself can
+			// reach pressCount; stomachPushSounds on this object is wrapped again with its own length.
+			int pushSound = pressCounter;
+			if(pushSound >= SceneSounds.instance.stomachPushSounds.Length)
 			{
-				pressCounter = pressCounter % SceneSounds.instance.stomachPushSounds.Length;
+				pushSound = pushSound % SceneSounds.instance.stomachPushSounds.Length;
 			}
 			
-			timeOfCurrentSound = SceneSounds.instance.stomachPushSounds[pressCounter].length;
+			timeOfCurrentSound = SceneSounds.instance.stomachPushSounds[pushSound].length;
 			
 			soundTimer = 0;
 			if (AudioPlayer.instance != null && stomachPushSounds.Length > 0)
@@ -268,8 +269,7 @@ public class Stomach : MonoBehaviour, TouchableInterface
 	
 	private void ChangeState()
 	{
-		// Moves to Paper once, when the last push sound has ended; pressCounter must reach exactly
-		// pressCount, since it is wrapped when it goes past the clip count.
+		// Moves to Paper once, when the last push sound has ended after pressCount presses.
 		if(pressCounter == pressCount && soundTimer >= timeOfCurrentSound && !stateChanged)
 		{
 			CurrentToiletState.instance.state = CurrentToiletState.stateEnum.Paper;

@@ -147,7 +147,7 @@ public class ToiletTowel : Returnable2DObject, TouchableInterface
 		}
         
         // Ends the smile once the towel is away from every hand.
-        if (haveToSetIdle && CharacterAnimationManager.instance.IsSmilingLoop())
+        if (haveToSetIdle && CharacterAnimationManager.instance != null && CharacterAnimationManager.instance.IsSmilingLoop())
         {
             CharacterAnimationManager.instance.MakeIdle(0.2f, true);
         }
@@ -189,6 +189,7 @@ public class ToiletTowel : Returnable2DObject, TouchableInterface
 	{
 		base.MouseUp(inputPosition);
 		
+		StartCoroutine(ChangeSpriteAfter(onGroundSprite, 0f));
 		onGroundCollider.SetActive(true);
 		inAirCollider.SetActive(false);
 

@@ -140,7 +140,7 @@ public class ToiletTests : SceneTest
         stomach.stomachGrowling = new AudioClip("growl", 1f);
         stomach.pooDropBig = new AudioClip("poo", 0.3f);
         stomach.stomachPushSounds = SceneSounds.instance.stomachPushSounds;
-        stomach.pressCount = 2;
+        stomach.pressCount = 3;                              // one more press than the scene has push clips
         stomach.timeToShit = 0.3f;
         stomach.maxScale = new Vector3(1.2f, 1.2f, 1);
         stomach.timeToScale = 0.5f;
@@ -152,15 +152,15 @@ public class ToiletTests : SceneTest
         Assert.True(IsIn("Smile"));
         Assert.Equal(CurrentToiletState.stateEnum.Stomach, state.state);
 
-        for (int push = 0; push < 2; push++)
+        for (int push = 0; push < 3; push++)
         {
             StandIn.Tap(belly.transform.position);
             Assert.True(IsIn("Shit"));
             StandIn.Run(0.8f);                               // the push ends, the poo drops
-            Assert.True(Played("push" + push));
+            Assert.True(Played("push" + push % 2));
         }
         Assert.True(Played("poo"));
-        Assert.Equal(2, stomach.pressCounter);
+        Assert.Equal(3, stomach.pressCounter);
         Assert.Equal(CurrentToiletState.stateEnum.Paper, state.state);
     }
 
@@ -200,6 +200,8 @@ public class ToiletTests : SceneTest
         Assert.True(button.transform.localScale.x > 1.05f);  // pulsing
         StandIn.Run(1f);
         Assert.True(Played("drop"));                         // the tap drips as a reminder
+        Object.Destroy(state.gameObject); StandIn.Step(2);   // no toilet state: nothing to remind of
+        Assert.False(sink.particleSys.enableEmission);
 
         StandIn.Tap(button.transform.position);
         Assert.True(curtains.closing);
@@ -218,6 +220,7 @@ public class ToiletTests : SceneTest
         bottleObj.AddComponent<SpriteRenderer>();
         var bottle = bottleObj.AddComponent<BottleOfSpray>();
         bottle.mainSpray = true;
+        bottle.inAirLayerNumber = bottle.onGroundLayerNumber = bottleObj.layer;
         bottle.mainSprayBottle = bottle;
         bottle.otherBottles = new BottleOfSpray[0];
         bottle.toSprayTime = 1f;
@@ -261,6 +264,12 @@ public class ToiletTests : SceneTest
         Assert.False(AudioPlayer.instance.sfxPlayer.isPlaying);
         StandIn.Run(0.6f);                                       // the sprays fade out and are gone
         Assert.Empty(bottleObj.GetComponentsInChildren<ParticleSystem>());
+
+        Object.Destroy(character.GetComponent<CharacterAnimationManager>());   // a character without its animations
+        StandIn.Press(0, StandIn.ScreenOf(bottleObj.transform.position)); StandIn.Step();
+        StandIn.Move(0, StandIn.ScreenOf(new Vector3(1, 2, 0))); StandIn.Step(3);
+        Assert.Equal(1f, bottleObj.transform.position.x, 2);    // the bottle still sprays where the finger takes it
+        Assert.True(AudioPlayer.instance.sfxPlayer.isPlaying);
     }
 
     [Fact]
@@ -369,8 +378,9 @@ public class ToiletTests : SceneTest
         soap.AddComponent<SoapCommon>();
 
         var towelObj = Touchable("Towel", new Vector3(-4, -3, 0));
-        towelObj.AddComponent<SpriteRenderer>();
+        var towelSprite = towelObj.AddComponent<SpriteRenderer>();
         var towel = towelObj.AddComponent<ToiletTowel>();
+        towel.onGroundSprite = towelSprite.sprite = new Sprite();
         towel.inAirSprite = new Sprite();
         towel.onGroundCollider = Child("OnGroundCollider", towelObj, Vector3.zero);
         towel.inAirCollider = Child("InAirCollider", towelObj, Vector3.zero);
@@ -388,6 +398,7 @@ public class ToiletTests : SceneTest
 
         StandIn.Press(0, StandIn.ScreenOf(towelObj.transform.position)); StandIn.Step();
         Assert.False(tap.opened);                            // taking the towel shuts the tap
+        Assert.Same(towel.inAirSprite, towelSprite.sprite);
         Assert.False(tap.waterStreamObj.activeSelf);
         Assert.Null(AudioPlayer.instance.sfxLoopingPlayer2.clip);
         for (int i = 0; i < 18; i++)
@@ -404,5 +415,10 @@ public class ToiletTests : SceneTest
         StandIn.Release(0); StandIn.Run(0.5f);
         Assert.True(IsIn("IdleAnimations"));
         Assert.Null(AudioPlayer.instance.sfxLoopingPlayer.clip);
+        Assert.Same(towel.onGroundSprite, towelSprite.sprite);   // laid down again
+
+        Object.Destroy(character.GetComponent<CharacterAnimationManager>());   // a character without its animations
+        StandIn.Drag(towelObj.transform.position, new Vector3(-5, -4, 0));     // away from the hands
+        Assert.Same(towel.onGroundSprite, towelSprite.sprite);
     }
 }
