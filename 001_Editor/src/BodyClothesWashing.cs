@@ -72,7 +72,12 @@ public class BodyClothesWashing : MonoBehaviour
                 }
             }
         }
-        // The timer is not reset here. It restarts only where childInChalat is set back to false.
+        else
+        {
+            // The timer counts only while she is without the robe, so once it is taken off the
+            // full timeToFreeze runs again before shaking.
+            this.timerToFreeze = 0;
+        }
         if (this.isFreezingNow && WashingSceneStates.instance.childInChalat)
         {
             this.isFreezingNow = false;
@@ -219,10 +224,10 @@ public class BodyClothesWashing : MonoBehaviour
             if (bottom)
             {
                 this.bottom = false;
-                if (isForChalats && this.topObj.GetComponent<Chalats>())
+                if (isForChalats && this.bottomObj.GetComponent<Chalats>())
                 {
-                    this.topObj.GetComponent<Chalats>().SetTeleportToHanging();
-                    topObj = null;
+                    this.bottomObj.GetComponent<Chalats>().SetTeleportToHanging();
+                    bottomObj = null;
                 }
                 if (CharacterCreator.instance != null) 
                 {

@@ -283,9 +283,13 @@ public class Chalats : MonoBehaviour, TouchableInterface
         {
 			onMouseDownPressed = true;
 			smoothMoveSpeed = scaleSpeed;
-			// Drag positions are chased with an accelerating MoveTowards until it catches up.
-			// After that they are set directly.
-			needToFollowSmoothly = true;
+			// With lerping on, drag positions are chased with an accelerating MoveTowards until it
+			// catches up. After that, or with lerping off, they are set directly.
+			needToFollowSmoothly = isLerpingOnPositionChange;
+			// A press stops any return still under way, and the reaction to a drop on the body.
+			needToComeBackToHanging = false;
+			needToComeBackToBody = false;
+			StopCoroutine("MakeThankOrSmileAfter");
 			
 			if(onBody)
 			{
@@ -422,6 +426,8 @@ public class Chalats : MonoBehaviour, TouchableInterface
 			}
 			else{//if not hit on hanging, go to body
 				SetComeBackToBody();
+				// Worn again: the press cleared the flag, and no reaction restores it on this path.
+				WashingSceneStates.instance.childInChalat = true;
 			}
 		}
 		else if(onHanging)
@@ -569,6 +575,7 @@ public class Chalats : MonoBehaviour, TouchableInterface
 		if(isScalingOnPressNRelease)
 		{
 			needToScaleUp = true;
+			needToScaleDown = false;
 		}
 	}
 	public void SetScaleDown()

@@ -417,7 +417,7 @@ public class WashingClothe : MonoBehaviour, TouchableInterface{
 			}
 
 			smoothMoveSpeed = scaleSpeed;
-			needToFollowSmoothly = true;
+			needToFollowSmoothly = isLerpingOnPositionChange;
 
 			if(isDirty){
 				RemoveClotheOffBody();

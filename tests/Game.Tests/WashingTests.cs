@@ -212,6 +212,7 @@ public class WashingTests : SceneTest
         Assert.False(states.clothesInMashine);
         Assert.Contains("Wow", character.animator.history);
 
+        trousers.isLerpingOnPositionChange = false; // a garment that follows the finger without smoothing
         Carry(trousers.transform.position, new Vector3(2.4f, -0.3f, 0));
         StandIn.Run(1f);
         Assert.False(body.bottom);
@@ -362,6 +363,46 @@ public class WashingTests : SceneTest
         StandIn.Run(4f);
         Assert.NotEqual("Shaking", character.animationState);
         Assert.False(body.isFreezingNow);
+
+        // lifted off her and let go anywhere but on the hanger, it goes back on her and she is dressed again
+        Carry(robe.touchObj.transform.position, new Vector3(-1, 1, 0));
+        StandIn.Run(1f);
+        Assert.Same(robeTexture, TopOnBody);
+        Assert.True(states.childInChalat);
+        StandIn.Run(4f);
+        Assert.NotEqual("Shaking", character.animationState);
+
+        // a robe that follows the finger without smoothing is carried back onto the hanger
+        robe.isLerpingOnPositionChange = false;
+        Carry(robe.touchObj.transform.position, hanger.transform.position);
+        StandIn.Run(1f);
+        Near(hanger.transform.position, robe.transform.position);
+        Assert.False(body.topNBottom);
+        Assert.False(states.childInChalat);
+        Assert.NotEqual("Shaking", character.animationState); // the cold comes back only after a while
+        StandIn.Run(1f);
+        Assert.Equal("Shaking", character.animationState);
+    }
+
+    [Fact]
+    public void Bathrobe_PutOnOverRobeTrousers_SendsTheTrousersBackToTheirHanger()
+    {
+        var trousersHanger = Object.Instantiate(hanger.gameObject);
+        trousersHanger.GetComponent<ChalatHanging>().endPosition = new Vector3(5, -1.5f, 0);
+        var robeTrousers = trousersHanger.GetComponentInChildren<Chalats>();
+        robeTrousers.top = false;
+        states.allClothesInBin = true;
+        StandIn.Run(3.2f);
+
+        Carry(robeTrousers.touchObj.transform.position, creator.characterCenter.transform.position);
+        StandIn.Run(1f);
+        Assert.Same(body.bottomClotheParentPlace.transform, robeTrousers.transform.parent);
+        Carry(robe.touchObj.transform.position, creator.characterCenter.transform.position);
+        StandIn.Run(1f);
+        Assert.True(body.topNBottom);
+        Assert.Same(trousersHanger.transform, robeTrousers.transform.parent);
+        Near(trousersHanger.transform.position, robeTrousers.transform.position);
+        Assert.Equal("robe", robeTrousers.GetComponent<SpriteRenderer>().sprite.name);
     }
 
     [Fact]
