@@ -40,8 +40,11 @@ public class ClotheTextureChanger : MonoBehaviour {
                 break;
         }
 
-        // Each renderer needs at least two material slots, and materialList needs at least two
-        // materials.
+        // Without a sharer or with another clotheType the garment keeps its own materials.
+        if (materialList.Count == 0) {
+            return;
+        }
+        // Each renderer needs at least two material slots.
         for (int i = 0; i < toChangeMaterials.Length; i++) {
             Material[] materials = toChangeMaterials[i].GetComponent<Renderer>().materials;
             materials[0] = materialList[0];

@@ -17,7 +17,7 @@ public class OffSceenCamera : MonoBehaviour {
 	Camera offScreenCamera;
 	// Use this for initialization
 	void Start () {
-		mirrorMaterial = offScreenMirrorObj.GetComponent<Renderer>().sharedMaterial;
+		mirrorMaterial = offScreenMirrorObj.GetComponent<Renderer>().material;
 		offScreenCamera = this.GetComponent<Camera> ();
 		offScreenMirrorObj.GetComponent<Renderer> ().material.SetTexture ("_MainTex", firstTexture);
 		offScreenMirrorObj.GetComponent<Renderer> ().enabled = false;

@@ -357,6 +357,7 @@ public class IroningTests : SceneTest
     [Fact]
     public void RoundEnd_AllFiveInTheDrawers_SetsAllClothesIroned_ShowsTheExit_AndANewRoundComes()
     {
+        sharer.shirtBacks = Materials("shirt back ", 1); sharer.dressBacks = Materials("dress back ", 1); // one pair each, like the jeans
         StandIn.Run(8f);
         var round = states.allClothesDressMovers.ToArray();
         for (int i = 0; i < 5; i++)
