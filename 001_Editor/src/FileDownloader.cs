@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections;
 using System.IO;
 using System.Net;
 
@@ -20,7 +21,7 @@ public class FileDownloader : MonoBehaviour
 		private string xmlURLMoreAppsWP8 = "http://www.studio.example/moreapps/house_wp8.xml";
 		private string xmlURLForGrownUps = "http://studio.example/moreapps/house_forparents.xml";
 		
-		void Start ()
+		IEnumerator Start ()
 		{
 				// Each assignment overwrites the last, so xmlURL always ends as the WP8 URL; the
 				// store actually used is chosen by the "amazon" pref below.
@@ -43,13 +44,16 @@ public class FileDownloader : MonoBehaviour
 						Directory.CreateDirectory (Application.persistentDataPath + "/new/");
 		
 				string xmlData;		
+				WWW probe;
 				// A stored "amazon" value of 1 selects the Amazon catalogue; any other value,
 				// including the default 0, selects Google.
 				if (PlayerPrefs.GetInt ("amazon", 0) == 1) {
-						xmlData = GetHtmlFromUri (xmlURLMoreAppsAmazon);
+						probe = new WWW (xmlURLMoreAppsAmazon);
 				} else {
-						xmlData = GetHtmlFromUri (xmlURLMoreAppsGoogle);
+						probe = new WWW (xmlURLMoreAppsGoogle);
 				}
+				yield return probe;
+				xmlData = string.IsNullOrEmpty (probe.error) ? probe.text : string.Empty;
 		
 				// An empty result means the probe failed, so the cached copy is used; the same
 				// path is taken once the catalogue was already downloaded in this run.
@@ -74,7 +78,9 @@ public class FileDownloader : MonoBehaviour
 				if (!Directory.Exists (Application.persistentDataPath + "/newGrownUps/"))
 						Directory.CreateDirectory (Application.persistentDataPath + "/newGrownUps/");
 		
-				xmlData = GetHtmlFromUri (xmlURLForGrownUps);
+				probe = new WWW (xmlURLForGrownUps);
+				yield return probe;
+				xmlData = string.IsNullOrEmpty (probe.error) ? probe.text : string.Empty;
 		
 				if (!xmlData.Equals (string.Empty) && !NextLevelName.isDownloadedGrownUps) {
 						loadFromInternet.BeginForGronwUps (xmlURLForGrownUps);
@@ -91,8 +97,8 @@ public class FileDownloader : MonoBehaviour
 		public string GetHtmlFromUri (string resource)
 		{
 				string html = string.Empty;
-				// Runs synchronously on the main thread, so Start blocks until the request answers
-				// or fails.
+				// Runs synchronously, blocking its caller until the request answers or fails; Start
+				// probes with WWW instead, so the frame goes on while the server answers.
 				HttpWebRequest req = (HttpWebRequest)WebRequest.Create (resource);
 				try {
 						using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse()) {

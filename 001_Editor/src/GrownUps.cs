@@ -175,6 +175,7 @@ public class GrownUps : MonoBehaviour
         {
             m_GrownUpInfo = JsonUtility.FromJson<GrownUpData>(webRequest.text);
         }
+        webRequest.Dispose();
     }
 
     #endregion

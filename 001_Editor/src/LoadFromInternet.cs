@@ -118,11 +118,11 @@ public class LoadFromInternet : MonoBehaviour
 								timer += Time.deltaTime;
 								yield return null;
 						}
-						// Unlike the list loop, a timeout here does not stop this step, so the
-						// error check below still reads the unfinished request.
+						// A timeout counts as a failed download, so the unfinished request is
+						// not read.
 						int which = moreAppsButtonLink.LastIndexOf ('/');
 						string fileName = moreAppsButtonLink.Substring (which + 1);
-						if (!string.IsNullOrEmpty (tmpWWW.error)) {
+						if (error || !string.IsNullOrEmpty (tmpWWW.error)) {
 								error = true;
 								print ("ERROR DOWNLOADING MORE APPS LINK");
 						} else {
@@ -209,7 +209,7 @@ public class LoadFromInternet : MonoBehaviour
 		{
 				XMLParser parser = new XMLParser ();
 				parser.ParseLinks (Application.persistentDataPath + "/new/" + XMLfileName);
-				// Without a button link the page is left as is and the loading flag stays set.
+				// Without a button link the download counts as failed, and the last complete copy is shown.
 				if (!parser.moreAppsLink.Equals (string.Empty)) {
 						
 						List<string> imageList = parser.images;
@@ -221,6 +221,9 @@ public class LoadFromInternet : MonoBehaviour
 						StartCoroutine (DownloadItems (link, imageList, imageLinks, AfterImageDownload, true));
 				} else {
 						print ("NO MOREAPPS LINK");
+						DeleteDownloadedFiles ("new");
+						EndLoadingMoreApps ();
+						GetComponent<FileDownloader> ().GetComponent<LoadLocaly> ().Begin (xmlURL);
 				}
 		}
 		

@@ -32,10 +32,11 @@ public class MoreApps : MonoBehaviour {
 	public SpriteRenderer m_Sprite;
 	public MoreAppsInfo m_ButtonInfo;
 	protected int m_LastVersion;
+	protected int m_Downloading;
 
 	List<SaveInfo> m_SaveInfo = new List<SaveInfo>();
 
-	protected virtual string m_DataUrl{get{ return "http://www.appstudio.example/moreapps/ellemex_shop_google.json"; }}
+	protected virtual string m_DataUrl{get{ return "https://www.appstudio.example/moreapps/ellemex_shop_google.json"; }}
 
 	void OnEnable()
 	{
@@ -78,11 +79,14 @@ public class MoreApps : MonoBehaviour {
 		{
 			m_ButtonInfo = JsonUtility.FromJson<MoreAppsInfo>(www.text);
 		}
+		www.Dispose();
 	}
 	protected virtual IEnumerator DownloadAndSaveImage(string url, int version, Image sprite, string saveName, string subfolder = "")
 	{
 		WWW www = new WWW(url);
+		m_Downloading++;
 		yield return www;
+		m_Downloading--;
 		if(!string.IsNullOrEmpty(www.error))
 		{
 			sprite.enabled = true;
@@ -98,8 +102,10 @@ public class MoreApps : MonoBehaviour {
 				m_SaveInfo.Add(new SaveInfo(Application.persistentDataPath+"/"+m_ButtonInfo.CacheVersion+"/"+subfolder, www.bytes, saveName));
             }
             
-			Texture2D t = new Texture2D(www.texture.width, www.texture.height, www.texture.format, false);
+			Texture2D downloaded = www.texture;
+			Texture2D t = new Texture2D(downloaded.width, downloaded.height, downloaded.format, false);
 			www.LoadImageIntoTexture(t);
+			Destroy(downloaded);
 			t.EncodeToPNG();
 			t.filterMode = FilterMode.Bilinear;
 			t.Apply();
@@ -107,11 +113,14 @@ public class MoreApps : MonoBehaviour {
 			sprite.SetNativeSize();
 			sprite.enabled = true;
 		}
+		www.Dispose();
 	}
 	protected virtual IEnumerator DownloadAndSaveImage(string url, int version, SpriteRenderer sprite, string saveName, string subfolder = "")
 	{
 		WWW www = new WWW(url);
+		m_Downloading++;
 		yield return www;
+		m_Downloading--;
 		if(!string.IsNullOrEmpty(www.error))
 		{
 			sprite.enabled = true;
@@ -127,14 +136,17 @@ public class MoreApps : MonoBehaviour {
 				m_SaveInfo.Add(new SaveInfo(Application.persistentDataPath+"/"+m_ButtonInfo.CacheVersion+"/"+subfolder, www.bytes, saveName));
             }
             
-			Texture2D t = new Texture2D(www.texture.width, www.texture.height, www.texture.format, false);
+			Texture2D downloaded = www.texture;
+			Texture2D t = new Texture2D(downloaded.width, downloaded.height, downloaded.format, false);
 			www.LoadImageIntoTexture(t);
+			Destroy(downloaded);
 			t.EncodeToPNG();
 			t.filterMode = FilterMode.Bilinear;
 			t.Apply();
 			sprite.sprite = Sprite.Create(t, new Rect(0,0,t.width,t.height),new Vector2(0.5f,0.5f));
 			sprite.enabled = true;
 		}
+		www.Dispose();
 	}
 	protected virtual void LoadLocalImage(string fileName, Image sprite, string subfolder = "")
 	{

@@ -26,11 +26,11 @@ public class MoreAppsIOS : MoreApps {
 	protected override string m_DataUrl{get{
 			if(m_Amazon)
 			{
-				return "http://www.appstudio.example/moreapps/EllemexBath2Data/EllemexBath2_google.json";
+				return "https://www.appstudio.example/moreapps/EllemexBath2Data/EllemexBath2_google.json";
 			}
 			else
 			{
-				return "http://www.appstudio.example/moreapps/EllemexBath2Data/EllemexBath2_google.json";
+				return "https://www.appstudio.example/moreapps/EllemexBath2Data/EllemexBath2_google.json";
 			}
 		}}
 
@@ -54,19 +54,23 @@ public class MoreAppsIOS : MoreApps {
 			{
 				SetupButton(i, false, true);
 			}
+			while(m_Downloading > 0)
+			{
+				yield return null;
+			}
 			SaveChacheVersion(m_ButtonInfo.CacheVersion);
 		}
 		else
 		{
 			LoadLocalImage("moreApps.png", m_Sprite);
 			int i = 0;
-			while(FileExists(i+"Paid.png"))
+			while(i < m_ButtonInfo.PaidApps.Length && FileExists(i+"Paid.png"))
 			{
 				SetupButton(i, true, false);
 				i++;
 			}
 			i = 0;
-			while(FileExists(i+"Free.png"))
+			while(i < m_ButtonInfo.FreeApps.Length && FileExists(i+"Free.png"))
 			{
 				SetupButton(i, false, false);
 				i++;

@@ -162,6 +162,10 @@ public class XMLParser
         }
     }
 
+    /// <summary>
+    /// Returns the first direct child with the tag, or an empty element when none has it, so a
+    /// missing node reads as empty content.
+    /// </summary>
     private XMLElement FindNode(XMLElement parentXML, string tag)
     {
         XMLElement child = null;
@@ -171,10 +175,10 @@ public class XMLParser
             child = (XMLElement)enumChildren.Current;
             if (child.getName().Equals(tag))
             {
-                break;
+                return child;
             }
         }
-        return child;
+        return new XMLElement();
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 // Stand-in for Unity's WWW and WWWForm: real HTTP through HttpClient (and file:// reads), done in the
-// background; a coroutine yielding a WWW waits until it is done.
+// background; a coroutine yielding a WWW waits until it is done. Over https it trusts a valid certificate
+// or the server stand-in's own, as a device with the test server's root installed.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,7 +22,8 @@ namespace UnityEngine
     {
         // The proxy is the process's default one (HttpClient.DefaultProxy), read on every request, so
         // the host's setting holds whenever it is made.
-        static readonly HttpClient client = new HttpClient(new HttpClientHandler { Proxy = new DefaultProxy() }) { Timeout = TimeSpan.FromSeconds(20) };
+        static readonly HttpClient client = new HttpClient(new HttpClientHandler { Proxy = new DefaultProxy(),
+            ServerCertificateCustomValidationCallback = (message, cert, chain, errors) => errors == System.Net.Security.SslPolicyErrors.None || cert != null && cert.RawData.AsSpan().SequenceEqual(ServerStandIn.certificate?.RawData) }) { Timeout = TimeSpan.FromSeconds(20) };
         class DefaultProxy : System.Net.IWebProxy
         {
             public System.Net.ICredentials Credentials { get; set; }

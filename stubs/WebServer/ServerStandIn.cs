@@ -2,15 +2,20 @@
 // tracking, geo-IP): one small HTTP server on 127.0.0.1. It answers every URL, GET or POST, with the
 // file a test wrote for that URL (404 when there is none) and records every request with its posted
 // form. Start() makes it the process's default web proxy, so the game's unchanged URLs reach it and no
-// request leaves the machine.
+// request leaves the machine; an https URL comes as CONNECT, answered with TLS under the stand-in's own
+// certificate, which the WWW stand-in trusts. A URL marked Slow is answered late, once.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 public static class ServerStandIn
@@ -24,6 +29,9 @@ public static class ServerStandIn
 
     static TcpListener listener;
     static readonly List<Request> requests = new List<Request>();
+    static readonly HashSet<string> slow = new HashSet<string>();
+    /// <summary>The certificate the https answers are made under, self-signed at Start.</summary>
+    public static X509Certificate2 certificate { get; private set; }
     /// <summary>The folder of the files served, one folder per host.</summary>
     public static readonly string root = Path.Combine(Path.GetTempPath(), "server-standin-" + Environment.ProcessId);
 
@@ -33,6 +41,8 @@ public static class ServerStandIn
         if (listener != null) return;
         listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
+        using (var key = RSA.Create(2048))
+            certificate = new CertificateRequest("CN=ServerStandIn", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1).CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
         var proxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
         HttpClient.DefaultProxy = proxy;
         WebRequest.DefaultWebProxy = proxy;
@@ -51,7 +61,11 @@ public static class ServerStandIn
     {
         if (Directory.Exists(root)) Directory.Delete(root, true);
         lock (requests) requests.Clear();
+        lock (slow) slow.Clear();
     }
+
+    /// <summary>The next request for the URL is answered only after three seconds, as by a slow host.</summary>
+    public static void Slow(string url) { lock (slow) slow.Add(FileOf(url)); }
 
     public static void Put(string url, string text) => Put(url, Encoding.UTF8.GetBytes(text));
     public static void Put(string url, byte[] bytes)
@@ -73,7 +87,12 @@ public static class ServerStandIn
     static void Serve(TcpClient client)
     {
         using (client)
-        using (var stream = client.GetStream())
+            Serve(client.GetStream(), "http://");
+    }
+
+    static void Serve(Stream stream, string scheme)
+    {
+        using (stream)
         {
             // The head, up to the blank line; then the body by its Content-Length.
             var head = new List<byte>();
@@ -94,8 +113,8 @@ public static class ServerStandIn
                 read += n;
             }
 
-            // A proxy request names the whole URL; a direct one only the path.
-            string url = first[1].StartsWith("/") ? "http://" + headers.GetValueOrDefault("host") + first[1] : first[1];
+            // A proxy request names the whole URL; a direct one, or one inside a tunnel, only the path.
+            string url = first[1].StartsWith("/") ? scheme + headers.GetValueOrDefault("host") + first[1] : first[1];
             var request = new Request { method = first[0], url = url };
             foreach (var pair in Encoding.UTF8.GetString(body).Split('&', StringSplitOptions.RemoveEmptyEntries))
             {
@@ -104,8 +123,20 @@ public static class ServerStandIn
             }
             lock (requests) requests.Add(request);
 
-            string path = request.method == "CONNECT" ? null : FileOf(url);
-            bool found = path != null && File.Exists(path);
+            // CONNECT opens the tunnel of an https URL: TLS under the stand-in's certificate, then the request inside.
+            if (request.method == "CONNECT")
+            {
+                stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection Established\r\n\r\n"));
+                var tls = new SslStream(stream);
+                tls.AuthenticateAsServer(certificate);
+                Serve(tls, "https://");
+                return;
+            }
+            string path = FileOf(url);
+            bool late;
+            lock (slow) late = slow.Remove(path);
+            if (late) Thread.Sleep(3000);
+            bool found = File.Exists(path);
             var content = found ? File.ReadAllBytes(path) : Encoding.ASCII.GetBytes("Not Found");
             var answer = Encoding.ASCII.GetBytes((found ? "HTTP/1.1 200 OK" : "HTTP/1.1 404 Not Found") + "\r\nContent-Length: " + content.Length + "\r\nConnection: close\r\n\r\n");
             stream.Write(answer);

@@ -342,13 +342,33 @@ public class WebTests : SceneTest
         Assert.Equal("c.png", Banners(pages.placer)[3].name);
         Assert.Equal(200, Banners(pages.placer)[3].GetComponent<SpriteRenderer>().sprite.rect.width);
         Assert.Empty(MobileNativeMessage.shown);
+
+        // a slow catalogue host does not hold up the menu: its first frame goes on without the answer
+        Relaunch();
+        ServerStandIn.Slow(Catalogue);
+        BuildXmlPages();
+        var frame = System.Diagnostics.Stopwatch.StartNew();
+        StandIn.Step();
+        Assert.True(frame.Elapsed < TimeSpan.FromSeconds(2));
     }
 
     [Fact]
     public void MoreAppsXml_AnImageMissingOnTheServer_DropsTheNewDownload_AndKeepsTheSavedCopy()
     {
         PutCatalogue(new[] { "a" }, new[] { "c" });
+        // the first time, the more-apps banner is slower than the download's timeout: no button is offered
+        ServerStandIn.Slow(Images + "mini.png");
+        SceneDivider.whichScreen = "MoreApps";
         var pages = BuildXmlPages();
+        RunUntil(() => ServerStandIn.Requests.Any(r => r.url == Images + "mini.png"));
+        StandIn.Run(12f, 1f);
+        RunUntil(() => MobileNativeMessage.shown.Count == 1);
+        Assert.False(MoreAppsButton.needMoreAppsButton);
+        Assert.Null(pages.miniBanner.sprite);
+
+        SceneDivider.whichScreen = "MainMenu";
+        Relaunch();
+        pages = BuildXmlPages();
         RunUntil(() => NextLevelName.isDownloadedMoreApps);
 
         PutCatalogue(new[] { "a", "d" }, new[] { "c" }, "d");
@@ -362,6 +382,15 @@ public class WebTests : SceneTest
         Assert.Empty(Directory.GetFiles(data + "/new"));
         Assert.DoesNotContain("d.png", File.ReadAllText(data + "/old/house_google.xml"));
         Assert.False(NextLevelName.isDownloadedMoreApps);
+
+        // a catalogue without the more-apps banner: the saved copy is shown, and the loader goes away
+        ServerStandIn.Put(Catalogue, "<data><minibaner></minibaner></data>");
+        Relaunch();
+        SceneDivider.whichScreen = "MoreApps";
+        pages = BuildXmlPages();
+        RunUntil(() => Banners(pages.placer).Count == 3);
+        StandIn.Step();
+        Assert.Null(MNP.preloaderTitle);
     }
 
     [Fact]
@@ -369,7 +398,7 @@ public class WebTests : SceneTest
     {
         SceneDivider.whichScreen = "GrownUps";
         var pages = BuildXmlPages(amazon: true);
-        StandIn.Step(2);
+        RunUntil(() => MobileNativeMessage.shown.Count == 1);
         Assert.False(pages.parents.rateButton.gameObject.activeSelf);
         var message = MobileNativeMessage.shown.Single();
         Assert.Equal("No internet connection", message.title);
@@ -512,15 +541,24 @@ public class WebTests : SceneTest
     {
         const string pictures = "http://www.appstudio.example/moreapps/pictures/";
         var m = BuildMoreApps();
-        ServerStandIn.Put(Field(m, "m_DataUrl"), "{\"CacheVersion\":5,\"BougthUserMedium\":\"cpc\",\"ImageUrl\":\"" + pictures + "icon.png\","
+        string free1 = ",{\"ClickUrl\":\"market://details?id=com.example.free1\",\"ImageUrl\":\"" + pictures + "free1.png\"}";
+        string catalogue = "{\"CacheVersion\":5,\"BougthUserMedium\":\"cpc\",\"ImageUrl\":\"" + pictures + "icon.png\","
             + "\"MainBannerImageUrl\":\"" + pictures + "main.png\",\"MainBannerClickUrl\":\"market://details?id=com.example.main\",\"MainBannerClickUrl_Bought\":\"market://details?id=com.example.bought\","
             + "\"PaidApps\":[{\"ClickUrl\":\"market://details?id=com.example.paid\",\"ClickUrl_Bougth\":\"\",\"ImageUrl\":\"" + pictures + "paid.png\"}],"
-            + "\"FreeApps\":[{\"ClickUrl\":\"market://details?id=com.example.free0\",\"ImageUrl\":\"" + pictures + "free0.png\"},{\"ClickUrl\":\"market://details?id=com.example.free1\",\"ImageUrl\":\"" + pictures + "free1.png\"}]}");
+            + "\"FreeApps\":[{\"ClickUrl\":\"market://details?id=com.example.free0\",\"ImageUrl\":\"" + pictures + "free0.png\"}" + free1 + "]}";
+        ServerStandIn.Put(Field(m, "m_DataUrl"), catalogue);
         ServerStandIn.Put(pictures + "icon.png", Png(128, 128));
         ServerStandIn.Put(pictures + "main.png", Png(600, 300));
         foreach (var name in new[] { "paid", "free0", "free1" }) ServerStandIn.Put(pictures + name + ".png", Png(240, 200));
+        // the game is closed while a banner is still downloading: the next launch downloads them again
+        ServerStandIn.Slow(pictures + "main.png");
+        RunUntil(() => ServerStandIn.Requests.Any(r => r.url == pictures + "main.png"));
+        Relaunch();
+        Assert.False(PlayerPrefs.HasKey("Version"));
+        m = BuildMoreApps();
 
-        RunUntil(() => Banner(m, 196, -1090)?.sprite != null && Banner(m, -196, -780)?.sprite != null);
+        RunUntil(() => Banner(m, 196, -1090)?.sprite != null && Banner(m, -196, -780)?.sprite != null && m.m_Button.gameObject.activeSelf);
+        Assert.Contains(ServerStandIn.Requests, r => r.url == "https://www.appstudio.example/moreapps/EllemexBath2Data/EllemexBath2_google.json");
         Assert.Equal(new Vector2(600, 300), Banner(m, 0, -420).rectTransform.sizeDelta);
         Assert.NotNull(Banner(m, -196, -1090));
         Assert.True(m.m_Button.gameObject.activeSelf);
@@ -554,6 +592,13 @@ public class WebTests : SceneTest
         RunUntil(() => m.m_Button.gameObject.activeSelf);
         Assert.Equal(new Vector2(240, 200), Banner(m, 196, -1090).rectTransform.sizeDelta);
         Assert.DoesNotContain(ServerStandIn.Requests.Skip(asked), r => r.url.StartsWith(pictures));
+
+        // the catalogue drops an app under the same CacheVersion: its kept picture is not shown
+        ServerStandIn.Put(Field(m, "m_DataUrl"), catalogue.Replace(free1, ""));
+        Relaunch();
+        m = BuildMoreApps();
+        RunUntil(() => m.m_Button.gameObject.activeSelf);
+        Assert.Null(Banner(m, 196, -1090));
     }
 
     [Fact]
