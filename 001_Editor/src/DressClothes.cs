@@ -403,7 +403,7 @@ public class DressClothes : MonoBehaviour, TouchableInterface
     {
         smoothMoveSpeed = scaleSpeed;
 
-        needToFollowSmoothly = true;
+        needToFollowSmoothly = isLerpingOnPositionChange;
 
         if (SkinDyes.instance != null)
         {
@@ -574,6 +574,7 @@ public class DressClothes : MonoBehaviour, TouchableInterface
         if (isScalingOnPressNRelease)
         {
             needToScaleUp = true;
+            needToScaleDown = false;
         }
     }
 

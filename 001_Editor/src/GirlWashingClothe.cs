@@ -548,6 +548,7 @@ public class GirlWashingClothe : MonoBehaviour, TouchableInterface
         if (this.isScalingOnPressNRelease)
         {
             this.needToScaleUp = true;
+            this.needToScaleDown = false;
         }
     }
 

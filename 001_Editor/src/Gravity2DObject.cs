@@ -130,6 +130,7 @@ public class Gravity2DObject : MovableObject2D
 		if (isScalingOnPressNRelease)
 		{
 			needToScaleUp = true;
+			needToScaleDown = false;
 		}
 	}
 

@@ -216,6 +216,7 @@ public class SinkWool : MonoBehaviour, TouchableInterface
 		if (isScalingOnPressNRelease)
 		{
 			needToScaleUp = true;
+			needToScaleDown = false;
 		}
 	}
 
@@ -460,8 +461,9 @@ public class SinkWool : MonoBehaviour, TouchableInterface
 	{
 		if (isEnabledControl)
 		{
-			// Set before PositionChange so the first target eases in instead of snapping.
-			needToFollowSmoothly=true;
+			// Set before PositionChange so the first target eases in instead of snapping, unless
+			// lerping is off.
+			needToFollowSmoothly=isLerpingOnPositionChange;
 
 			if (firstTime)
 			{

@@ -290,6 +290,7 @@ public class Tissue : MonoBehaviour, TouchableInterface
         if (isScalingOnPressNRelease)
         {
             needToScaleUp = true;
+            needToScaleDown = false;
         }
     }
 
@@ -476,7 +477,7 @@ public class Tissue : MonoBehaviour, TouchableInterface
                 firstTime = false;
             }
 
-            needToFollowSmoothly = true;
+            needToFollowSmoothly = isLerpingOnPositionChange;
 
             transform.GetComponent<Rigidbody2D>().isKinematic = true;
 

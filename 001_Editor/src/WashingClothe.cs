@@ -621,6 +621,7 @@ public class WashingClothe : MonoBehaviour, TouchableInterface{
 	public void SetScaleUp(){
 		if(isScalingOnPressNRelease){
 			needToScaleUp = true;
+			needToScaleDown = false;
 		}
 	}
 
