@@ -46,10 +46,10 @@ public class FlurryAnalyticsSender : MonoBehaviour
 					// Dictionary.Add throws ArgumentException on a repeated key, and on a null key
 					// it throws before anything is logged or sent. For example, keys {"a","a"}
 					// aborts the call.
-					Dictionary<string, string> param01 = new Dictionary<string, string>();
+					Dictionary<string, string> parameters = new Dictionary<string, string>();
 					for(int i = 0; i < keys.Count; i++)
 					{
-						param01.Add(keys[i], values[i]);
+						parameters.Add(keys[i], values[i]);
 					}
 
 					string debugText = "Flurry Analytics Log Event: (" + eventId + ")[";
@@ -62,7 +62,7 @@ public class FlurryAnalyticsSender : MonoBehaviour
 
 					// The third argument is false, so this is logged as a plain event and not a
 					// timed one.
-					FlurryAnalytics.Instance().LogEvent(eventId, param01, false);
+					FlurryAnalytics.Instance().LogEvent(eventId, parameters, false);
 				}
 			}
 			else UnityEngine.Debug.LogWarning("LogEvent key parameter and value count not maching");
@@ -92,10 +92,10 @@ public class FlurryAnalyticsSender : MonoBehaviour
 					LogTimedEvent(eventId);
 				else
 				{
-					Dictionary<string, string> param01 = new Dictionary<string, string>();
+					Dictionary<string, string> parameters = new Dictionary<string, string>();
 					for(int i = 0; i < keys.Count; i++)
 					{
-						param01.Add(keys[i], values[i]);
+						parameters.Add(keys[i], values[i]);
 					}
 
 					string debugText = "Flurry Analytics Log Timed Event: (" + eventId + ")[";
@@ -106,7 +106,7 @@ public class FlurryAnalyticsSender : MonoBehaviour
 					debugText = debugText + "]";
 					UnityEngine.Debug.Log(debugText);
 
-					FlurryAnalytics.Instance().LogTimedEvent(eventId, param01);
+					FlurryAnalytics.Instance().LogTimedEvent(eventId, parameters);
 				}
 			}
 			else UnityEngine.Debug.LogWarning("LogEvent key parameter and value count not maching");
@@ -132,10 +132,10 @@ public class FlurryAnalyticsSender : MonoBehaviour
 					EndTimedEvent(eventId);
 				else
 				{
-					Dictionary<string, string> param01 = new Dictionary<string, string>();
+					Dictionary<string, string> parameters = new Dictionary<string, string>();
 					for(int i = 0; i < keys.Count; i++)
 					{
-						param01.Add(keys[i], values[i]);
+						parameters.Add(keys[i], values[i]);
 					}
 
 					string debugText = "Flurry Analytics Log Timed Event End: (" + eventId + ")[";
@@ -146,7 +146,7 @@ public class FlurryAnalyticsSender : MonoBehaviour
 					debugText = debugText + "]";
 					UnityEngine.Debug.Log(debugText);
 
-					FlurryAnalytics.Instance().EndTimedEvent(eventId, param01);
+					FlurryAnalytics.Instance().EndTimedEvent(eventId, parameters);
 				}
 			}
 			else UnityEngine.Debug.LogWarning("LogEvent key parameter and value count not maching");
