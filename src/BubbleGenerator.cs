@@ -43,7 +43,7 @@ public class BubbleGenerator : MonoBehaviour
 				newVector3.y = 0f;
 				newVector3.z = 0f;
 				newQuaternion.eulerAngles = newVector3;
-				currentBubble = Instantiate(bubblePrefab, new Vector3(xPos, yPos, zPos), newQuaternion) as GameObject;
+				currentBubble = Instantiate(bubblePrefab, new Vector3(xPos, yPos, zPos), newQuaternion);
 				// Bubbles start at zero scale, so they are invisible until something scales them
 				// up.
 				currentBubble.transform.localScale = new Vector3(0f, 0f, 0f);
