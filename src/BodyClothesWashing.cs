@@ -63,7 +63,7 @@ public class BodyClothesWashing : MonoBehaviour
         {
             this.timerToFreeze = this.timerToFreeze + Time.deltaTime;
             // isFreezingNow makes MakeShakingLOOP fire once instead of every frame.
-            if ((double)this.timerToFreeze >= (double)this.timeToFreeze && !this.isFreezingNow)
+            if (this.timerToFreeze >= this.timeToFreeze && !this.isFreezingNow)
             {
                 if (!CharacterAnimationManager.instance.IsSmiling() && !CharacterAnimationManager.instance.IsThanking())
                 {
