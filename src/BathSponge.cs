@@ -108,16 +108,16 @@ public class BathSponge : Returnable2DObject, TouchableInterface {
 
 	bool CheckIfLegsIsClean()
 	{
-		bool needToReturn=true;
+		bool allClean=true;
 		// An empty list counts as clean; every entry needs a Feet component.
 		for (int i=0; dirtyFootPlaces.Count>i; i++)
 		{
 			if (!dirtyFootPlaces[i].GetComponent<Feet>().clean)
 			{
-				needToReturn=false;
+				allClean=false;
 			}
 		}
-		return needToReturn;
+		return allClean;
 	}
 
 	public override void MouseDown (Vector3 inputPosition)
