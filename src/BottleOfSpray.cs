@@ -73,7 +73,7 @@ public class BottleOfSpray : Gravity2DObject, TouchableInterface {
 
 	public override void Update()
 	{
-		bool tmpSmile = false;
+		bool needToSmile = false;
 
 		base.Update ();
 		RotateColliderInAir ();
@@ -93,7 +93,7 @@ public class BottleOfSpray : Gravity2DObject, TouchableInterface {
 					CurrentToiletState.instance.spray = true;
 					if (CharacterAnimationManager.instance != null && !smiledAlready)
                     {
-						tmpSmile = true;
+						needToSmile = true;
 						smiledAlready = true;
                     }
 				}
@@ -119,7 +119,7 @@ public class BottleOfSpray : Gravity2DObject, TouchableInterface {
 		// Goes back from smelling only when no bottle in the group is being dragged, so letting go
 		// of one bottle does not stop the reaction while another one is spraying.
 		if (CharacterAnimationManager.instance != null && CharacterAnimationManager.instance.IsSmelling () && !IsInUseAnyBottles ()) {
-			if (tmpSmile) {
+			if (needToSmile) {
 				CharacterAnimationManager.instance.MakeSmile (0.2f, true);
 			} 
 			else if (!CharacterAnimationManager.instance.IsThanking ()) {
