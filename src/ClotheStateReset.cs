@@ -78,7 +78,7 @@ public class ClotheStateReset : MonoBehaviour {
 
     private IEnumerator Create2() {
         for (int i = 0; i < howManyToCreate; i++) {
-            GameObject clotheInstance = Instantiate(clothePrefabs[i], placeForClothes[i].transform.position, rotationForClothes[i]) as GameObject;
+            GameObject clotheInstance = Instantiate(clothePrefabs[i], placeForClothes[i].transform.position, rotationForClothes[i]);
             // Empty holder that is parked on the slot; DressMover pins the garment to it while in
             // the bin, and the reminder tween moves it.
             GameObject tmpParent = new GameObject("Tmp Cloth Parent");
