@@ -100,11 +100,10 @@ public class DressCupboard : MonoBehaviour, TouchableInterface
 					placeForClothes.gameObject.transform.position = position;
 				}
 				
-				float speedMultiplayer = swipeSpeedLoweringMultiplayer;
 				// Decays geometrically, so swipeSpeedLoweringMultiplayer must be above 1. With
 				// 1.1, 0.3 becomes 0.273, then 0.248, reaching below 0.001 after about 60 fixed
 				// steps.
-				swipeSpeed = swipeSpeed / speedMultiplayer;
+				swipeSpeed = swipeSpeed / swipeSpeedLoweringMultiplayer;
 				if (Mathf.Abs(swipeSpeed) < 0.001f)
 				{
 					needToAutoScroll = false;
