@@ -108,12 +108,10 @@ public class DressMover : MonoBehaviour, TouchableInterface {
 
     private void PlayReminder() {
         if(needToPlayAutoReminder) {
-            Vector3 tmp1 = onTopPosition;
-            Vector3 tmp2 = onBottomPosition;
             // Lifts the bin holder for 1 s. The second tween waits 2 s and then lowers it over 1
             // s, so the bob is done by 3 s.
-            HOTween.To(binParentTransform, 1, new TweenParms().Prop("localPosition", tmp1).Ease(EaseType.EaseInOutQuad));
-            HOTween.To(binParentTransform, 1, new TweenParms().Delay(2).Prop("localPosition", tmp2).Ease(EaseType.EaseInOutQuad));
+            HOTween.To(binParentTransform, 1, new TweenParms().Prop("localPosition", onTopPosition).Ease(EaseType.EaseInOutQuad));
+            HOTween.To(binParentTransform, 1, new TweenParms().Delay(2).Prop("localPosition", onBottomPosition).Ease(EaseType.EaseInOutQuad));
             StartCoroutine(StopPlayAutoReminder(4));
         }
     }
