@@ -277,7 +277,7 @@ public class DressPerfume : Returnable2DObject, TouchableInterface
     {
         // Each spray is a new particle object parented to the bottle so it follows it, and it is
         // destroyed after its startLifetime.
-        perfumeInst = (GameObject)Instantiate(perfumeParticlesPrefab, perfumeEntry.transform.position, perfumeParticlesRotation);
+        perfumeInst = Instantiate(perfumeParticlesPrefab, perfumeEntry.transform.position, perfumeParticlesRotation);
         perfumeInst.transform.parent = gameObject.transform;
         // Both the child and the root renderer get the order, so the whole effect draws at
         // perfumePartSortingOrder.
