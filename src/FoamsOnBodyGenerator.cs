@@ -30,7 +30,7 @@ public class FoamsOnBodyGenerator : MonoBehaviour
 		generatePosition.x += Random.Range(-positionRandomRange, positionRandomRange);
 		generatePosition.y += Random.Range(-positionRandomRange, positionRandomRange);
 
-		GameObject currentFoam = Instantiate(foamPrefab, generatePosition, Quaternion.Euler(rotationEuler)) as GameObject;
+		GameObject currentFoam = Instantiate(foamPrefab, generatePosition, Quaternion.Euler(rotationEuler));
 		currentFoam.transform.parent = (parentObject != null ? parentObject : gameObject).transform;
 
 		Foams currentFoamScript = currentFoam.GetComponent<Foams>();
