@@ -54,7 +54,7 @@ public class ImagePlacer : MonoBehaviour
 
 	private void PlaceBanner (int i, Vector3 localPosition)
 	{
-		GameObject banner = Instantiate (bannerTemplate, transform) as GameObject;
+		GameObject banner = Instantiate (bannerTemplate, transform);
 		banner.name = imageNames [i];
 		banner.transform.localPosition = localPosition;
 		Texture2D texture = imageList [i];
