@@ -33,13 +33,13 @@ public class Iron : Returnable2DObject, TouchableInterface
     void DoIroning()
     {
 	    bool ironSomething = false;
-	    foreach (IroningItem tmp in ironingItems)
+	    foreach (IroningItem item in ironingItems)
         {
-            if (tmp != null)
+            if (item != null)
             {
-                tmp.IronItem(entryObject.transform.position);
+                item.IronItem(entryObject.transform.position);
 	            // Only items outside the bin and dresser count toward steam.
-	            if ( !tmp.dressMover.isInBin && !tmp.dressMover.isInDresser)
+	            if ( !item.dressMover.isInBin && !item.dressMover.isInDresser)
 	            {
 		            ironSomething = true;
 	            }
