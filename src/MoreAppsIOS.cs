@@ -149,7 +149,7 @@ public class MoreAppsIOS : MoreApps {
 		}
 		else
 		{
-			go = Instantiate(m_BannerReference, m_BannerReference.transform.parent) as GameObject;
+			go = Instantiate(m_BannerReference, m_BannerReference.transform.parent);
 		}
 		UnityEngine.UI.Button b = go.GetComponent<UnityEngine.UI.Button>();
 		b.onClick.AddListener(()=>

@@ -44,7 +44,7 @@ public class MouthSoaps : MonoBehaviour {
 		randomVector = new Vector3 ();
 		randomVector.x = Random.Range (-positionRandomRange, positionRandomRange);
 		randomVector.y = Random.Range (-positionRandomRange, positionRandomRange);
-		GameObject currentFoam = Instantiate (foamPrefab, generatePosition+randomVector, rotation) as GameObject;
+		GameObject currentFoam = Instantiate (foamPrefab, generatePosition+randomVector, rotation);
 				currentFoam.transform.parent = parentObject.transform;
 				// Back reference lets the foam remove itself from foamList when it dies.
 				currentFoam.GetComponent<MouthFoams>().mouthSoaps = this;
