@@ -120,7 +120,7 @@ public class MultiTouch : MonoBehaviour
 				
 				
 		      // Rays are cast from this point along the camera's forward axis.
-		      Vector3 vector3 = Camera.main.ScreenToWorldPoint(touch.position);
+		      Vector3 posInWorld = Camera.main.ScreenToWorldPoint(touch.position);
 		      
 		      
 		      NeedToRemoveTouch.Clear();
@@ -150,8 +150,8 @@ public class MultiTouch : MonoBehaviour
 			  }
 		      
 		       // A 3D hit takes priority, and the 2D cast runs only when it found nothing.
-		       Touch touchHitObj = CheckRayCast3D(vector3);
-		       touchHitObj = CheckRayCast2D(vector3, touchHitObj);
+		       Touch touchHitObj = CheckRayCast3D(posInWorld);
+		       touchHitObj = CheckRayCast2D(posInWorld, touchHitObj);
 		     
 		      if(touchHitObj!=null)
 		      {
