@@ -117,9 +117,9 @@ public class MouthFoams : MonoBehaviour {
 		{
 			timerToDestruction += Time.deltaTime;
 			if (timerToDestruction <= timeToDestruction) {
-				Color startColor = spriteRenderer.color;
-				startColor.a = Mathf.Lerp (this.startColor.a, 0, timerToDestruction / timeToDestruction);
-				spriteRenderer.color = startColor;
+				Color fadingColor = spriteRenderer.color;
+				fadingColor.a = Mathf.Lerp (this.startColor.a, 0, timerToDestruction / timeToDestruction);
+				spriteRenderer.color = fadingColor;
 				// With timeToDestruction 0.3 and divider 10, the scale reaches zero after 0.03 s,
 				// but the Lerp clamps it there while alpha keeps fading.
 				this.gameObject.transform.localScale = Vector3.Lerp (lastScaleBeforeKill, killScalse, timerToDestruction / (timeToDestruction / randomKillSpeedDivider));	
