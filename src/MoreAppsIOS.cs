@@ -136,8 +136,8 @@ public class MoreAppsIOS : MoreApps {
 	}
 	void SetupTextAndScrollRect()
 	{
-		int temp = (m_ButtonInfo.PaidApps.Length % 2 == 0) ? m_ButtonInfo.PaidApps.Length : m_ButtonInfo.PaidApps.Length + 1;
-		m_FreeGamesText.anchoredPosition = new Vector2(0f, -660 - (temp/2) * 270);
+		int evenPaidCount = (m_ButtonInfo.PaidApps.Length % 2 == 0) ? m_ButtonInfo.PaidApps.Length : m_ButtonInfo.PaidApps.Length + 1;
+		m_FreeGamesText.anchoredPosition = new Vector2(0f, -660 - (evenPaidCount/2) * 270);
 		m_Content.sizeDelta = new Vector2(m_Content.sizeDelta.x, 600 + ((m_ButtonInfo.PaidApps.Length + 1) / 2) * 270 + 100 + ((m_ButtonInfo.FreeApps.Length + 1) / 2) * 270);
 	}
 	GameObject CreateButton(string ClickUrl, string name)
@@ -231,8 +231,8 @@ public class MoreAppsIOS : MoreApps {
 		}
 		else
 		{
-			int temp = (m_ButtonInfo.PaidApps.Length % 2 == 0) ? m_ButtonInfo.PaidApps.Length : m_ButtonInfo.PaidApps.Length + 1;
-			rt.anchoredPosition = new Vector2( i % 2 == 0 ? -m_ButtonX : m_ButtonX, - 820 - (temp/2) * 270 - (i / 2) * 270);
+			int evenPaidCount = (m_ButtonInfo.PaidApps.Length % 2 == 0) ? m_ButtonInfo.PaidApps.Length : m_ButtonInfo.PaidApps.Length + 1;
+			rt.anchoredPosition = new Vector2( i % 2 == 0 ? -m_ButtonX : m_ButtonX, - 820 - (evenPaidCount/2) * 270 - (i / 2) * 270);
 		}
 	}
 	void ApplyScaleAnimation(GameObject button, float sizeClicked = 1.2f, float sizeNormal = 1f)
