@@ -275,7 +275,7 @@ public class ReferrerManager : MonoBehaviour
 
     /// <summary>
     /// Reads tags that SplitRefferer saved in PlayerPrefs under their raw names, including in
-    /// earlier sessions.
+    /// earlier launches.
     /// </summary>
     public string GetLocalUTMValue(string key)
     {
