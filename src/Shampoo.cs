@@ -85,7 +85,7 @@ public class Shampoo : Returnable2DObject, TouchableInterface {
 			if (CharacterCreator.instance != null && CharacterAnimationHandler.instance != null)
 			{
 				bool theFirstNewDroletSpawnedBool = false;
-				GameObject tmpObject=null;
+				GameObject generatorObject=null;
 				List<GameObject> listOfDropletsForApply = new List<GameObject>();
 
 				// Every hit along the ray is examined, so one frame can touch a generator,
@@ -95,7 +95,7 @@ public class Shampoo : Returnable2DObject, TouchableInterface {
 				{
 					if (ray.collider != null) {
 						if (ray.collider.gameObject.GetComponent<FoamsOnBodyGenerator>()) { //если в коллайдере мойки объект с компонентом, позволя
-							tmpObject = ray.collider.gameObject; //сохраняем в проверочный объект
+							generatorObject = ray.collider.gameObject; //сохраняем в проверочный объект
 							needToFlowParticle=true;
 						}
 						if (ray.collider.gameObject.GetComponent<Foams>()) { //если в коллайдере мойки объект с компонентом, позволя
@@ -133,10 +133,10 @@ public class Shampoo : Returnable2DObject, TouchableInterface {
 				// hit. With no generator hit either, the sound fades.
 				if (!theFirstNewDroletSpawnedBool)//если не было спавна новых капель
 				{
-					if (tmpObject!=null) //если был захвачен нужный - с компонентом объект
+					if (generatorObject!=null) //если был захвачен нужный - с компонентом объект
 					{
 						List<GameObject> newSpawnedDroplets = new List<GameObject>();
-						newSpawnedDroplets=tmpObject.GetComponent<FoamsOnBodyGenerator>().GenerateFoam(entryObj.transform.position, new Vector3(0.0f, 0.0f, 0.0f));
+						newSpawnedDroplets=generatorObject.GetComponent<FoamsOnBodyGenerator>().GenerateFoam(entryObj.transform.position, new Vector3(0.0f, 0.0f, 0.0f));
 
 						if (AudioPlayer.instance != null && bubblePop!=null)
 						{
@@ -180,13 +180,13 @@ public class Shampoo : Returnable2DObject, TouchableInterface {
 							listOfDropletsForApply[i].GetComponent<Foams>().TurnOnGravity(false);
 						}
 
-						if (tmpObject!=null) //если был захвачен нужный - с компонентом объект
+						if (generatorObject!=null) //если был захвачен нужный - с компонентом объект
 						{
 							List<GameObject> newSpawnedDroplets = new List<GameObject>();
 							Quaternion tmpRotation = Random.rotation;
 							// Only the z angle is kept, so foam turns in the screen plane.
 							tmpRotation.eulerAngles = new Vector3(0,0,tmpRotation.eulerAngles.z);
-							newSpawnedDroplets=tmpObject.GetComponent<FoamsOnBodyGenerator>().GenerateFoam(entryObj.transform.position, 
+							newSpawnedDroplets=generatorObject.GetComponent<FoamsOnBodyGenerator>().GenerateFoam(entryObj.transform.position, 
 																						  tmpRotation.eulerAngles
 																						  );
 							if (AudioPlayer.instance != null && bubblePop!=null)
