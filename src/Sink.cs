@@ -116,26 +116,26 @@ public class Sink : MonoBehaviour, TouchableInterface {
 			}
 				
 			//find if exit or on sink pressable script
-			bool tmpBool = false;
+			bool releasedOnThis = false;
 			// The release point is tested against this object's own bounds at the collider's
 			// depth, so a finger that slid off and was let go elsewhere does not close the
 			// curtains.
-			Vector3 tmpV = Camera.main.ScreenToWorldPoint (inputPosition);
+			Vector3 releasePoint = Camera.main.ScreenToWorldPoint (inputPosition);
 			if (GetComponent<Collider2D> () != null) {
-				tmpV.z = GetComponent<Collider2D> ().bounds.center.z;
-				if (GetComponent<Collider2D> ().bounds.Contains (tmpV) == true) {
-					tmpBool = true;
+				releasePoint.z = GetComponent<Collider2D> ().bounds.center.z;
+				if (GetComponent<Collider2D> ().bounds.Contains (releasePoint) == true) {
+					releasedOnThis = true;
 				}
 			} else if(GetComponent<Collider>() != null) {
 
-				tmpV.z = GetComponent<Collider> ().bounds.center.z;
-				if (GetComponent<Collider> ().bounds.Contains (tmpV) == true) {
-					tmpBool = true;
+				releasePoint.z = GetComponent<Collider> ().bounds.center.z;
+				if (GetComponent<Collider> ().bounds.Contains (releasePoint) == true) {
+					releasedOnThis = true;
 				}
 			}
 
 			//close curtains
-			if (tmpBool && onButtonNow) {
+			if (releasedOnThis && onButtonNow) {
 				// Blocks a second press until the press animation time has passed, so one release
 				// starts only one curtain close.
 				pressable = false;
