@@ -26,7 +26,7 @@ public class SinkWool : MonoBehaviour, TouchableInterface
 	public SpriteRenderer              dirtOnWoolSpirteRenderer;
 	private int                        defaultSortingOrder;
 	public List<GameObject>            dirtyPlaces;
-    private List<GameObject>           tmpPlaces = new List<GameObject>();
+    private List<GameObject>           placesUnderWool = new List<GameObject>();
 	public WoolBox                     woolBox;
 	public RecycleBin                  recycleBin;
 	public GameObject                  recycleBinCollider;
@@ -258,7 +258,7 @@ public class SinkWool : MonoBehaviour, TouchableInterface
 		// A spent wool (durability at or below zero) no longer cleans.
 		if ( inAir && dirty == false)
 		{
-			tmpPlaces.Clear();
+			placesUnderWool.Clear();
 			needToClean = false;
 			RaycastHit2D[] hits = Physics2D.RaycastAll(gameObject.transform.position, Camera.main.transform.forward);
 			foreach (RaycastHit2D hit in hits)
@@ -271,7 +271,7 @@ public class SinkWool : MonoBehaviour, TouchableInterface
 						{
 							needToPlayCleaningAnimation = true;
                             needToClean = true;
-                        tmpPlaces.Add(hit.collider.gameObject);
+                        placesUnderWool.Add(hit.collider.gameObject);
 						}
 					}
 				}
@@ -287,11 +287,11 @@ public class SinkWool : MonoBehaviour, TouchableInterface
                 if (distanceAccumulated > distanceNeededToAccumulate)
                 {
                     distanceAccumulated = 0;                    
-                    foreach (var dirtyPlace in tmpPlaces)
+                    foreach (var dirtyPlace in placesUnderWool)
                     {
-                        Dirt tdirt;
-                                tdirt = dirtyPlace.GetComponent<Dirt>();
-                                if (tdirt.dirty)
+                        Dirt dirt;
+                                dirt = dirtyPlace.GetComponent<Dirt>();
+                                if (dirt.dirty)
                                 {
                                     wipeCounter++;
                                     // The fade fires on the hit after the count is exceeded. With
@@ -300,7 +300,7 @@ public class SinkWool : MonoBehaviour, TouchableInterface
                                     if (wipeCounter > wipeCountsForOneTransparencyLevel)
                                     {
                                         wipeCounter = 0;
-                                        durabilityOfWool = tdirt.SetFadeWithValue(durabilityOfWool, oneDurabilityWoolLevel);
+                                        durabilityOfWool = dirt.SetFadeWithValue(durabilityOfWool, oneDurabilityWoolLevel);
                                     }
                                 }
                     }
@@ -353,15 +353,15 @@ public class SinkWool : MonoBehaviour, TouchableInterface
     {
         // Returns 100 when there are no dirty places. z is flattened so only the x,y distance
         // counts.
-        float tmp = 100;
+        float nearestDistance = 100;
         foreach (var place in dirtyPlaces)
         { 
-                Vector3 tmpPlace = place.transform.position;
-                tmpPlace.z = gameObject.transform.position.z;
-                if (Vector3.Distance(gameObject.transform.position, tmpPlace) < tmp)
-                    tmp = Vector3.Distance(gameObject.transform.position, tmpPlace);
+                Vector3 placePosition = place.transform.position;
+                placePosition.z = gameObject.transform.position.z;
+                if (Vector3.Distance(gameObject.transform.position, placePosition) < nearestDistance)
+                    nearestDistance = Vector3.Distance(gameObject.transform.position, placePosition);
         }
-        return tmp;
+        return nearestDistance;
     }
 
     IEnumerator MakeIdleAnimationAfter(float time)
