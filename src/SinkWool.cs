@@ -572,7 +572,7 @@ public class SinkWool : MonoBehaviour, TouchableInterface
 		// The target is clamped to the screen's world bounds so the wool cannot be dragged off
 		// screen.
 		minXYZ=Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0));
-		maxXYZ=(Vector2)Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0));
+		maxXYZ=Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0));
 		if(tmpPosition.x<minXYZ.x)
 		{
 			tmpPosition.x=minXYZ.x;
