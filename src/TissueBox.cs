@@ -14,7 +14,7 @@ public class TissueBox : MonoBehaviour
 
     public GameObject entry;
     public GameObject tissueObjectPrefab;
-    GameObject woolObject;
+    GameObject tissueObject;
     Tissue sinkTissue;
 
     bool thanked;
@@ -23,33 +23,33 @@ public class TissueBox : MonoBehaviour
 
     void Start()
     {
-        woolObject = Instantiate(tissueObjectPrefab, entry.transform.position, entry.transform.rotation) as GameObject;
-        sinkTissue = woolObject.GetComponent<Tissue>();
+        tissueObject = Instantiate(tissueObjectPrefab, entry.transform.position, entry.transform.rotation);
+        sinkTissue = tissueObject.GetComponent<Tissue>();
         sinkTissue.tissueBox = this;
         sinkTissue.noseObj = noseObj;
         sinkTissue.recycleBin = recycleBinScr;
         sinkTissue.recycleBinCollider = recycleBinCollider;
         sinkTissue.recycleBinDestroyer = recycleBinDestroyer;
-        woolObject.GetComponent<Rigidbody2D>().isKinematic = true;
+        tissueObject.GetComponent<Rigidbody2D>().isKinematic = true;
 
-        woolObjects.Add(woolObject);
+        woolObjects.Add(tissueObject);
     }
 
     void Update()
     {
         // The current tissue having left the entry means it was taken, so a new kinematic one is
         // spawned in its place.
-        if (woolObject.transform.position != entry.transform.position)
+        if (tissueObject.transform.position != entry.transform.position)
         {
-            woolObject = Instantiate(tissueObjectPrefab, entry.transform.position, entry.transform.rotation) as GameObject;
-            sinkTissue = woolObject.GetComponent<Tissue>();
+            tissueObject = Instantiate(tissueObjectPrefab, entry.transform.position, entry.transform.rotation);
+            sinkTissue = tissueObject.GetComponent<Tissue>();
             sinkTissue.tissueBox = this;
             sinkTissue.noseObj = noseObj;
             sinkTissue.recycleBin = recycleBinScr;
             sinkTissue.recycleBinCollider = recycleBinCollider;
             sinkTissue.recycleBinDestroyer = recycleBinDestroyer;
             sinkTissue.GetComponent<Rigidbody2D>().isKinematic = true;
-            woolObjects.Add(woolObject);
+            woolObjects.Add(tissueObject);
         }
 
         // Only the one waiting tissue left means all taken ones are gone; with the nose stage done
