@@ -193,15 +193,15 @@ public class ToiletPaperRoll : MonoBehaviour, TouchableInterface {
 		yield return null;
 	}
 	public bool IsAnyUsedOnTheGround(){
-		bool name=false;
+		bool found=false;
 		foreach(GameObject item in paperSheetList){
 			
 			if(item.GetComponent<SheetOfPaper>().isUsed)
 			{
-				name= true;
+				found= true;
 			}
 		}
-		return name;
+		return found;
 	}
 	public int howManyUsed(){
 		int counter = 0;
@@ -216,37 +216,37 @@ public class ToiletPaperRoll : MonoBehaviour, TouchableInterface {
 		return counter;
 	}
 	private bool IsAnyInAir(){
-		bool name=false;
+		bool found=false;
 		foreach(GameObject item in paperSheetList){
 				
 				if(item.GetComponent<SheetOfPaper>().isDraggingNow && item.GetComponent<SheetOfPaper>().isUsed)
 				{
-					name= true;
+					found= true;
 				}
 		}
-		return name;
+		return found;
 	}
 	public bool IsAnyUsed(){
-				bool name = false;
+				bool found = false;
 				foreach (GameObject item in paperSheetList) {
 						
 						if (item.GetComponent<SheetOfPaper> ().isUsed) {
-								name = true;
+								found = true;
 						}
 				}
-				return name;
+				return found;
 		}
 	public bool IsAny(){
-				bool name = false;
+				bool found = false;
 				foreach (GameObject item in paperSheetList) {
 						
 						// This means "taken at least once"; the loop stops at the first match.
 						if (item.GetComponent<SheetOfPaper> ().firstTake ) {
-								name = true;
+								found = true;
 						break;
 						}
 				}
-				return name;
+				return found;
 		}
 	public int HowMany(){
 				int counter = 0;
@@ -264,7 +264,7 @@ public class ToiletPaperRoll : MonoBehaviour, TouchableInterface {
 	{
 		// paperSheet stays set while this sheet is alive, and it only becomes null (Unity's
 		// destroyed-object check) after Destroy. That blocks Update from making another sheet.
-		paperSheet=Instantiate (paperSheetPrefab, paperEntry.transform.position, transform.rotation) as GameObject;
+		paperSheet=Instantiate (paperSheetPrefab, paperEntry.transform.position, transform.rotation);
 		paperSheet.transform.parent=this.gameObject.transform;
 		if(paperSheet.GetComponent<SheetOfPaper>())
 		{
