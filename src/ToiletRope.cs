@@ -122,21 +122,21 @@ public class ToiletRope : Gravity2DObject, TouchableInterface {
 		currentXAmplitude = tmpPosition.x - offset.x;
 
 		//place an object as close as possible to the amplitude
-		Vector3 tmpX;
+		Vector3 newPosition;
 		// Inside the reach circle the rope follows the finger; outside it is put on the circle
 		// edge along the same direction. With radius 2 and the finger 5 units right of centre, it
 		// stops 2 units right of centre.
 		if (Vector3.Distance (new Vector3(currentXAmplitude, currentYAmplitude, radiusCenterObj.transform.position.z), radiusCenterObj.transform.position) < ropeReachRadius) {
-			tmpX = new Vector3 (currentXAmplitude, currentYAmplitude, gameObject.transform.position.z);
+			newPosition = new Vector3 (currentXAmplitude, currentYAmplitude, gameObject.transform.position.z);
 		} else {
 			//find vector from center of the circle to new cordinates
-			tmpX = new Vector3(currentXAmplitude, currentYAmplitude, radiusCenterObj.transform.position.z) - radiusCenterObj.transform.position;
+			newPosition = new Vector3(currentXAmplitude, currentYAmplitude, radiusCenterObj.transform.position.z) - radiusCenterObj.transform.position;
 			//at this moment it doesn't matter what is z
-			tmpX = radiusCenterObj.transform.position + ropeReachRadius*tmpX.normalized;
-			tmpX.z = gameObject.transform.position.z;
+			newPosition = radiusCenterObj.transform.position + ropeReachRadius*newPosition.normalized;
+			newPosition.z = gameObject.transform.position.z;
 		}
 
-		gameObject.transform.position = tmpX;
+		gameObject.transform.position = newPosition;
 
 		// The flush sound plays at most once per drag, the first time the rope is at least
 		// distanceToPlaySound from the centre; MouseUp clears the flag.
