@@ -167,27 +167,26 @@ public class Toy : Gravity2DObject, TouchableInterface, SortingOrderLowestPos {
 		}
 
 		// Spawned 0.5 in front of the toy, at the ripple emitter's x and y.
-		ParticleSystem holdTemp = Instantiate<ParticleSystem>( splashParticles, new Vector3( ripples.gameObject.transform.position.x, ripples.gameObject.transform.position.y, gameObject.transform.position.z-0.5f ), Quaternion.Euler( new Vector3( -79, -180f, -180f)));
+		ParticleSystem splash = Instantiate<ParticleSystem>( splashParticles, new Vector3( ripples.gameObject.transform.position.x, ripples.gameObject.transform.position.y, gameObject.transform.position.z-0.5f ), Quaternion.Euler( new Vector3( -79, -180f, -180f)));
 		// Scale = (drop + 3) / 8. A drop of 5 gives 1.0; a drop of 1 gives 0.5.
 		float fallenPosTempY = lastPosition.y - gameObject.transform.position.y;
 		fallenPosTempY += 3f;
 		fallenPosTempY /= 8f;
 
-		holdTemp.startSpeed *= fallenPosTempY;
-		holdTemp.startLifetime *= fallenPosTempY;
+		splash.startSpeed *= fallenPosTempY;
+		splash.startLifetime *= fallenPosTempY;
 
-		holdTemp.Emit(20);
+		splash.Emit(20);
 
 
-		Destroy(holdTemp.gameObject, 1);
+		Destroy(splash.gameObject, 1);
 	}
 
 
 	private void DoDrowning() {
-		var tempYpos = LowestPosition.y;
 		// Velocity is zeroed before drowning so physics does not fight the sink tween.
 		// SetDrown switches touchObj off, so a sinking toy starts drowning only once.
-		if (tempYpos <= minYToBeginDrown && inWater == true && touchObj.activeSelf)	{
+		if (LowestPosition.y <= minYToBeginDrown && inWater == true && touchObj.activeSelf)	{
 			GetComponent<Rigidbody2D>().velocity = new Vector2(0, 0);
 		    SetDrown();
 		}
