@@ -554,7 +554,7 @@ public class WashingClothe : MonoBehaviour, TouchableInterface{
 			bool foundedInMashine = false;
 			// The ray goes along the camera's forward axis to find what lies under the garment.
 			// Only the machine object (the slot's parent) counts as a drop into the machine.
-			hits = Physics2D.RaycastAll(gameObject.transform.position, (Vector2)Camera.main.transform.forward);
+			hits = Physics2D.RaycastAll(gameObject.transform.position, Camera.main.transform.forward);
 			foreach(RaycastHit2D hit in hits){
 				if(hit.collider.gameObject == placeInMashine.transform.parent.gameObject){
 					foundedInMashine = true;
@@ -576,7 +576,7 @@ public class WashingClothe : MonoBehaviour, TouchableInterface{
 		else if(isWetNClean){
 			RaycastHit2D[] hits;
 			bool foundedInBin = false;
-			hits = Physics2D.RaycastAll(gameObject.transform.position, (Vector2)Camera.main.transform.forward);
+			hits = Physics2D.RaycastAll(gameObject.transform.position, Camera.main.transform.forward);
 			foreach(RaycastHit2D hit in hits){
 				// A clean garment counts as in the basket only when the basket slot's own collider
 				// is hit. Any other drop sends it back into the machine.
