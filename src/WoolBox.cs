@@ -25,7 +25,7 @@ public class WoolBox : MonoBehaviour
 	{
 		// Every wool shares this same dirtyPlaces list object, so later removals reach the wool
 		// too.
-		woolObject = Instantiate(woolObjectPrefab, entry.transform.position, entry.transform.rotation) as GameObject;
+		woolObject = Instantiate(woolObjectPrefab, entry.transform.position, entry.transform.rotation);
 		sinkWool = woolObject.GetComponent<SinkWool>();
 		sinkWool.woolBox=this;
 		sinkWool.dirtyPlaces = dirtyPlaces;
@@ -59,7 +59,7 @@ public class WoolBox : MonoBehaviour
 		// A wool leaving the entry point means it was taken, so a fresh one is spawned there.
 		if (woolObject.transform.position != entry.transform.position)
 		{
-			woolObject = Instantiate(woolObjectPrefab, entry.transform.position, entry.transform.rotation) as GameObject;
+			woolObject = Instantiate(woolObjectPrefab, entry.transform.position, entry.transform.rotation);
 			sinkWool = woolObject.GetComponent<SinkWool>();
 			sinkWool.woolBox=this;
 			sinkWool.dirtyPlaces = dirtyPlaces;
