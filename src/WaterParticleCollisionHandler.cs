@@ -62,18 +62,18 @@ public class WaterParticleCollisionHandler : MonoBehaviour {
 
 		// Matching generators are collected first and removed afterwards, because removing from a
 		// List inside its own foreach throws.
-		var cache = new System.Collections.Generic.List<GameObject>();
+		var toRemove = new System.Collections.Generic.List<GameObject>();
 		foreach (var foamsOnBodyGenerator in foamGenerationPlaces) {
 			if (foamsOnBodyGenerator.gameObject.GetComponent<DeleteForCharacters>() != null) {
-				foreach (var i in foamsOnBodyGenerator.GetComponent<DeleteForCharacters>().charactersToDelete) {
-					if (CharacterCreator.instance.whichToCreate == i) {
-						cache.Add(foamsOnBodyGenerator.gameObject);
+				foreach (var character in foamsOnBodyGenerator.GetComponent<DeleteForCharacters>().charactersToDelete) {
+					if (CharacterCreator.instance.whichToCreate == character) {
+						toRemove.Add(foamsOnBodyGenerator.gameObject);
 					}
 				}
 			}
 		}
 
-		foreach (var go in cache) {
+		foreach (var go in toRemove) {
 			foamGenerationPlaces.Remove(go.GetComponent<FoamsOnBodyGenerator>());
 		}
 
@@ -154,10 +154,10 @@ public class WaterParticleCollisionHandler : MonoBehaviour {
 	/// Only x and y come from the hit point. The pooled particle keeps its own z.
 	/// </summary>
 	private void EnableRipples() {
-		foreach (var vector3 in rippleGenerationPlaces) {
+		foreach (var ripplePlace in rippleGenerationPlaces) {
 			if (UsedWater.instance.notUsedWaterParticles.Count > 0) {
 				particleForWater = UsedWater.instance.notUsedWaterParticles[0];
-				var pos = vector3;
+				var pos = ripplePlace;
 				pos.z = UsedWater.instance.notUsedWaterParticles[0].transform.position.z;
 
 				particleForWater.transform.position = pos;
