@@ -104,51 +104,51 @@ public class XMLParser
                 XMLElement header = FindNode(moreApps, "header");
                 string title = GetXMLValueInChild(header, "title");
 
-                string cover_horizontal = GetXMLValueInChild(header, "cover_vertical");
+                string cover_vertical = GetXMLValueInChild(header, "cover_vertical");
                 string url = GetXMLValueInChild(header, "url");
 
 
                 // The header is added before any app so it always fills the first slot of each
                 // list.
-                images.Add(cover_horizontal);
+                images.Add(cover_vertical);
                 imageTitles.Add(title);
                 imageLinks.Add(url);
 
                 // for all SHORT APPS
                 List<XMLElement> xmlShortAppList = FindNodes(moreApps, "apps");
-                foreach (XMLElement tmpXMLelem in xmlShortAppList)
+                foreach (XMLElement appGroupElem in xmlShortAppList)
                 {
-                    string appTitle = GetXMLAttribute(tmpXMLelem, "title");
+                    string appTitle = GetXMLAttribute(appGroupElem, "title");
                     // This is an exact, case-sensitive match; apps in other groups are still
                     // listed but not counted.
                     if (appTitle.Equals("Fun for All"))
                     {
-                        GatherAppInfo(tmpXMLelem, true);
+                        GatherAppInfo(appGroupElem, true);
                     }
                     else
                     {
-                        GatherAppInfo(tmpXMLelem, false);
+                        GatherAppInfo(appGroupElem, false);
                     }
                 }
             }
         }
     }
 
-    private void GatherAppInfo(XMLElement tmpXMLelem, bool funForAllApp)
+    private void GatherAppInfo(XMLElement appGroupElem, bool funForAllApp)
     {
         string title;
         string cover;
         string url; 
 
-        List<XMLElement> xmlAppList = FindNodes(tmpXMLelem, "app");
+        List<XMLElement> xmlAppList = FindNodes(appGroupElem, "app");
         foreach (XMLElement appElem in xmlAppList)
         {
             XMLElement titleElem = FindNode(appElem, "title");
             title = titleElem.getContent();
             XMLElement coverElem = FindNode(appElem, "cover");
             cover = coverElem.getContent();
-            coverElem = FindNode(appElem, "url");
-            url = coverElem.getContent();
+            XMLElement urlElem = FindNode(appElem, "url");
+            url = urlElem.getContent();
            
             // All three lists are appended together so their indices stay aligned.
             images.Add(cover);
