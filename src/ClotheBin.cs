@@ -34,12 +34,12 @@ public class ClotheBin : MonoBehaviour, TouchableInterface
     void Start()
     {
 		instance = this;
-		Vector3 CameraBottomMid = Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0));
+		Vector3 cameraBottomLeft = Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0));
 		Vector3 tmpPosition = gameObject.transform.position;
 		// Parks the bin 3 units below the bottom screen edge, and the slide ends 5 units higher,
 		// i.e. 2 units above that edge. With the edge at y -5, it starts at -8 and ends at -3. Any
 		// inspector value of startPosition is overwritten.
-		tmpPosition.y = CameraBottomMid.y -3;
+		tmpPosition.y = cameraBottomLeft.y -3;
 		gameObject.transform.position = tmpPosition;
 		startPosition = gameObject.transform.position;
 		endPosition = startPosition;
