@@ -376,7 +376,7 @@ public class ReturnableSoap : Returnable2DObject, TouchableInterface
         {
             if (CharacterCreator.instance != null && CharacterAnimationHandler.instance != null)
             {
-                bool bodyGO = false;
+                bool foamIsThere = false;
                 GameObject foamsGenrator = null;
                 List<GameObject> foams = new List<GameObject>();
 
@@ -400,7 +400,7 @@ public class ReturnableSoap : Returnable2DObject, TouchableInterface
                         if (ray.collider.gameObject.GetComponent<Foams>())
                         {
                             foams.Add(ray.collider.gameObject);
-                            bodyGO = true;
+                            foamIsThere = true;
                         }
 
                         bool eyeFoam = false;
@@ -425,7 +425,7 @@ public class ReturnableSoap : Returnable2DObject, TouchableInterface
                 }
                 // New foam is generated here only when no existing foam lies under the sample
                 // point.
-                if (bodyGO == false)
+                if (foamIsThere == false)
                 {
                     if (foamsGenrator != null)
                     {
@@ -445,7 +445,7 @@ public class ReturnableSoap : Returnable2DObject, TouchableInterface
                             foams.Add(foamObject);
                         }
 
-                        bodyGO = true;
+                        foamIsThere = true;
 
                         if (timerBeetweenBubbles > acctualTimeBeetweenBubbles)
                         {
@@ -455,7 +455,7 @@ public class ReturnableSoap : Returnable2DObject, TouchableInterface
                     }
                 }
 
-                if (bodyGO == true)
+                if (foamIsThere == true)
                 {
                     timerBeetweenChangePortionOfFoams += Time.deltaTime;
 
@@ -488,7 +488,7 @@ public class ReturnableSoap : Returnable2DObject, TouchableInterface
                                 foams.Add(foamObject);
                             }
 
-                            bodyGO = true;
+                            foamIsThere = true;
 
                             if (timerBeetweenBubbles > acctualTimeBeetweenBubbles)
                             {
