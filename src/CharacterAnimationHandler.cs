@@ -329,14 +329,14 @@ public class CharacterAnimationHandler : MonoBehaviour {
 				// being left.
 				timeToMakeEyesScale = animator.GetCurrentAnimatorStateInfo (0).length / 2f;
 
-				if (timerToMakeEyesScale < timeToMakeEyesScale / (1f)) {
+				if (timerToMakeEyesScale < timeToMakeEyesScale) {
 					Vector3 temp = leftEye.transform.localScale;
 					temp.y = 0.4f;
-					leftEye.transform.localScale = Vector3.Lerp (startedLeftEyeScalePosition, temp, timerToMakeEyesScale / (timeToMakeEyesScale / (1f)));
+					leftEye.transform.localScale = Vector3.Lerp (startedLeftEyeScalePosition, temp, timerToMakeEyesScale / timeToMakeEyesScale);
 
 					temp = rightEye.transform.localScale;
 					temp.y = 0.4f;
-					rightEye.transform.localScale = Vector3.Lerp (startedRightEyeScalePosition, temp, timerToMakeEyesScale / (timeToMakeEyesScale / (1f)));
+					rightEye.transform.localScale = Vector3.Lerp (startedRightEyeScalePosition, temp, timerToMakeEyesScale / timeToMakeEyesScale);
 
 					// Keeps the squint from reopening: if either eye came out taller than the left
 					// eye's scale from the last frame, both are held at that last value, so y only
