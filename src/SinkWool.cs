@@ -166,7 +166,7 @@ public class SinkWool : MonoBehaviour, TouchableInterface
         Color color = dirtOnWoolSpirteRenderer.color;
         // Overlay alpha rises as durability falls. With max 0.75 and durability 0.375, alpha is
         // 0.5. Assumes the starting durability is above zero.
-        color.a =  1 - ((1 * durabilityOfWool) / maxDurability);
+        color.a =  1 - (durabilityOfWool / maxDurability);
         dirtOnWoolSpirteRenderer.color = color;
     }
 
