@@ -275,9 +275,7 @@ public class MultiTouch : MonoBehaviour
 	         {
 		        if(hit.collider.gameObject.GetComponent<Touch>() )
 		     	{
-			      	Touch thisTouchObj = hit.collider.gameObject.GetComponent<Touch>();
-			      	
-			      	touchObj = thisTouchObj;
+			      	touchObj = hit.collider.gameObject.GetComponent<Touch>();
 			      	
 			      	is3DRay = true;
 			        break;
@@ -312,9 +310,7 @@ public class MultiTouch : MonoBehaviour
 		        {
 			        if(hit.collider.gameObject.GetComponent<Touch>() )
 			     	{
-					      	Touch thisTouchObj = hit.collider.gameObject.GetComponent<Touch>();
-					      	
-					      	touchObj = thisTouchObj;
+					      	touchObj = hit.collider.gameObject.GetComponent<Touch>();
 					      	
 					        break;
 			     	
